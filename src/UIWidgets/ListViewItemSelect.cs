@@ -1,0 +1,11 @@
+using UnityEngine.Events;
+
+namespace UIWidgets
+{
+    /// <summary>
+    /// Item event.
+    /// </summary>
+    public class ListViewItemSelect : UnityEvent<ListViewItem>
+    {
+    }
+}
