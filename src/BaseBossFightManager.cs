@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Zallevex.Repository;
-using Assets.Scripts.GUI.Analytics;
 using Assets.Scripts.GUI.UI_Fight;
 
 

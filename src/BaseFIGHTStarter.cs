@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Zallevex.Repository;
 using Zallevex.JsonContractor;
 using System;
-using Assets.Scripts.GUI.Analytics;
 using Assets.Scripts.GUI.UI_Fight;
 
 

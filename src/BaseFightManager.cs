@@ -1,4 +1,3 @@
-using Assets.Scripts.GUI.Analytics;
 using Zallevex.Repository;
 using UnityEngine;
 using Facebook.Unity;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UIAddons;
 using System.Collections.Generic;
 
 public class BatterySaver : MonoBehaviour

@@ -4,21 +4,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Zallevex.Common;
-using Zallevex.Common.Actions;
 using Zallevex.Common.Entities;
-using Zallevex.Entities;
 using Zallevex.JsonContractor;
-using Zallevex.Server;
-using Zallevex.Server.Rules;
 using Zallevex.Repository;
 
 using CombatEquations;
 using DamageInfo = CombatEquations.DamageInfo;
 using Newtonsoft.Json.Linq;
 using Obsanex.JsonContracts;
-using Constant;
 using Newtonsoft.Json;
-using Zallevex.Boss;
 
 public class CrystalFightManager : BaseBossFightManager
 {

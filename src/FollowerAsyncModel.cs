@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UIAddons;
 using Zallevex.JsonContractor;
 using Obsanex.JsonContracts;
-using Zallevex.Data;
 using Zallevex.Common;
 using Zallevex.Repository;
 

@@ -3,13 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zallevex.Repository;
 using Zallevex.Common;
-using Zallevex.Common.Renderer;
-using Zallevex.Common.Actions;
-using Zallevex.Common.ActionParams;
-using Zallevex.Common.Datablock;
 using Zallevex.Common.Entities;
-using Zallevex.Spawners;
-using Zallevex.Client.Entities;
 
 public class GoToUICombat : MonoBehaviour
 {

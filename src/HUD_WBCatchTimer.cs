@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using Zallevex.Common;
 using Zallevex.Repository;
-using Zallevex.Common.Datablock;
 
 /// <summary>
 /// Countdown for the world boss catch window; the bar drains from 100 as the remaining seconds

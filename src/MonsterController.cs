@@ -6,7 +6,6 @@ using Obsanex.JsonContracts;
 using Zallevex.Repository;
 using Zallevex.Common;
 using Zallevex.JsonContractor;
-using CnControls;
 
 public class MonsterController : MonoBehaviour
 {

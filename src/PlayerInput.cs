@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zallevex.Common.Entities;
 using Zallevex.Common;
-using Zallevex.Client.Entities;
 
 public class PlayerInput : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Persist;
 using Zallevex.Repository;
 
 public class UI_EditIconDialog : MonoBehaviour

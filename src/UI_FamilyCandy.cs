@@ -5,21 +5,12 @@ using System.Collections.Generic;
 using Zallevex.Repository;
 using Zallevex.Common;
 using Zallevex.Common.Entities;
-using Zallevex.Common.Datablock;
-using Zallevex.Client.Entities;
-using Zallevex.Common.ActionPackages;
 using Zallevex.Repository;
-using Zallevex.Common.RepresentationActions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
-using Zallevex.Common.Actions;
 using Zallevex.JsonContractor;
-using Zallevex.Server.Entities;
-using Zallevex.Common.Data;
-using Zallevex.Client.Abstract;
-using Zallevex.Client.Actions;
 
 /// <summary>
 /// Window for the guild candy exchange: shows the player's own request first, then other members'

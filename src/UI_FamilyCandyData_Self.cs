@@ -2,11 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zallevex.Common;
 using Zallevex.Common.Entities;
-using Zallevex.Common.Datablock;
-using Zallevex.Client.Entities;
-using Zallevex.Common.ActionPackages;
 using Zallevex.Repository;
-using Zallevex.Common.RepresentationActions;
 using System;
 
 public class UI_FamilyCandyData_Self : MonoBehaviour

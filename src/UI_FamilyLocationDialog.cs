@@ -3,7 +3,6 @@ using Zallevex.JsonContractor;
 using Zallevex.Repository;
 using UnityEngine;
 using UnityEngine.UI;
-using Stage;
 
 
 /// <summary>

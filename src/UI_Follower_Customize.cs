@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Facebook.Unity;
 using Zallevex.Common;
 using Zallevex.Repository;
-using Zallevex.Common.Datablock;
 
 public class UI_Follower_Customize : MonoBehaviour
 {

@@ -1,5 +1,3 @@
-using Zallevex.Common.Database;
-using Zallevex.Common.RawData;
 using Zallevex.Common;
 using UnityEngine.EventSystems;
 using UnityEngine;

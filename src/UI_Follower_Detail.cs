@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ClientPool;
 using Zallevex.JsonContractor;
 using Zallevex.Repository;
 

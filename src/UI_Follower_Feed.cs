@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zallevex.JsonContractor;
 using Zallevex.Repository;
-using Zallevex.Spawners;
 
 /// <summary>
 /// Feed dialog: picks how many experience items to use and previews the level and experience they

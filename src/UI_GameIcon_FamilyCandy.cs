@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Zallevex.Common.RepresentationActions;
 using Zallevex.Common.Entities;
-using Zallevex.Client.Entities;
-using Zallevex.Common.Actions;
 using Zallevex.Repository;
 
 public class UI_GameIcon_FamilyCandy : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Prime31;
 using System;
 
 public class UI_LeaderboardData : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Prime31;
 using Zallevex.JsonContractor;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Obsanex.JsonContracts;
 using UnityEngine;
 using UnityEngine.UI;
-using UIAddons;
 using Zallevex.JsonContractor;
 
 public class UI_Mail_Item : MonoBehaviour

@@ -8,7 +8,6 @@ using Zallevex.JsonContractor;
 using UnityEngine;
 using UnityEngine.UI;
 using Zallevex.Repository;
-using Calrotix.Lib.Extensions;
 
 public class UI_MyGym : BaseWindowBehaviour {
 

@@ -10,7 +10,6 @@ using Zallevex.Repository;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Zallevex.Client.Entities;
 using Zallevex.Common;
 #endregion
 

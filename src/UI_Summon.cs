@@ -8,17 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zallevex.Common;
 using Zallevex.Common.Entities;
-using Zallevex.Common.Insight;
-using Zallevex.Server.Entities;
-using Zallevex.Common.Actions;
-using Zallevex.Common.Datablock;
 using Zallevex.JsonContractor;
-using Zallevex.Entities;
-using Zallevex.Client;
-using Zallevex.Client.Actions;
-using Zallevex.Client.Entities;
-using Zallevex.Server.Rules;
-using Zallevex.Helpers;
 
 /// <summary>
 /// Guild boss window: lists rankable bosses to summon or, once one is summoned, shows that boss

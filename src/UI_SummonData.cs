@@ -2,8 +2,6 @@ using Obsanex.JsonContracts;
 using Zallevex.JsonContractor;
 using UnityEngine;
 using UnityEngine.UI;
-using UIAddons;
-using Zallevex.Client.Entities;
 using Zallevex.Repository;
 
 /// <summary>

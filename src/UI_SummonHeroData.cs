@@ -2,7 +2,6 @@ using Obsanex.JsonContracts;
 using Zallevex.JsonContractor;
 using UnityEngine;
 using UnityEngine.UI;
-using Zallevex.Client.Entities;
 using Zallevex.Repository;
 
 /// <summary>

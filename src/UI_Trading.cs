@@ -7,8 +7,6 @@ using Newtonsoft.Json.Linq;
 using Zallevex.Repository;
 using Zallevex.JsonContractor;
 using Zallevex.Common;
-using Zallevex.Common.Datablock;
-using UIAddons;
 
 public class UI_Trading : BaseWindowBehaviour
 {

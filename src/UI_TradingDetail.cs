@@ -1,5 +1,5 @@
 using UnityEngine;
-using Zallevex.Common.Datablock;
+using Zallevex.JsonContractor;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using Obsanex.JsonContracts;
 using Zallevex.Repository;
 using Zallevex.Common;
-using Zallevex.Common.Datablock;
 using Zallevex.JsonContractor;
 using Newtonsoft.Json.Linq;
 using System;

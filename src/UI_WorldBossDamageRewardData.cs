@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Zallevex.Common.Datablock;
 using Zallevex.Repository;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Zallevex.Repository;
-using Zallevex.Spawners;
 using Obsanex.JsonContracts;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LitJson;
 
 namespace Zallevex.JsonContractor
 {

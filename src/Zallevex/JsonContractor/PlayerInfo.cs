@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using LitJson;
 using Zallevex.Common;
 using Zallevex.Common.Entities;
-using Zallevex.Common.RPC;
 using Zallevex.Repository;
 using Newtonsoft.Json;
 using System.Linq;
 using Enumerable = System.Linq.Enumerable;
-using Zallevex.Common.Datablock;
 
 namespace Zallevex.JsonContractor
 {
