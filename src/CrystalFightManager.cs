@@ -8,7 +8,6 @@ using Zallevex.Common.Entities;
 using Zallevex.JsonContractor;
 using Zallevex.Repository;
 
-using CombatEquations;
 using DamageInfo = CombatEquations.DamageInfo;
 using Newtonsoft.Json.Linq;
 using Obsanex.JsonContracts;
@@ -315,7 +314,7 @@ public class CrystalFightManager : BaseBossFightManager
         }
 
         UIManager.StartHourglass(10, false);
-        StartCoroutine(Zallevex.Common.NetworkHandler.SendGuildWebRequest("guild/attackflagend", recv2, OnAttackFlagEndCB));
+        StartCoroutine(NetworkHandler.SendGuildWebRequest("guild/attackflagend", recv2, OnAttackFlagEndCB));
     }
 
     private void OnAttackFlagEndCB(object res)
@@ -331,7 +330,7 @@ public class CrystalFightManager : BaseBossFightManager
                 break;
             default:
                 UIManager.StartHourglass(10, false);
-                StartCoroutine(Zallevex.Common.NetworkHandler.SendWebRequest("guild/leave-guild", GameInfo.OnLeaveGuildCB));
+                StartCoroutine(NetworkHandler.SendWebRequest("guild/leave-guild", GameInfo.OnLeaveGuildCB));
                 Close();
                 break;
         }
@@ -340,7 +339,7 @@ public class CrystalFightManager : BaseBossFightManager
     private void CollectAttackFlagReward(AttackFlagEndResult flagEndResult)
     {
         UIManager.StartHourglass(10, false);
-        StartCoroutine(Zallevex.Common.NetworkHandler.SendGuildWebRequest("guild/attackflagreward", res => { OnAttackFlagReward(res, flagEndResult); }));
+        StartCoroutine(NetworkHandler.SendGuildWebRequest("guild/attackflagreward", res => { OnAttackFlagReward(res, flagEndResult); }));
     }
 
     private void OnAttackFlagReward(object res, AttackFlagEndResult flagEndResult)

@@ -330,7 +330,7 @@ public class UI_FamilyCandy : BaseWindowBehaviour {
             {
                 StartCoroutine(RefreshTradeList());
                 StartIntervalTimer();
-            });
+            }, null);
 
     }
     #endregion

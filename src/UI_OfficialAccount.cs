@@ -99,7 +99,7 @@ public class UI_OfficialAccount : MonoBehaviour
         var user = LoginData.Instance.Username;
         // The saved name and password are filled in only when the last login used this account
         // type and both values exist.
-        if (LoginData.Instance.Logintype == (int)Login.LOGINTYPE.ZALLEVEX)
+        if (LoginData.Instance.Logintype == (int)LoginType.Official)
         {
             if (!string.IsNullOrEmpty(user) && !string.IsNullOrEmpty(LoginData.Instance.Password))
             {

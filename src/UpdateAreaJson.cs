@@ -13,7 +13,7 @@ public class UpdateAreaJson
     public int result;
     public string description;
     public string reason;
-    public List<Area> areas;
+    public List<Obsanex.JsonContracts.AreaJson> areas;
     #endregion
 
 }

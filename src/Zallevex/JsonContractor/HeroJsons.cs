@@ -72,6 +72,7 @@ namespace Zallevex.JsonContractor
         [JsonIgnore] public int hpMax;
         public Skill sk;
         public long ts; //UTC milliseconds since epoch (JS)
+        public string guid;
         public string gym;
         [JsonIgnore] public int gym_real;
         public string name; //Custom name of monster

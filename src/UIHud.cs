@@ -1,0 +1,74 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Zallevex.JsonContractor;
+
+/// <summary>
+/// The map HUD: sightings bar, daily quest button, buff timers, mail button and the player's
+/// portrait. It registers itself as UIManager.UIHud when it wakes; a local player that entered
+/// the game before it gets its buffs, news and mail set up then.
+/// </summary>
+[RequireComponent(typeof(Canvas))]
+public class UIHud : MonoBehaviour
+{
+    public SightingHUD SightingHUD;
+    public DailyQuestHUD dailyQuestHUD;
+    public TimerHUD IncenseHUD;
+    public TimerHUD LuckyEggHUD;
+    public TimerHUD SelfStopHUD;
+    public GameObject Mail;
+
+    public Text Nickname;
+    public Text Level;
+    public Image Portrait;
+
+    void Awake()
+    {
+        UIManager.UIHud = this;
+        if (GameInfo.gLocalPlayer != null)
+        {
+            GameInfo.gLocalPlayer.InitOnEnterGame();
+        }
+    }
+
+    void Start()
+    {
+        RefreshPortrait();
+    }
+
+    /// <summary>
+    /// Requests held back while the HUD was hidden are sent when it shows again.
+    /// </summary>
+    void OnEnable()
+    {
+        if (GameInfo.gLocalPlayer != null)
+        {
+            GameInfo.gLocalPlayer.OnShowHUD();
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (UIManager.UIHud == this)
+        {
+            UIManager.UIHud = null;
+        }
+    }
+
+    public bool IsVisible()
+    {
+        return gameObject.activeInHierarchy && GetComponent<Canvas>().enabled;
+    }
+
+    public void RefreshPortrait()
+    {
+        PlayerInfo info = GameInfo.gPlayerInfo;
+        Nickname.text = info.nickname;
+        Level.text = info.level.ToString();
+        Portrait.sprite = MonoSingleton<AssetLoader>.Instance.Load<Sprite>(string.Format("Textures_ui_portrait/portrait_{0}", info.gender));
+    }
+
+    public void OnClickMail()
+    {
+        UIManager.OpenDialog(WindowTypes.Dialog_Mail);
+    }
+}

@@ -1,0 +1,14 @@
+namespace Zallevex.Common.Entities
+{
+    /// <summary>
+    /// Steps of entering a gym from the map: interactive-gym request, gym login, lock-on.
+    /// </summary>
+    public enum GymInteractStatus
+    {
+        Idle,
+        Request,
+        Login,
+        Lockon,
+        Failed,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zallevex.Common.Entities
+{
+    public enum StopType
+    {
+        Normal,
+        CustomizePrefab,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Zallevex.JsonContractor
+{
+    /// <summary>
+    /// The family boss summoned now; serialid is its FamilyBoss table id, bossid its model id.
+    /// </summary>
+    public class BossInfo
+    {
+        public int bossid;
+        public int serialid;
+        public int type;
+        public int hp;
+    }
+}
