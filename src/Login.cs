@@ -80,6 +80,9 @@ public class Login : MonoBehaviour
     {
         Debug.Log("Login Awake");
 
+        // Loads the saved settings, or the defaults, before anything reads them.
+        GameSettings.Deserialize(new SettingsData());
+
         // Caps the frame rate at 30.
         Application.targetFrameRate = 30;
         Screen.fullScreen = true;
@@ -149,6 +152,8 @@ public class Login : MonoBehaviour
 
         // Start finishes only after the version lookup and the login server choice have completed.
         yield return InitGameVersion();
+
+        CheckAutoLogin();
     }
 
     public void InitAppsFlyer()

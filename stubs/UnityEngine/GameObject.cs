@@ -114,7 +114,9 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (req.m_Type0 != null && FindComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract) AddComponentInternal(req.m_Type0, fill);
             Component c = CreateComponent(type);
-            if (fill) Serialization.FillPlaceholders(c);
+            // Placeholders stand in for what a scene or prefab hands in: an object being loaded
+            // (not yet active) or a placeholder. A component that code adds to a live object gets none.
+            if (fill && (!activeInHierarchy || isPlaceholder)) Serialization.FillPlaceholders(c);
             if (c is MonoBehaviour mb && activeInHierarchy) mb.ActivateNow();
             return c;
         }

@@ -268,7 +268,7 @@ namespace UnityEngine
             go.transform.SetParentSilently(owner.transform, false);
             Object result = go;
             if (t == typeof(Transform) || t == typeof(RectTransform)) result = go.transform;
-            else if (t != typeof(GameObject)) result = go.AddComponentInternal(t, false);
+            else if (t != typeof(GameObject)) result = go.AddComponentInternal(t, true);
             if (go.activeInHierarchy) go.RunActivation(true);
             return result;
         }

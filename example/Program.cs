@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// Plays Unity's part for the game's scripts: builds the first scene, runs frames and reads typed
+    /// lines that play the player's part:
+    ///   Class.Method [args]   calls that public method on the active component of that type
+    ///   type NAME TEXT        types TEXT into the active input field named NAME
+    ///   wait SECONDS          runs that many seconds of frames
+    ///   screen                prints the screen
+    ///   quit
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Engine.Quiet = Environment.GetEnvironmentVariable("GAME_VERBOSE") == null;
+            StubServer.GameServer server = StubServer.GameServer.Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+            SceneTable.Start();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line == "quit") break;
+                if (line.Length == 0) continue;
+                try
+                {
+                    Console.Write(Run(line));
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                }
+                Engine.Step();
+            }
+            server.Stop();
+        }
+
+        /// <summary>Runs one typed line and returns what it prints.</summary>
+        public static string Run(string line)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            switch (words[0])
+            {
+                case "wait":
+                    Engine.RunSeconds(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+                    return "";
+                case "screen":
+                    return Engine.Screen();
+                case "type":
+                    string name = string.Join(" ", words.Skip(1).Take(words.Length - 2));
+                    InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().First(f => f.name == name);
+                    field.text = words[words.Length - 1];
+                    return "";
+            }
+            return Call(words[0], words.Skip(1).ToArray());
+        }
+
+        static string Call(string handler, string[] args)
+        {
+            int dot = handler.LastIndexOf('.');
+            if (dot < 0) throw new ArgumentException("unknown command: " + handler);
+            Type type = typeof(global::Login).Assembly.GetTypes().First(t => t.Name == handler.Substring(0, dot) || t.FullName == handler.Substring(0, dot));
+            UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
+            if (target == null) throw new InvalidOperationException("no active " + type.Name);
+            MethodInfo method = type.GetMethods().First(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] values = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+            }
+            object result = method.Invoke(target, values);
+            return result == null ? "" : result + Environment.NewLine;
+        }
+
+        static object Convert(string text, Type type)
+        {
+            if (type.IsEnum) return Enum.Parse(type, text);
+            return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+}
