@@ -236,6 +236,8 @@ namespace UnityEngine
         static object Blank(Type ft, string name, GameObject owner)
         {
             if (ft == typeof(string)) return "";
+            // A reference back to a component being filled is the scene's own object, which the host sets.
+            if (filling.Contains(ft) || (ft.IsArray && filling.Contains(ft.GetElementType()))) return null;
             if (IsSceneRef(ft)) return Placeholder(ft, name, owner);
             if (ft.IsArray)
             {

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Example;
+using StubServer;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One run of the game as the example plays it: the server stand-in on a free port, a data
+    /// folder of its own, and the Login scene from the example's scene table.
+    /// </summary>
+    public sealed class GameRun : IDisposable
+    {
+        public readonly GameServer Server = GameServer.Start();
+
+        public GameRun()
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+            Engine.Quiet = true;
+            Engine.PersistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
+            Start();
+        }
+
+        /// <summary>
+        /// Starts the game again as a new process would: no objects, no signed-in account in memory.
+        /// </summary>
+        public void Start()
+        {
+            Engine.Reset();
+            typeof(LoginData).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            NetworkHandler.CookieStr = string.Empty;
+            SceneTable.Start();
+            Engine.RunSeconds(1);
+        }
+
+        /// <summary>A typed line of the example.</summary>
+        public string Do(string line)
+        {
+            string printed = Program.Run(line);
+            Engine.Step();
+            return printed;
+        }
+
+        public string Screen()
+        {
+            return Engine.Screen();
+        }
+
+        public bool RunUntil(Func<bool> condition, float seconds = 20)
+        {
+            return Engine.RunUntil(condition, seconds);
+        }
+
+        public static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            Server.Stop();
+        }
+    }
+}
