@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,6 +12,7 @@ namespace Example
     /// lines that play the player's part:
     ///   Class.Method [args]   calls that public method on the active component of that type
     ///   type NAME TEXT        types TEXT into the active input field named NAME
+    ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
     ///   wait SECONDS          runs that many seconds of frames
     ///   screen                prints the screen
     ///   quit
@@ -57,6 +59,13 @@ namespace Example
                     string name = string.Join(" ", words.Skip(1).Take(words.Length - 2));
                     InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().First(f => f.name == name);
                     field.text = words[words.Length - 1];
+                    return "";
+                case "tap":
+                    int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;
+                    string target = string.Join(" ", words.Skip(1).Take(words.Length - 1 - count));
+                    GameObject go = UnityEngine.Object.FindObjectsOfType<GameObject>().First(g => g.name == target);
+                    float[] xyz = words.Skip(words.Length - count).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    Engine.Tap(go, count == 3 ? new Vector3(xyz[0], xyz[1], xyz[2]) : (Vector3?)null);
                     return "";
             }
             return Call(words[0], words.Skip(1).ToArray());

@@ -61,6 +61,10 @@ namespace Example
             camera.AddComponent<MapCamera>();
             LocationManager location = Root("LocationManager").AddComponent<LocationManager>();
             Root("ClientCombat").AddComponent<ClientCombat>();
+            // The map's ground, where the debug walk's taps land.
+            GameObject ground = Root("Ground");
+            ground.layer = LayerMask.NameToLayer("SmallMap");
+            ground.AddComponent<BoxCollider>();
             Wire(Root("PlayerInput").AddComponent<PlayerInput>(), "locationManager", location);
             Root("Compass").AddComponent<Compass>();
             // The black-out canvas.

@@ -1,12 +1,10 @@
-using System;
-using System.Globalization;
 using UnityEngine;
 using Zallevex.Common.Entities;
 
 /// <summary>
-/// The player's GPS position and the map world around it. The GPS fix comes from the settings
-/// GAME_LATITUDE / GAME_LONGITUDE (default 25.0330 / 121.5654); the map origin is where the player
-/// entered the map. Each frame the local player takes the current position and walks to it.
+/// The player's GPS position and the map world around it. The GPS fix is the device's
+/// (Input.location); the map origin is where the player entered the map. Each frame the local
+/// player takes the current position and walks to it.
 /// </summary>
 public class LocationManager : MonoBehaviour
 {
@@ -17,27 +15,15 @@ public class LocationManager : MonoBehaviour
     public float playerlat;
     public float playerlon;
 
-    float mGPSLat;
-    float mGPSLon;
     float mOriginLat;
     float mOriginLon;
 
     void Awake()
     {
         GameInfo.gLocationManager = this;
-        mGPSLat = ReadSetting("GAME_LATITUDE", 25.0330f);
-        mGPSLon = ReadSetting("GAME_LONGITUDE", 121.5654f);
-        playerlat = mOriginLat = mGPSLat;
-        playerlon = mOriginLon = mGPSLon;
-    }
-
-    static float ReadSetting(string name, float defaultValue)
-    {
-        float value;
-        string text = Environment.GetEnvironmentVariable(name);
-        if (!string.IsNullOrEmpty(text) && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-            return value;
-        return defaultValue;
+        Input.location.Start();
+        playerlat = mOriginLat = Input.location.lastData.latitude;
+        playerlon = mOriginLon = Input.location.lastData.longitude;
     }
 
     void Update()
@@ -45,8 +31,8 @@ public class LocationManager : MonoBehaviour
         // Off while PlayerInput's debug move sets the position.
         if (enableGPSCollection)
         {
-            playerlat = mGPSLat;
-            playerlon = mGPSLon;
+            playerlat = Input.location.lastData.latitude;
+            playerlon = Input.location.lastData.longitude;
         }
 
         PlayerGhost player = GameInfo.gLocalPlayer;

@@ -118,7 +118,7 @@ public static class NetworkHandler
     #region Gym server
     /// <summary>
     /// Enters the gym server of the gym: on result 1 the player is in it until "gym/leave-gym"
-    /// (GameInfo.OnGymLogoutCB).
+    /// (GameInfo.OnGymLogoutCB), and the gym's data is ready there, which the local player is told.
     /// </summary>
     public static IEnumerator SendGymLoginRequest(string route, int gymId, Dictionary<string, string> parameters, NetworkRequestDelegate cb)
     {
@@ -127,6 +127,10 @@ public static class NetworkHandler
             if ((int)((JObject)res)["result"] == 1)
             {
                 GameInfo.gIsInGymServer = true;
+                if (GameInfo.gLocalPlayer != null)
+                {
+                    GameInfo.gLocalPlayer.OnGetGymInfo();
+                }
             }
             if (cb != null)
             {

@@ -63,7 +63,7 @@ namespace UnityEngine
         internal static void Unregister(GameObject go) { objects.Remove(go); }
         internal static void Register(MonoBehaviour b) { behaviours.Add(b); }
         internal static IEnumerable<GameObject> SceneObjects() { return objects; }
-        internal static List<GameObject> Roots() { return objects.Where(go => go.transform.parent == null).ToList(); }
+        internal static List<GameObject> Roots() { return objects.Where(go => go.transform.m_Parent == null).ToList(); }
         internal static int RootIndex(GameObject go) { return Roots().IndexOf(go); }
 
         internal static void ScheduleDestroy(Object obj, float time)
@@ -242,6 +242,27 @@ namespace UnityEngine
             RaycastHook = null;
             Resources.ClearCache();
             EventSystems.EventSystem.current = null;
+        }
+
+        // ---- input ----
+        /// <summary>
+        /// Plays a tap on the object: a finger goes down for a frame and lifts on the next, and a
+        /// ray cast meanwhile hits the object's collider (one is added where its prefab would hold
+        /// it) when the object's layer is in the ray's mask, at the given point or the object's.
+        /// </summary>
+        public static void Tap(GameObject target, Vector3? point = null)
+        {
+            Collider collider = target.GetComponentInChildren<Collider>() ?? target.AddComponent<BoxCollider>();
+            Vector2 finger = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+            InputState.touches = new List<Touch> { new Touch { position = finger, phase = TouchPhase.Began, tapCount = 1 } };
+            Step();
+            RaycastHook = (ray, distance, mask) => (mask & (1 << collider.gameObject.layer)) != 0
+                ? new RaycastHit { collider = collider, point = point ?? collider.transform.position }
+                : (RaycastHit?)null;
+            InputState.touches = new List<Touch> { new Touch { position = finger, phase = TouchPhase.Ended, tapCount = 1 } };
+            Step();
+            RaycastHook = null;
+            InputState.touches = new List<Touch>();
         }
 
         // ---- the screen ----

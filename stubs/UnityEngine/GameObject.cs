@@ -10,6 +10,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfField = true;
         internal bool isPlaceholder;   // a blank object standing in for a scene reference or prefab
+        internal bool panelOnParent;   // a field's placeholder still directly under the object whose field it fills
         internal bool isAsset;         // a loaded prefab: not in the scene, runs nothing
         internal bool dontDestroyOnLoad;
         Transform m_Transform;
@@ -41,7 +42,7 @@ namespace UnityEngine
             get
             {
                 if (isAsset || destroyed || !activeSelfField) return false;
-                Transform p = m_Transform.parent;
+                Transform p = m_Transform.m_Parent;
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
@@ -105,7 +106,14 @@ namespace UnityEngine
 
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type componentType) { return AddComponentInternal(componentType, true); }
+        public Component AddComponent(Type componentType)
+        {
+            if (activeInHierarchy && !isPlaceholder) lock (codeAdded) codeAdded.Add(componentType);
+            return AddComponentInternal(componentType, true);
+        }
+
+        // Types that code adds to live objects itself: a prefab does not hold them.
+        static readonly HashSet<Type> codeAdded = new HashSet<Type>();
 
         internal Component AddComponentInternal(Type type, bool fill)
         {
@@ -152,6 +160,7 @@ namespace UnityEngine
 
         static bool CanAddOnTheSpot(Type t)
         {
+            lock (codeAdded) if (codeAdded.Contains(t)) return false;
             return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t != typeof(Transform);
         }
 
@@ -218,7 +227,7 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>()
         {
-            for (Transform t = m_Transform; t != null; t = t.parent)
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
             {
                 if (!t.gameObject.activeInHierarchy) continue;
                 foreach (Component c in t.gameObject.components)
@@ -236,7 +245,7 @@ namespace UnityEngine
                 string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
                 foreach (GameObject go in Engine.SceneObjects())
                 {
-                    if (go.name != parts[0] || !go.activeInHierarchy || (rooted && go.transform.parent != null)) continue;
+                    if (go.name != parts[0] || !go.activeInHierarchy || (rooted && go.transform.m_Parent != null)) continue;
                     Transform r = parts.Length > 1 ? go.transform.Find(parts[1]) : go.transform;
                     if (r != null && r.gameObject.activeInHierarchy) return r.gameObject;
                 }

@@ -23,6 +23,22 @@ namespace UnityEngine
         public float magneticHeading { get { return Engine.InputState.compassHeading; } }
     }
 
+    public struct LocationInfo
+    {
+        public float latitude { get; set; }
+        public float longitude { get; set; }
+    }
+
+    public enum LocationServiceStatus { Stopped = 0, Initializing = 1, Running = 2, Failed = 3 }
+
+    // The device's GPS: the fix is Engine.InputState's latitude and longitude.
+    public class LocationService
+    {
+        public LocationServiceStatus status { get; private set; }
+        public void Start() { status = LocationServiceStatus.Running; }
+        public LocationInfo lastData { get { return new LocationInfo { latitude = Engine.InputState.latitude, longitude = Engine.InputState.longitude }; } }
+    }
+
     public class Gyroscope
     {
         public bool enabled { get; set; }
@@ -37,6 +53,15 @@ namespace UnityEngine
         public Vector3 acceleration = new Vector3(0f, 0f, -1f);
         public float compassHeading;
         public Quaternion gyroAttitude = Quaternion.identity;
+        /// <summary>The GPS fix: GAME_LATITUDE / GAME_LONGITUDE, else 25.0330 / 121.5654.</summary>
+        public float latitude = Setting("GAME_LATITUDE", 25.0330f);
+        public float longitude = Setting("GAME_LONGITUDE", 121.5654f);
+
+        static float Setting(string name, float fallback)
+        {
+            float value;
+            return float.TryParse(System.Environment.GetEnvironmentVariable(name), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : fallback;
+        }
     }
 
     public static class Input
@@ -50,6 +75,8 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return Engine.InputState.mousePosition; } }
         public static Vector3 acceleration { get { return Engine.InputState.acceleration; } }
         public static Compass compass { get { return m_Compass; } }
+        static readonly LocationService m_Location = new LocationService();
+        public static LocationService location { get { return m_Location; } }
     }
 
     public class Collider : Component

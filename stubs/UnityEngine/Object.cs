@@ -267,6 +267,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name, t == typeof(RectTransform) || owner.transform is RectTransform, !owner.isAsset);
             go.isPlaceholder = true;
+            go.panelOnParent = true;
             go.transform.SetParentSilently(owner.transform, false);
             Object result = go;
             if (t == typeof(Transform) || t == typeof(RectTransform)) result = go.transform;

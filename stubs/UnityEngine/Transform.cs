@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
-        Transform m_Parent;
+        internal Transform m_Parent;
         Vector3 m_LocalPosition;
         Quaternion m_LocalRotation = Quaternion.identity;
         Vector3 m_LocalScale = Vector3.one;
@@ -83,7 +83,27 @@ namespace UnityEngine
         }
 
         // ---- hierarchy ----
-        public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+        public Transform parent
+        {
+            get
+            {
+                // A placeholder asked for its parent gets the panel its prefab would hold it in,
+                // made on the spot, rather than the object whose field it fills.
+                if (m_GameObject.panelOnParent)
+                {
+                    m_GameObject.panelOnParent = false;
+                    var panel = new GameObject(m_GameObject.name + " panel", this is RectTransform, !m_GameObject.isAsset);
+                    Transform owner = m_Parent;
+                    int index = owner.children.IndexOf(this);
+                    panel.transform.SetParentSilently(owner, false);
+                    owner.children.Remove(panel.transform);
+                    owner.children.Insert(index, panel.transform);
+                    SetParentSilently(panel.transform, false);
+                }
+                return m_Parent;
+            }
+            set { SetParent(value, true); }
+        }
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }

@@ -24,13 +24,12 @@ namespace Game.Tests
                 Assert.Contains("載入中 100 %", shown);
                 Assert.True(shown.IndexOf("載入中 100 %") > shown.FindIndex(s => s.StartsWith("載入中 ")));
 
-                game.RunUntil(() => GameInfo.gLocalPlayer != null, 2);
                 Assert.Equal(4, GameInfo.gPlayerInfo.heros.Count);
                 Assert.NotNull(GameInfo.gHeroDex);
                 Assert.Equal(3, AchievementController.mInventory.Count);
                 Assert.NotNull(GameInfo.gPlayerInfo.luckypicks);
                 Assert.NotNull(GameInfo.gPlayerInfo.followerInventory);
-                Assert.Contains("Nickname [Text \"Ming\"]", game.Screen());
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Nickname [Text \"Ming\"]"), 2));
             }
         }
 

@@ -38,6 +38,7 @@ namespace Zallevex.Common.Entities
             // The model is made on the first frame, once the spawn has set type and colour.
             if (mModel == null)
             {
+                AnimObj.name = "Flag " + mUniqueId;
                 UpdateModel();
                 EnableGuildHelpLine(GameSettings.GuildHelpLineEnabled);
                 EnableGuildFlagSight(GameSettings.GuildSightEnabled);

@@ -25,6 +25,7 @@ namespace Zallevex.Common.Entities
         {
             if (mModel == null)
             {
+                AnimObj.name = "Gym " + mGymId;
                 // Level 0 is a normal gym, others are master gyms.
                 LoadModel(mLocalLevel == 0 ? "Models_Scenes_level_prefabs/prefab_gym.prefab" : "Models_Scenes_level_prefabs/prefab_mastergym.prefab");
             }

@@ -29,6 +29,7 @@ namespace Zallevex.Common.Entities
         {
             if (mModel == null)
             {
+                AnimObj.name = "Hero " + mUnitId;
                 LoadModel(string.Format("Models_hero_prefabs/prefab_hero_{0}.prefab", mHeroId.ToString("0000")));
                 PlayAnimation("standby");
             }

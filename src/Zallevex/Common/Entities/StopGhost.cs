@@ -30,7 +30,10 @@ namespace Zallevex.Common.Entities
             base.UpdateDistance(distance);
             // The model is made on the first frame, once the spawn has set the stop's type.
             if (mModel == null)
+            {
+                AnimObj.name = "Stop " + mStopId;
                 UpdateInteractionCD();
+            }
         }
 
         /// <summary>

@@ -24,6 +24,7 @@ namespace Zallevex.Common.Entities
             base.ResetPosition();
             if (mModel == null)
             {
+                AnimObj.name = "WorldBoss " + mUnitId;
                 LoadModel(string.Format("Models_hero_prefabs/prefab_hero_{0}.prefab", mBossId.ToString("0000")));
                 PlayAnimation("standby");
             }
