@@ -96,10 +96,13 @@ namespace Example
             loaded.Clear();
         }
 
-        /// <summary>Sets a serialized field as the scene file would.</summary>
-        static void Wire(Component target, string field, object value)
+        /// <summary>Sets a serialized field as the scene file would; the placeholder it held goes.</summary>
+        static void Wire(Component target, string field, Component value)
         {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+            FieldInfo info = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Component placeholder = info.GetValue(target) as Component;
+            info.SetValue(target, value);
+            if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
         }
     }
 }
