@@ -13,6 +13,7 @@ namespace Example
     ///   Class.Method [args]   calls that public method on the active component of that type
     ///   type NAME TEXT        types TEXT into the active input field named NAME
     ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
+    ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
     ///   wait SECONDS          runs that many seconds of frames
     ///   screen                prints the screen
     ///   quit
@@ -59,6 +60,11 @@ namespace Example
                     string name = string.Join(" ", words.Skip(1).Take(words.Length - 2));
                     InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().First(f => f.name == name);
                     field.text = words[words.Length - 1];
+                    return "";
+                case "open":
+                    WindowTypes window = Enum.Parse<WindowTypes>(words[1]);
+                    if (UIManager.GetWindowGameObject(window).GetComponent<UIDialog>() != null) UIManager.OpenDialog(window);
+                    else UIManager.OpenWindow(window);
                     return "";
                 case "tap":
                     int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;

@@ -1,6 +1,6 @@
 /// <summary>
-/// Every window and dialog UIManager can open. Dialog_* and DialogStart are dialogs (UIDialog
-/// frame); the rest are full windows (UIWindow frame).
+/// Every window and dialog UIManager can open. Dialog_*, DialogStart and Settings are dialogs
+/// (UIDialog frame); the rest are full windows (UIWindow frame).
 /// </summary>
 public enum WindowTypes
 {
@@ -26,6 +26,13 @@ public enum WindowTypes
     PetPick,
     Leaderboard,
     Redeem,
+    MyGym,
+    AchievementCommon,
+    DailyLogin,
+    FamilyCandy,
+    Summon,
+    WorldBoss,
+    Settings,
     DialogStart,
     Dialog_BindAccount,
     Dialog_DailyQuest,
