@@ -14,6 +14,7 @@ namespace Example
     ///   type NAME TEXT        types TEXT into the active input field named NAME
     ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
+    ///   toggle NAME on|off    sets the active toggle named NAME, as a finger would
     ///   wait SECONDS          runs that many seconds of frames
     ///   screen                prints the screen
     ///   quit
@@ -65,6 +66,10 @@ namespace Example
                     WindowTypes window = Enum.Parse<WindowTypes>(words[1]);
                     if (UIManager.GetWindowGameObject(window).GetComponent<UIDialog>() != null) UIManager.OpenDialog(window);
                     else UIManager.OpenWindow(window);
+                    return "";
+                case "toggle":
+                    string toggle = string.Join(" ", words.Skip(1).Take(words.Length - 2));
+                    UnityEngine.Object.FindObjectsOfType<Toggle>().First(t => t.name == toggle).isOn = words[words.Length - 1] == "on";
                     return "";
                 case "tap":
                     int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;

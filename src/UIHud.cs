@@ -33,6 +33,27 @@ public class UIHud : MonoBehaviour
     void Start()
     {
         RefreshPortrait();
+        OpenDailyLogin();
+    }
+
+    /// <summary>
+    /// The first sign-in of a day opens the daily login window with today's reward, once.
+    /// </summary>
+    void OpenDailyLogin()
+    {
+        LoginRewardItem login = GameInfo.gPlayerInfo.loginreward;
+        GameInfo.gPlayerInfo.loginreward = null;
+        if (login == null || login.first != 1)
+        {
+            return;
+        }
+        SignGroup group = login.signgroup;
+        UIManager.OpenWindow(WindowTypes.DailyLogin, (GameObject window) =>
+        {
+            UI_DailyLogin dailyLogin = window.GetComponent<UI_DailyLogin>();
+            dailyLogin.Init(group.rewards, group.nextdays, group.nextdaysreward, group.start, group.sign, login.first);
+            dailyLogin.PlayAccumulatedLoginRewardAnim();
+        });
     }
 
     /// <summary>

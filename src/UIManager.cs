@@ -62,6 +62,36 @@ public static class UIManager
         { WindowTypes.Dialog_Ok, new[] { typeof(UIDialog), typeof(UI_OkDialog) } },
     };
 
+    /// <summary>
+    /// What the prefabs set beyond their components' defaults: the achievement tab starts on and each
+    /// tab's list sits in its scroll view; the daily login grid holds its seven days and the
+    /// accumulated-days slot.
+    /// </summary>
+    static readonly Dictionary<WindowTypes, Action<GameObject>> PrefabStates = new Dictionary<WindowTypes, Action<GameObject>>
+    {
+        { WindowTypes.AchievementCommon, window =>
+            {
+                UI_AchievementCommon achievements = window.GetComponent<UI_AchievementCommon>();
+                achievements.achToggle.isOn = true;
+                achievements.uiAchievement.transform.SetParent(achievements.achScrollView.transform, false);
+                achievements.uiCollection.transform.SetParent(achievements.collectScrollView.transform, false);
+            }
+        },
+        { WindowTypes.DailyLogin, window =>
+            {
+                UI_DailyLogin dailyLogin = window.GetComponent<UI_DailyLogin>();
+                for (int i = 0; i < 7; i++)
+                {
+                    GameObject day = new GameObject("rewardIcons (" + i + ")");
+                    day.transform.SetParent(window.transform, false);
+                    day.AddComponent<DailyLoginRewardData>();
+                    dailyLogin.rewardIcons.Add(day);
+                }
+                dailyLogin.accumulatedDayRewardIcon.AddComponent<DailyLoginRewardData>().rewardType = (DailyLoginRewardType)1;
+            }
+        },
+    };
+
     static GameObject mRoot;
     static readonly Dictionary<WindowTypes, GameObject> mWindows = new Dictionary<WindowTypes, GameObject>();
     static UI_Hourglass mHourglass;
@@ -216,6 +246,11 @@ public static class UIManager
         foreach (Type component in WindowComponents[type])
         {
             window.AddComponent(component);
+        }
+        Action<GameObject> prefabState;
+        if (PrefabStates.TryGetValue(type, out prefabState))
+        {
+            prefabState(window);
         }
         return window;
     }

@@ -77,9 +77,20 @@ namespace StubServer
         /// <summary>
         /// The player as PlayerInfo: result 1 once it has a hero, 2 while it is new.
         /// </summary>
+        /// <summary>
+        /// A player who has made its avatar (1) is signed in for the day first (Rewards.cs), so
+        /// the bag sent holds the day's reward.
+        /// </summary>
         JObject UserInfo(Request req)
         {
-            return PlayerInfo(req.Player, req.Player.heros.Count > 0 ? 1 : 2);
+            if (req.Player.heros.Count == 0)
+            {
+                return PlayerInfo(req.Player, 2);
+            }
+            JObject login = SignIn(req.Player);
+            JObject info = PlayerInfo(req.Player, 1);
+            info["loginreward"] = login;
+            return info;
         }
 
         JObject PlayerInfo(Player player, int result)

@@ -20,6 +20,9 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
             Engine.Quiet = true;
             Engine.PersistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
+            // The seeded player has signed in today already, so no daily login window covers the
+            // map; a test of the first sign-in of a day clears it.
+            Server.State.FindPlayer(1).extra["signgroup"]["last"] = DateTime.UtcNow.ToString("yyyy-MM-dd");
             Start();
         }
 

@@ -42,6 +42,7 @@ namespace Zallevex.JsonContractor
         
         public long selfstop;
         public Quest quest;
+        public LoginRewardItem loginreward;
 
         public List<HeroStats> heros;
         public List<HeroStats> invokeheros;

@@ -1,0 +1,94 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zallevex.Repository;
+
+namespace Game.Tests
+{
+    public class RewardTests
+    {
+        static GameRun SignIn(GameRun game)
+        {
+            game.Do("Login.OnClickGuestLogin");
+            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+            return game;
+        }
+
+        static string SystemMessage()
+        {
+            return UIManager.GetWindowGameObject(WindowTypes.Dialog_SystemMessage).GetComponent<UI_OkDialog>().Message.text;
+        }
+
+        [Fact]
+        public void DailyLoginOpensOnTheFirstSignInOfTheDayOnly()
+        {
+            using (var game = new GameRun())
+            {
+                game.Server.State.FindPlayer(1).extra["signgroup"]["last"] = "";
+                SignIn(game);
+                UI_DailyLogin window = GameRun.Find<UI_DailyLogin>();
+                Assert.NotNull(window);
+                Assert.Equal("金幣\nx300", window.currentDayLootCountText.text);
+                Assert.True(window.rewardIcons[0].GetComponent<DailyLoginRewardData>().signObj.activeSelf);
+                Assert.False(window.rewardIcons[1].GetComponent<DailyLoginRewardData>().signObj.activeSelf);
+                Assert.Equal(5300, GameInfo.gPlayerInfo.items[0]);
+
+                // The next start signs in by itself.
+                game.Start();
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+                Assert.Null(GameRun.Find<UI_DailyLogin>());
+                Assert.Equal(5300, GameInfo.gPlayerInfo.items[0]);
+            }
+        }
+
+        [Fact]
+        public void MailIsCollectedOnceAndItsIconGoes()
+        {
+            using (var game = SignIn(new GameRun()))
+            {
+                game.Do("UIHud.OnClickMail");
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_Mail_Detail>() != null));
+                UI_Mail_Detail row = GameRun.Find<UI_Mail_Detail>();
+                // A second tap before the answer is refused by the server: the items come once.
+                row.OnClicked_Collect();
+                row.OnClicked_Collect();
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_RewardDialog>() != null));
+                game.RunUntil(() => false, 1);
+
+                Assert.Null(GameRun.Find<UI_Mail_Detail>());
+                Assert.Empty(game.Server.State.FindPlayer(1).records.mails);
+                Assert.Equal(5500, game.Server.State.FindPlayer(1).items[0]);
+                Assert.Equal(5500, GameInfo.gPlayerInfo.items[0]);
+                Assert.False(UIManager.UIHud.Mail.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void AchievementsShowProgressAndOnlyAFinishedCollectionIsClaimedOnce()
+        {
+            using (var game = SignIn(new GameRun()))
+            {
+                game.Do("open AchievementCommon");
+                Assert.Contains("[Text \"捕捉達人\\n捕捉武將\\n12 / 50\"]", game.Screen());
+                Assert.DoesNotContain("collectionNameText", game.Screen());
+
+                game.Do("toggle achToggle off");
+                TypeCollectionData[] rows = Object.FindObjectsOfType<TypeCollectionData>();
+                Assert.Equal(new[] { "火狐家族", "水龜家族" }, rows.Select(r => r.collectionNameText.text));
+                rows[0].ClaimReward();
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_RewardDialog>() != null));
+                Assert.Equal(new[] { 1 }, game.Server.State.FindPlayer(1).records.collection);
+                Assert.Equal(6000, game.Server.State.FindPlayer(1).items[0]);
+                Assert.True(rows[0].collectedBtnObj.activeSelf);
+
+                rows[0].ClaimReward();
+                Assert.Equal("獎勵已經領取過了。", SystemMessage());
+                rows[1].ClaimReward();
+                game.RunUntil(() => false, 1);
+                Assert.Equal(GUILocalizationRepo.GetLocalizedSysMsgByName("achievement_CollectionTargetNotReached"), SystemMessage());
+                Assert.Equal(new[] { 1 }, game.Server.State.FindPlayer(1).records.collection);
+            }
+        }
+    }
+}
