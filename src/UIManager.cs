@@ -62,6 +62,23 @@ public static class UIManager
         { WindowTypes.Dialog_Ok, new[] { typeof(UIDialog), typeof(UI_OkDialog) } },
     };
 
+    /// <summary>
+    /// Parts that a window prefab holds hidden until the window shows them.
+    /// </summary>
+    static readonly Dictionary<WindowTypes, string[]> HiddenParts = new Dictionary<WindowTypes, string[]>
+    {
+        { WindowTypes.HeroStop, new[] { "Big", "LureObjAnimator", "LureOnObj" } },
+        { WindowTypes.Shop, new[] { "TopupRewardDialog" } },
+    };
+
+    /// <summary>
+    /// Texts that parts of a window prefab hold under these names, where its code finds them.
+    /// </summary>
+    static readonly Dictionary<WindowTypes, string[]> TextParts = new Dictionary<WindowTypes, string[]>
+    {
+        { WindowTypes.HeroStop, new[] { "ChatMessageObj/PlayerName", "ChatMessageObj/TextMessage" } },
+    };
+
     static GameObject mRoot;
     static readonly Dictionary<WindowTypes, GameObject> mWindows = new Dictionary<WindowTypes, GameObject>();
     static UI_Hourglass mHourglass;
@@ -216,6 +233,25 @@ public static class UIManager
         foreach (Type component in WindowComponents[type])
         {
             window.AddComponent(component);
+        }
+        string[] parts;
+        if (TextParts.TryGetValue(type, out parts))
+        {
+            foreach (string part in parts)
+            {
+                int slash = part.LastIndexOf('/');
+                GameObject text = new GameObject(part.Substring(slash + 1));
+                text.transform.SetParent(window.transform.Find(part.Substring(0, slash)), false);
+                text.AddComponent<UnityEngine.UI.Text>();
+            }
+        }
+        string[] hidden;
+        if (HiddenParts.TryGetValue(type, out hidden))
+        {
+            foreach (string part in hidden)
+            {
+                window.transform.Find(part).gameObject.SetActive(false);
+            }
         }
         return window;
     }

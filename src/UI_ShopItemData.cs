@@ -7,8 +7,8 @@ using Zallevex.JsonContractor;
 using Zallevex.Repository;
 
 /// <summary>
-/// One mall goods row; tapping it opens UI_ShopDetail, whose confirm calls OnPurchase. The
-/// regular-shop counterpart of UI_HonorShopItemData.
+/// One mall goods row; tapping it opens UI_ShopDetail, whose confirm calls OnPurchase, or for a
+/// diamond pack buys it in the store. The regular-shop counterpart of UI_HonorShopItemData.
 /// </summary>
 public class UI_ShopItemData : MonoBehaviour
 {
@@ -45,10 +45,31 @@ public class UI_ShopItemData : MonoBehaviour
 
     public void OnPurchaseItem()
     {
+        // A diamond pack is paid in the store (SIS), whose billing server credits the diamonds.
+        if (m_ItemInfo.type == 2)
+        {
+            SIS.IAPManager.GetInstance().PurchaseProduct(m_ItemInfo.productid, OnStorePurchase);
+            return;
+        }
         UIManager.OpenDialog(WindowTypes.Dialog_ShopDetail, (GameObject window) =>
         {
             window.GetComponent<UI_ShopDetail>().InitShopDetail(m_Index, m_ItemInfo, this);
         });
+    }
+
+    /// <summary>
+    /// A paid pack is reported to the trackers and the diamonds are read back from the server.
+    /// </summary>
+    private void OnStorePurchase(bool paid)
+    {
+        if (!paid)
+        {
+            UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_PurchaseFailed"));
+            return;
+        }
+        UI_Shop shop = UIManager.GetWindowGameObject(WindowTypes.Shop).GetComponent<UI_Shop>();
+        shop.PurchasedDiamondmEvent(m_ItemInfo.productid, m_ItemInfo.coin);
+        shop.RefreshCoin();
     }
 
     public void OnPurchase(string index, string itemId, string amount)

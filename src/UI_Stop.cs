@@ -723,6 +723,7 @@ public class UI_Stop : MonoBehaviour
 
     public void OnClicked_ClosBigMap()
     {
+        Big.SetActive(false);
         CheckSystemMessage();
     }
 

@@ -121,14 +121,9 @@ namespace StubServer
 
             bool near = self || Distance(req.Double("lat"), req.Double("lng"), stop.lat, stop.lng) <= stop.dis + NearSlack;
             bool ready = now - player.StopTimestamp(id) >= StopCooldown;
-            int bag = 0;
-            for (int i = 11; i < player.items.Count; i++)
-            {
-                bag += player.items[i];
-            }
 
             JObject answer;
-            if (req["near"] == "1" && near && ready && bag + stop.items.Count <= player.itemmax)
+            if (req["near"] == "1" && near && ready && player.Bag() + stop.items.Count <= player.itemmax)
             {
                 foreach (int item in stop.items)
                 {
@@ -171,15 +166,10 @@ namespace StubServer
                 return Result(1);
             }
             int cost = index < stop.cost.Count ? stop.cost[index] : 0;
-            int coin = player.Item(0);
-            int diamond = player.Item(3);
-            if (coin + diamond < cost)
+            if (!Pay(player, 0, cost))
             {
                 return Result(0);
             }
-            int fromCoin = cost < coin ? cost : coin;
-            player.AddItem(0, -fromCoin);
-            player.AddItem(3, -(cost - fromCoin));
             player.rollIndex = index;
             int prize = stop.roulette[index];
             player.AddItem(prize, 1);

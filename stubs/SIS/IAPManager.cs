@@ -1,8 +1,13 @@
 // Stand-in for IAPManager of Simple IAP System (Asset Store package, namespace SIS), as customised by
 // the game. The store it talks to answers unpaid: no purchase is ever made or owned, so receipt
-// verification finds none. Only a test may mark a product paid, through SetPaidForTest.
+// verification finds none. Only a test may mark a product paid, through SetPaidForTest; its receipt
+// is then verified with the billing server (serverUrl), which credits the pack to the owner.
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace SIS
 {
@@ -45,7 +50,42 @@ namespace SIS
             unverifiedReceipts.Clear();
             foreach (var productId in receipts)
             {
-                DBManager.SetToPurchased(productId);
+                StartCoroutine(Verify(productId, null));
+            }
+        }
+
+        /// <summary>
+        /// Buys a product in the store: unpaid (done(false)) unless the store holds a paid receipt
+        /// for it, which is then verified with the billing server and done gets the result.
+        /// </summary>
+        public void PurchaseProduct(string productId, Action<bool> done)
+        {
+            if (!unverifiedReceipts.Remove(productId))
+            {
+                Debug.Log("IAPManager: purchase of " + productId + " not paid");
+                done(false);
+                return;
+            }
+            StartCoroutine(Verify(productId, done));
+        }
+
+        IEnumerator Verify(string productId, Action<bool> done)
+        {
+            var form = new WWWForm();
+            form.AddField("owner", DBManager.mReceiptOwner);
+            form.AddField("productid", productId);
+            using (var www = UnityWebRequest.Post(serverUrl + "billing/verify", form))
+            {
+                yield return www.SendWebRequest();
+                bool verified = !www.isNetworkError && !www.isHttpError && (int)JObject.Parse(www.downloadHandler.text)["result"] == 1;
+                if (verified)
+                {
+                    DBManager.SetToPurchased(productId);
+                }
+                if (done != null)
+                {
+                    done(verified);
+                }
             }
         }
 
