@@ -1,0 +1,194 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StopShopTests
+    {
+        // Signed in as the seeded player, standing at stop s1, with its window open after the visit.
+        static GameRun AtStopS1()
+        {
+            var game = new GameRun();
+            Engine.InputState.latitude = 25.0335f;
+            Engine.InputState.longitude = 121.5650f;
+            game.Do("Login.OnClickGuestLogin");
+            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+            game.Do("tap Stop s1");
+            Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Dialog_Reward).activeSelf, 5));
+            return game;
+        }
+
+        // The stop with the player's lure and its topic.
+        static void Lure(GameRun game)
+        {
+            game.Do("UI_Stop.OnOpenLureWindow");
+            game.Do("type TitleInputField Meetup");
+            game.Do("UI_Stop.OnClicked_Lure");
+            Assert.True(game.RunUntil(() => game.Screen().Contains("Topic [Text \"Meetup\"]"), 5));
+        }
+
+        static GameRun InTheShop()
+        {
+            var game = new GameRun();
+            game.Do("Login.OnClickGuestLogin");
+            Assert.True(game.RunUntil(() => GameRun.Find<ClientCombat>() != null));
+            game.Do("open Shop");
+            Assert.True(game.RunUntil(() => GameRun.Find<UI_ShopItemData>() != null, 5));
+            return game;
+        }
+
+        static string Message()
+        {
+            return UIManager.GetWindowGameObject(WindowTypes.Dialog_SystemMessage).transform.Find("Message").GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void AVisitAndASpinGiveItemsXpAndStartTheCoolDown()
+        {
+            using (var game = AtStopS1())
+            {
+                var player = game.Server.State.players[0];
+                var stop = game.Server.State.stops.First(s => s.id == "s1");
+                game.Do("UI_Stop.OnClicked_Roll");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("SpinLeft [Text \"7\"]"), 5));
+
+                int item11 = 30 + stop.items.Count(i => i == 11) + (stop.roulette[0] == 11 ? 1 : 0);
+                Assert.Equal(item11, player.Item(11));
+                Assert.Equal(item11, GameInfo.gPlayerInfo.GetItemCount(11));
+                Assert.Equal(12000 + stop.getxp, player.Item(1));
+                Assert.Contains("Stop s1\n  prefab_zdgostop_pcd(Clone)", game.Screen());
+            }
+        }
+
+        [Fact]
+        public void ASecondVisitDuringTheCoolDownIsRefused()
+        {
+            using (var game = AtStopS1())
+            {
+                var player = game.Server.State.players[0];
+                game.Do("UI_Stop.OnClicked_Close");
+                UIManager.GetWindowGameObject(WindowTypes.HeroStop).GetComponent<UIWindow>().ClickClose();
+                int[] items = player.items.ToArray();
+                game.Do("tap Stop s1");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("StopName [Text \"Xinyi Square\"]"), 5));
+                game.Do("UI_Stop.OnClicked_Roll");
+                game.RunUntil(() => false, 1);
+                Assert.Equal("站點冷卻中。", Message());
+                Assert.Equal(items, player.items);
+            }
+        }
+
+        [Fact]
+        public void ALureTakesOneFromTheBagAndShowsOnTheStop()
+        {
+            using (var game = AtStopS1())
+            {
+                Lure(game);
+                var stop = game.Server.State.stops.First(s => s.id == "s1");
+                Assert.True(stop.lureremove > StubServer.ServerState.Now());
+                Assert.Equal(2, game.Server.State.players[0].Item(33));
+                Assert.Equal(2, GameInfo.gPlayerInfo.GetItemCount(33));
+                string screen = game.Screen();
+                Assert.Contains("Name [Text \"Ming\"]", screen);
+                Assert.Contains("lure(Clone)", screen);
+            }
+        }
+
+        [Fact]
+        public void TheBoardListsEachMessageAndRefusesEmptyAndVulgarOnes()
+        {
+            using (var game = AtStopS1())
+            {
+                Lure(game);
+                game.Do("type ChatMsgInputField hello");
+                game.Do("UI_Stop.OnSendChatMessage");
+                game.RunUntil(() => false, 11);
+                game.Do("UI_Stop.OnSendChatMessage");
+                game.Do("type ChatMsgInputField 笨蛋");
+                game.Do("UI_Stop.OnSendChatMessage");
+                Assert.StartsWith("含有不當字詞", Message());
+                game.Do("type ChatMsgInputField again");
+                game.Do("UI_Stop.OnSendChatMessage");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("TextMessage [Text \"again\"]"), 5));
+
+                Assert.Contains("TextMessage [Text \"hello\"]", game.Screen());
+                Assert.Equal(new[] { "hello", "again" }, game.Server.State.stops.First(s => s.id == "s1").articles.Select(a => a.msg));
+            }
+        }
+
+        [Fact]
+        public void BuyingAnItemTakesItsPriceAndFillsTheBag()
+        {
+            using (var game = InTheShop())
+            {
+                game.Do("UI_ShopItemData.OnPurchaseItem");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Token [Text \"3000\"]"), 5));
+                Assert.Equal(3000, game.Server.State.players[0].Item(0));
+                Assert.Equal(50, game.Server.State.players[0].Item(11));
+                Assert.Equal(50, GameInfo.gPlayerInfo.GetItemCount(11));
+            }
+        }
+
+        [Fact]
+        public void APriceAboveTheCoinsIsRefused()
+        {
+            using (var game = InTheShop())
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    game.Do("UI_ShopItemData.OnPurchaseItem");
+                    game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                    game.RunUntil(() => false, 1);
+                }
+                Assert.Equal("金幣不足。", Message());
+                Assert.Equal(1000, game.Server.State.players[0].Item(0));
+                Assert.Equal(70, game.Server.State.players[0].Item(11));
+            }
+        }
+
+        [Fact]
+        public void TheHonorStoreRefreshesFreeOnceAndSellsEachGoodsOnce()
+        {
+            using (var game = InTheShop())
+            {
+                game.Do("UI_Shop.OnToggleSwitchRight");
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_HonorShopItemData>() != null, 5));
+                var player = game.Server.State.players[0];
+                var first = player.honorstore;
+                game.Do("UI_Shop.OnHonorShopRefreshButton");
+                Assert.True(game.RunUntil(() => player.honorstore != first && game.Screen().Contains("RefreshCost [Text \"20\"]"), 5));
+
+                var goods = player.honorstore[0];
+                int held = player.Item(goods.coinid);
+                game.Do("UI_HonorShopItemData.OnPurchaseItem");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Soldout"), 5));
+                Assert.True(goods.coin < 0);
+                Assert.Equal(held + goods.coin, player.Item(goods.coinid));
+            }
+        }
+
+        [Fact]
+        public void ADiamondPackIsRefusedUnpaidAndCreditedOncePaid()
+        {
+            using (var game = InTheShop())
+            {
+                var pack = GameObject.FindObjectsOfType<UI_ShopItemData>()
+                    .First(r => r.transform.Find("Name").GetComponent<Text>().text == "鑽石 x 100");
+                pack.OnPurchaseItem();
+                game.RunUntil(() => false, 1);
+                Assert.Equal("購買失敗。", Message());
+                Assert.Equal(100, game.Server.State.players[0].Item(3));
+
+                SIS.IAPManager.SetPaidForTest("diamond_100");
+                pack.OnPurchaseItem();
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Daimond [Text \"200\"]"), 5));
+                Assert.Equal(200, game.Server.State.players[0].Item(3));
+                Assert.Equal(200, GameInfo.gPlayerInfo.GetDiamond());
+            }
+        }
+    }
+}
