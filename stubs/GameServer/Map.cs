@@ -152,8 +152,8 @@ namespace StubServer
         }
 
         /// <summary>
-        /// The next of the open stop's spins (StopRoulette): 2 with the prize and the coins and
-        /// diamonds left (the price comes off coins first), 1 when no spin is left or no stop is
+        /// The next of the open stop's spins (StopRoulette): 2 with the prize (a hero prize, 3001-4000,
+        /// joins the heroes) and the coins and diamonds left (the price comes off coins first), 1 when no spin is left or no stop is
         /// open, 0 when the price is more than the player holds.
         /// </summary>
         JObject Roulette(Request req)
@@ -176,6 +176,10 @@ namespace StubServer
 
             JObject answer = Result(2);
             answer["reward"] = new JObject(new JProperty("id", prize), new JProperty("amount", 1));
+            if (prize > HeroItemBase && prize <= HeroItemMax)
+            {
+                answer["reward"]["hero"] = AddHero(player, prize - HeroItemBase);
+            }
             answer["coin"] = player.Item(0);
             answer["diamond"] = player.Item(3);
             answer["getxp"] = 0;
