@@ -152,9 +152,9 @@ namespace StubServer
         }
 
         /// <summary>
-        /// The next of the open stop's spins (StopRoulette): 2 with the prize (a hero prize, 3001-4000,
-        /// joins the heroes) and the coins and diamonds left (the price comes off coins first), 1 when no spin is left or no stop is
-        /// open, 0 when the price is more than the player holds.
+        /// The next of the open stop's spins (StopRoulette): 2 with the prize (a hero, 3001-4000,
+        /// joins the heroes) and the coins and diamonds left (the price comes off coins first), 1
+        /// when no spin is left or no stop is open, 0 when the price is more than the player holds.
         /// </summary>
         JObject Roulette(Request req)
         {
