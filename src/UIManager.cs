@@ -92,6 +92,23 @@ public static class UIManager
         },
     };
 
+    /// <summary>
+    /// Parts that a window prefab holds hidden until the window shows them.
+    /// </summary>
+    static readonly Dictionary<WindowTypes, string[]> HiddenParts = new Dictionary<WindowTypes, string[]>
+    {
+        { WindowTypes.HeroStop, new[] { "Big", "LureObjAnimator", "LureOnObj" } },
+        { WindowTypes.Shop, new[] { "TopupRewardDialog" } },
+    };
+
+    /// <summary>
+    /// Texts that parts of a window prefab hold under these names, where its code finds them.
+    /// </summary>
+    static readonly Dictionary<WindowTypes, string[]> TextParts = new Dictionary<WindowTypes, string[]>
+    {
+        { WindowTypes.HeroStop, new[] { "ChatMessageObj/PlayerName", "ChatMessageObj/TextMessage" } },
+    };
+
     static GameObject mRoot;
     static readonly Dictionary<WindowTypes, GameObject> mWindows = new Dictionary<WindowTypes, GameObject>();
     static UI_Hourglass mHourglass;
@@ -251,6 +268,25 @@ public static class UIManager
         if (PrefabStates.TryGetValue(type, out prefabState))
         {
             prefabState(window);
+        }
+        string[] parts;
+        if (TextParts.TryGetValue(type, out parts))
+        {
+            foreach (string part in parts)
+            {
+                int slash = part.LastIndexOf('/');
+                GameObject text = new GameObject(part.Substring(slash + 1));
+                text.transform.SetParent(window.transform.Find(part.Substring(0, slash)), false);
+                text.AddComponent<UnityEngine.UI.Text>();
+            }
+        }
+        string[] hidden;
+        if (HiddenParts.TryGetValue(type, out hidden))
+        {
+            foreach (string part in hidden)
+            {
+                window.transform.Find(part).gameObject.SetActive(false);
+            }
         }
         return window;
     }
