@@ -12,7 +12,8 @@ namespace Example
     /// lines that play the player's part:
     ///   Class.Method [args]   calls that public method on the active component of that type
     ///   type NAME TEXT        types TEXT into the active input field named NAME
-    ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
+    ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point); a UI
+    ///                         button or toggle is clicked
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
     ///   wait SECONDS          runs that many seconds of frames
     ///   screen                prints the screen
@@ -70,6 +71,12 @@ namespace Example
                     int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;
                     string target = string.Join(" ", words.Skip(1).Take(words.Length - 1 - count));
                     GameObject go = UnityEngine.Object.FindObjectsOfType<GameObject>().First(g => g.name == target);
+                    // A finger on a button or toggle of the UI clicks it, as the event system would.
+                    if (go.GetComponent<Selectable>() is UnityEngine.EventSystems.IPointerClickHandler control)
+                    {
+                        control.OnPointerClick(null);
+                        return "";
+                    }
                     float[] xyz = words.Skip(words.Length - count).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
                     Engine.Tap(go, count == 3 ? new Vector3(xyz[0], xyz[1], xyz[2]) : (Vector3?)null);
                     return "";

@@ -49,7 +49,16 @@ namespace Example
 
         static void Customisation()
         {
-            Root("Customisation").AddComponent<UI_Customize>();
+            UI_Customize screen = Root("Customisation").AddComponent<UI_Customize>();
+            // The nickname dialog, its notification and the hourglass are hidden until shown. The
+            // dialog holds the input field whose text the screen's Nickname shows.
+            GameObject dialog = (GameObject)Field(screen, "NicknameDialog");
+            Text nickname = (Text)Field(screen, "Nickname");
+            nickname.transform.SetParent(dialog.transform, false);
+            nickname.gameObject.AddComponent<InputField>().onValueChanged.AddListener(text => nickname.text = text);
+            dialog.SetActive(false);
+            ((GameObject)Field(screen, "NicknameNotification")).SetActive(false);
+            ((GameObject)Field(screen, "Hourglass")).SetActive(false);
             Activate();
         }
 
@@ -94,6 +103,11 @@ namespace Example
         {
             foreach (GameObject go in loaded) go.SetActive(true);
             loaded.Clear();
+        }
+
+        static object Field(Component target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
         }
 
         /// <summary>Sets a serialized field as the scene file would; the placeholder it held goes.</summary>

@@ -44,6 +44,7 @@ public static class GameInfo
         gIsInGuildSever = false;
         gInGuildBaseMode = false;
         LoginData.Instance.SetLogout(true);
+        LoginData.Instance.SerializeToFile(string.Format("{0}/{1}", Application.persistentDataPath, "LoginData.json"));
         MonoSingleton<GameLoader>.Instance.StopLoading();
         MonoSingleton<SceneLoader>.Instance.GoToSceneType(SceneLoader.SceneType.Login);
     }

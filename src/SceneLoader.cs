@@ -20,6 +20,19 @@ public class SceneLoader : MonoSingleton<SceneLoader>
     {
         Debug.LogFormat("[SceneLoader] {0}", type);
         SceneManager.LoadScene(type.ToString());
+        if (type == SceneType.Customisation)
+        {
+            SceneManager.sceneLoaded += OnCustomisationLoaded;
+        }
+    }
+
+    /// <summary>
+    /// The avatar screen starts once its scene is loaded.
+    /// </summary>
+    void OnCustomisationLoaded(Scene scene, LoadSceneMode mode)
+    {
+        SceneManager.sceneLoaded -= OnCustomisationLoaded;
+        FindObjectOfType<UI_Customize>().OnSceneLoaded();
     }
 
     /// <summary>

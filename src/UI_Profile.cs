@@ -7,7 +7,8 @@ using Zallevex.Repository;
 
 /// <summary>
 /// Player profile: nickname, level, coin, diamond and honor, and the avatar dressed in the saved
-/// colours, one material per part as PlayerGhost dresses it on the map.
+/// colours, one material per part as PlayerGhost dresses it on the map. Its customise panel
+/// (UI_Customize, edit mode) is hidden until its button opens it.
 /// </summary>
 public class UI_Profile : MonoBehaviour
 {
@@ -17,8 +18,19 @@ public class UI_Profile : MonoBehaviour
     [SerializeField] private Text Diamond;
     [SerializeField] private Text HonorPoint;
     [SerializeField] private Transform AvatarSpawner;
+    [SerializeField] private UI_Customize Customize;
 
     private GameObject m_Avatar;
+
+    void Awake()
+    {
+        Customize.gameObject.SetActive(false);
+    }
+
+    public void OnCustomizeButton()
+    {
+        Customize.gameObject.SetActive(true);
+    }
 
     void OnEnable()
     {

@@ -106,7 +106,17 @@ namespace UnityEngine
         }
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index)
+        {
+            // A placeholder asked for a child it lacks gets blank ones made on the spot, as its
+            // prefab would hold them (e.g. a toggle's off and on images).
+            while (m_GameObject.isPlaceholder && children.Count <= index)
+            {
+                GameObject child = new GameObject(m_GameObject.name + " (" + children.Count + ")") { isPlaceholder = true };
+                child.transform.SetParent(this, false);
+            }
+            return children[index];
+        }
         public void SetParent(Transform parent) { SetParent(parent, true); }
         public void SetParent(Transform parent, bool worldPositionStays)
         {
