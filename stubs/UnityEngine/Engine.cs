@@ -224,8 +224,11 @@ namespace UnityEngine
         /// <summary>For tests: destroys every object, forgets coroutines, invokes and the loaded scene, and sets the clock to 0.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in Roots())
-                if (!root.destroyed) root.DestroyNow();
+            // Destroy callbacks may make new objects (a window asked for on the way out); they go too.
+            List<GameObject> roots;
+            while ((roots = Roots()).Count > 0)
+                foreach (GameObject root in roots)
+                    if (!root.destroyed) root.DestroyNow();
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();

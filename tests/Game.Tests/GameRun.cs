@@ -24,12 +24,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Starts the game again as a new process would: no objects, no signed-in account in memory.
+        /// Starts the game again as a new process would: no objects, no signed-in account or settings in memory.
         /// </summary>
         public void Start()
         {
             Engine.Reset();
             typeof(LoginData).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            GameSettings.InitializeGameSettings(new SettingsData());
             NetworkHandler.CookieStr = string.Empty;
             SceneTable.Start();
             Engine.RunSeconds(1);
