@@ -73,7 +73,7 @@ namespace Game.Tests
                 Assert.Contains("[Text \"捕捉達人\\n捕捉武將\\n12 / 50\"]", game.Screen());
                 Assert.DoesNotContain("collectionNameText", game.Screen());
 
-                game.Do("toggle achToggle off");
+                game.Do("tap achToggle");
                 TypeCollectionData[] rows = Object.FindObjectsOfType<TypeCollectionData>();
                 Assert.Equal(new[] { "火狐家族", "水龜家族" }, rows.Select(r => r.collectionNameText.text));
                 rows[0].ClaimReward();
