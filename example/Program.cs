@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
@@ -12,7 +14,7 @@ namespace Example
     /// lines that play the player's part:
     ///   Class.Method [args]   calls that public method on the active component of that type
     ///   type NAME TEXT        types TEXT into the active input field named NAME
-    ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
+    ///   tap NAME [N] [X Y Z]  taps the active object named NAME (its Nth; at that world point)
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
     ///   wait SECONDS          runs that many seconds of frames
     ///   screen                prints the screen
@@ -69,12 +71,39 @@ namespace Example
                 case "tap":
                     int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;
                     string target = string.Join(" ", words.Skip(1).Take(words.Length - 1 - count));
-                    GameObject go = UnityEngine.Object.FindObjectsOfType<GameObject>().First(g => g.name == target);
+                    GameObject go = Named(target);
+                    // A button or toggle of a window: the event system clicks it.
+                    IPointerClickHandler ui = go.GetComponents<IPointerClickHandler>().FirstOrDefault();
+                    if (ui != null && count == 0)
+                    {
+                        ui.OnPointerClick(new PointerEventData(EventSystem.current));
+                        return "";
+                    }
                     float[] xyz = words.Skip(words.Length - count).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
                     Engine.Tap(go, count == 3 ? new Vector3(xyz[0], xyz[1], xyz[2]) : (Vector3?)null);
                     return "";
             }
             return Call(words[0], words.Skip(1).ToArray());
+        }
+
+        /// <summary>
+        /// The active object of that name; "NAME N" is the Nth of them, as the screen lists them.
+        /// </summary>
+        static GameObject Named(string name)
+        {
+            GameObject[] all = UnityEngine.Object.FindObjectsOfType<GameObject>();
+            int space = name.LastIndexOf(' ');
+            int n;
+            if (all.Any(g => g.name == name) || space < 0 || !int.TryParse(name.Substring(space + 1), out n)) return all.First(g => g.name == name);
+            return all.Where(g => g.transform.root == g.transform).SelectMany(g => Tree(g.transform))
+                .Where(g => g.activeInHierarchy && g.name == name.Substring(0, space)).ElementAt(n - 1);
+        }
+
+        static IEnumerable<GameObject> Tree(Transform t)
+        {
+            yield return t.gameObject;
+            for (int i = 0; i < t.childCount; i++)
+                foreach (GameObject g in Tree(t.GetChild(i))) yield return g;
         }
 
         static string Call(string handler, string[] args)

@@ -41,7 +41,7 @@ public static class UIManager
         { WindowTypes.MyGym, new[] { typeof(UIWindow), typeof(UI_MyGym) } },
         { WindowTypes.AchievementCommon, new[] { typeof(UIWindow), typeof(UI_AchievementCommon) } },
         { WindowTypes.DailyLogin, new[] { typeof(UIWindow), typeof(UI_DailyLogin) } },
-        { WindowTypes.FamilyCandy, new[] { typeof(UIWindow), typeof(UI_FamilyCandy) } },
+        { WindowTypes.FamilyCandy, new[] { typeof(UIDialog), typeof(UI_FamilyCandy) } },
         { WindowTypes.Summon, new[] { typeof(UIWindow), typeof(UI_Summon) } },
         { WindowTypes.WorldBoss, new[] { typeof(UIWindow), typeof(UI_WorldBoss) } },
         { WindowTypes.Settings, new[] { typeof(UIDialog), typeof(UI_Settings) } },

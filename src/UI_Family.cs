@@ -117,11 +117,20 @@ public class UI_Family : BaseWindowBehaviour
             {
                 GameObject gameobj = Instantiate(MemberData);
                 gameobj.transform.SetParent(MemberContent, false);
+                MemberInfo shown = member;
                 gameobj.GetComponent<UI_FamilyMemberData>().Init(member.nickname, GetFamilyPosition(member.guildposition), member.playerlevel,
-                    member.caught, member.honor, member.contribution, member.canhelps, null);
+                    member.caught, member.honor, member.contribution, member.canhelps, () => ShowMember(shown));
                 mMemberList.Add(gameobj);
             }
         }
+    }
+
+    /// <summary>
+    /// A member row's click names that member with its rank and level.
+    /// </summary>
+    void ShowMember(MemberInfo member)
+    {
+        UIManager.ShowSystemMessage(string.Format("{0} {1} {2}", member.nickname, GetFamilyPosition(member.guildposition), member.playerlevel));
     }
 
     void ClearMembers()
