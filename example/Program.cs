@@ -87,16 +87,16 @@ namespace Example
         }
 
         /// <summary>
-        /// The active object of that name; "NAME N" is the Nth of them, as the screen lists them.
+        /// The first active object of that name as the screen lists them; "NAME N" is the Nth.
         /// </summary>
         static GameObject Named(string name)
         {
-            GameObject[] all = UnityEngine.Object.FindObjectsOfType<GameObject>();
+            List<GameObject> shown = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.root == g.transform)
+                .SelectMany(g => Tree(g.transform)).Where(g => g.activeInHierarchy).ToList();
             int space = name.LastIndexOf(' ');
             int n;
-            if (all.Any(g => g.name == name) || space < 0 || !int.TryParse(name.Substring(space + 1), out n)) return all.First(g => g.name == name);
-            return all.Where(g => g.transform.root == g.transform).SelectMany(g => Tree(g.transform))
-                .Where(g => g.activeInHierarchy && g.name == name.Substring(0, space)).ElementAt(n - 1);
+            if (shown.Any(g => g.name == name) || space < 0 || !int.TryParse(name.Substring(space + 1), out n)) return shown.First(g => g.name == name);
+            return shown.Where(g => g.name == name.Substring(0, space)).ElementAt(n - 1);
         }
 
         static IEnumerable<GameObject> Tree(Transform t)
