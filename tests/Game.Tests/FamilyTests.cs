@@ -119,9 +119,11 @@ namespace Game.Tests
                 Assert.Equal(27, game.Server.State.FindPlayer(1).candies[0]);
 
                 game.Do("UI_FamilyCandy.OnOpenFakeDialogCandyBag");
+                Assert.Contains("FakeDialog_CandyBag", game.Screen());
                 game.Do("tap gameIcon_toggle 3");
                 game.Do("UI_FamilyCandy.OnOkPressed");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("申請成功。")));
+                Assert.DoesNotContain("FakeDialog_CandyBag", game.Screen());
                 Assert.Equal(1404, Family(game).candy.Single(c => c.uid == 1).candyid);
                 Assert.True(game.RunUntil(() => game.Screen().Contains("candyCount [Text \"0/3\"]")));
 
