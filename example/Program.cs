@@ -10,7 +10,7 @@ namespace Example
     /// <summary>
     /// Plays Unity's part for the game's scripts: builds the first scene, runs frames and reads typed
     /// lines that play the player's part:
-    ///   Class.Method [args]   calls that public method on the active component of that type
+    ///   Class.Method [args]   calls that method (public, or a button's handler) on the active component of that type
     ///   type NAME TEXT        types TEXT into the active input field named NAME
     ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
@@ -84,7 +84,7 @@ namespace Example
             Type type = typeof(global::Login).Assembly.GetTypes().First(t => t.Name == handler.Substring(0, dot) || t.FullName == handler.Substring(0, dot));
             UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
             if (target == null) throw new InvalidOperationException("no active " + type.Name);
-            MethodInfo method = type.GetMethods().First(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).First(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
             ParameterInfo[] parameters = method.GetParameters();
             object[] values = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)

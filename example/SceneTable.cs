@@ -18,6 +18,7 @@ namespace Example
             Engine.Scenes["Loading"] = Loading;
             Engine.Scenes["Customisation"] = Customisation;
             Engine.Scenes["Map"] = Map;
+            UIManager.PrefabLinks = PrefabLinks;
         }
 
         /// <summary>Loads the first scene and runs its first frame.</summary>
@@ -77,6 +78,33 @@ namespace Example
             // Not public in the game's assembly; the scene names it all the same.
             Root("ViewportAmbientLightSetter").AddComponent(typeof(global::Login).Assembly.GetType("ViewportAmbientLightSetter"));
             Activate();
+        }
+
+        /// <summary>
+        /// The catch window's prefab: its 3-D scene under coreGameObject (the hunter with the camera
+        /// and the launcher, the monster, the dummy its capture clip moves, the director, the catch
+        /// effect); the camera is the AR view; the hunter's radar watches the monster; the monster's
+        /// result effects by name; the wheel's drag area turns the wheel.
+        /// </summary>
+        static void PrefabLinks(WindowTypes type, GameObject window)
+        {
+            if (type != WindowTypes.HeroCatch) return;
+            CatchCore core = window.GetComponent<CatchCore>();
+            MonsterController monster = core.monsterController;
+            Transform scene = core.coreGameObject.transform;
+            foreach (Component part in new Component[] { core.hunterTransform, monster, monster.animator, core.director })
+                part.transform.SetParent(scene, false);
+            core.eff_HeroCatch.transform.SetParent(scene, false);
+            core.webCamera.transform.SetParent(core.hunterTransform, false);
+            core.launcher.transform.SetParent(core.webCamera.transform, false);
+            Wire(core, "ARController", core.webCamera.gameObject.AddComponent<WebCamera>());
+            Wire(core.hunterTransform.gameObject.AddComponent<Radar>(), "monster", monster.transform);
+            foreach (string effect in new[] { "monster_flee_1", "monster_flee_2", "kimotiii_effect_S", "kimotiii_effect_M", "kimotiii_effect_L", "get_hero_n", "get_hero_s", "get_hero_ss" })
+                monster.effectSystem.effectList.Add(Resources.Load<GameObject>("Effects_hero_prefab/" + effect));
+            Wire(core.radialShortcut.gameObject.AddComponent<ShortcutInput>(), "shortcut", core.radialShortcut);
+            // The reward and boss panels are hidden until a catch or a fight shows them.
+            core.heroRewardWindow.gameObject.SetActive(false);
+            core.worldbossFightWindow.gameObject.SetActive(false);
         }
 
         static readonly List<GameObject> loaded = new List<GameObject>();

@@ -309,6 +309,7 @@ public class CatchCore : MonoBehaviour
 
             catchHeroStats = result.hero;
             GameInfo.gPlayerInfo.AddHero(result.hero, true);
+            RemoveSpawnHero();
             int bonus = (int)score * 10;
             GameInfo.gPlayerInfo.AddXPGain(result.getxp_real + bonus);
 
@@ -328,6 +329,7 @@ public class CatchCore : MonoBehaviour
         {
             monsterController.Release(true);
             yield return new WaitForSeconds(1f);
+            monsterController.Reset();
 
             if (UnityEngine.Random.value < monsterController.data.fleerate)
                 monsterController.FleeThenLeave();
@@ -352,14 +354,17 @@ public class CatchCore : MonoBehaviour
     }
 
     /// <summary>
-    /// The hero that ran away is gone from the map too.
+    /// The hero caught or run away is gone from the map too.
     /// </summary>
     public void RemoveSpawnHero()
     {
         if (unitId == GameInfo.gPlayerInfo.wbunitid)
             GameInfo.gCombat.mEntitySystem.RemoveWorldBossDirectly(unitId);
         else
+        {
+            GameInfo.gCombat.mEntitySystem.RemoveSightness(unitId);
             GameInfo.gCombat.mEntitySystem.RemoveHeroDirectly(unitId);
+        }
     }
 
     public void OnClickLeave()

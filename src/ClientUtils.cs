@@ -257,12 +257,13 @@ public static class ClientUtils
         while (queue.Count > 0)
         {
             Transform current = queue.Dequeue();
+            Transform found = current.Find(name);
+            if (found != null)
+            {
+                return found;
+            }
             foreach (Transform child in current)
             {
-                if (child.name == name)
-                {
-                    return child;
-                }
                 queue.Enqueue(child);
             }
         }

@@ -44,6 +44,7 @@ public static class UIManager
         { WindowTypes.FamilyCandy, new[] { typeof(UIWindow), typeof(UI_FamilyCandy) } },
         { WindowTypes.Summon, new[] { typeof(UIWindow), typeof(UI_Summon) } },
         { WindowTypes.WorldBoss, new[] { typeof(UIWindow), typeof(UI_WorldBoss) } },
+        { WindowTypes.ScreenShot, new[] { typeof(UIWindow), typeof(ScreenShotWindow) } },
         { WindowTypes.Settings, new[] { typeof(UIDialog), typeof(UI_Settings) } },
         { WindowTypes.DialogStart, new[] { typeof(UIDialog), typeof(UI_HeroSort_Dialog) } },
         { WindowTypes.Dialog_BindAccount, new[] { typeof(UIDialog) } },
@@ -61,6 +62,12 @@ public static class UIManager
         { WindowTypes.Dialog_YesNo, new[] { typeof(UIDialog), typeof(UI_YesNoDialog) } },
         { WindowTypes.Dialog_Ok, new[] { typeof(UIDialog), typeof(UI_OkDialog) } },
     };
+
+    /// <summary>
+    /// The links inside a prefab that blank placeholders cannot give (two parts that are one
+    /// object, a part's reference to another); the host sets them as Unity loads the prefab.
+    /// </summary>
+    public static Action<WindowTypes, GameObject> PrefabLinks;
 
     static GameObject mRoot;
     static readonly Dictionary<WindowTypes, GameObject> mWindows = new Dictionary<WindowTypes, GameObject>();
@@ -216,6 +223,10 @@ public static class UIManager
         foreach (Type component in WindowComponents[type])
         {
             window.AddComponent(component);
+        }
+        if (PrefabLinks != null)
+        {
+            PrefabLinks(type, window);
         }
         return window;
     }

@@ -32,6 +32,7 @@ public enum WindowTypes
     FamilyCandy,
     Summon,
     WorldBoss,
+    ScreenShot,
     Settings,
     DialogStart,
     Dialog_BindAccount,

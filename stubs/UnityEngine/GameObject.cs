@@ -13,6 +13,7 @@ namespace UnityEngine
         internal bool panelOnParent;   // a field's placeholder still directly under the object whose field it fills
         internal bool isAsset;         // a loaded prefab: not in the scene, runs nothing
         internal bool dontDestroyOnLoad;
+        internal HashSet<Type> destroyedTypes;   // components destroyed on it: a placeholder does not make them again
         Transform m_Transform;
         string m_Tag = "Untagged";
 
@@ -158,9 +159,10 @@ namespace UnityEngine
             return null;
         }
 
-        static bool CanAddOnTheSpot(Type t)
+        bool CanAddOnTheSpot(Type t)
         {
             lock (codeAdded) if (codeAdded.Contains(t)) return false;
+            if (destroyedTypes != null && destroyedTypes.Any(d => t.IsAssignableFrom(d))) return false;
             return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t != typeof(Transform);
         }
 
@@ -288,6 +290,7 @@ namespace UnityEngine
                 mb.DestroyCallbacks();
             }
             m_GameObject.components.Remove(this);
+            (m_GameObject.destroyedTypes ?? (m_GameObject.destroyedTypes = new HashSet<Type>())).Add(GetType());
             destroyed = true;
         }
     }

@@ -138,10 +138,18 @@ namespace UnityEngine
             foreach (string part in name.Split('/'))
             {
                 if (part == "..") { t = t.m_Parent; }
-                else if (part != "" && part != ".") t = t.children.FirstOrDefault(c => c.gameObject.name == part);
+                else if (part != "" && part != ".") t = t.children.FirstOrDefault(c => c.gameObject.name == part) ?? t.PlaceholderChild(part);
                 if (t == null) return null;
             }
             return t;
+        }
+        // A placeholder asked for a child by name gets one made on the spot, as its prefab would hold it.
+        Transform PlaceholderChild(string name)
+        {
+            if (!m_GameObject.isPlaceholder) return null;
+            var go = new GameObject(name, this is RectTransform, !m_GameObject.isAsset) { isPlaceholder = true };
+            go.transform.SetParent(this, false);
+            return go.transform;
         }
         public int GetSiblingIndex() { return m_Parent == null ? Engine.RootIndex(gameObject) : m_Parent.children.IndexOf(this); }
         public void SetSiblingIndex(int index)
