@@ -194,13 +194,14 @@ namespace UnityEngine
             Component c = GetComponentInChildren(typeof(T), includeInactive);
             return c == null ? default(T) : (T)(object)c;
         }
+        // The object itself is always searched; its children only when active, unless asked.
         static Component FindInChildren(GameObject go, Type type, bool includeInactive)
         {
-            if (!includeInactive && !go.activeInHierarchy) return null;
             Component c = go.FindComponent(type);
             if (c != null) return c;
             foreach (Transform child in go.m_Transform.children)
             {
+                if (!includeInactive && !child.gameObject.activeInHierarchy) continue;
                 c = FindInChildren(child.gameObject, type, includeInactive);
                 if (c != null) return c;
             }
