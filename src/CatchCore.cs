@@ -309,6 +309,8 @@ public class CatchCore : MonoBehaviour
 
             catchHeroStats = result.hero;
             GameInfo.gPlayerInfo.AddHero(result.hero, true);
+            GameInfo.gPlayerInfo.UpdateDust(GameInfo.gPlayerInfo.GetDust() + result.startdust_real);
+            GameInfo.gPlayerInfo.AddCandy(HeroRepo.GetHeroById(result.hero.id).evolveitemid, result.candy_real);
             RemoveSpawnHero();
             int bonus = (int)score * 10;
             GameInfo.gPlayerInfo.AddXPGain(result.getxp_real + bonus);

@@ -96,7 +96,6 @@ namespace StubServer
         {
             Player player = req.Player;
             int itemid = req.Int("itemid");
-            req.Int("score");
             string unitid = req["unitid"];
             JToken item = Row("Item", itemid);
             WildHero wild = State.heroes.Find(h => h.unitId == unitid);

@@ -47,6 +47,8 @@ namespace Game.Tests
                 Assert.Equal(heroes + 1, Player(game).heros.Count);
                 Assert.Equal(29, Player(game).Item(11));
                 Assert.Equal(29, GameInfo.gPlayerInfo.GetItemCount(11));
+                Assert.Equal(Player(game).Item(2), GameInfo.gPlayerInfo.GetDust());
+                Assert.Equal(Player(game).candies[0], GameInfo.gPlayerInfo.GetCandyCount(1401));
                 Assert.DoesNotContain(game.Server.State.heroes, h => h.unitId == "w1");
                 Assert.DoesNotContain("Hero w1", game.Screen());
             }
