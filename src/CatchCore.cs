@@ -366,6 +366,7 @@ public class CatchCore : MonoBehaviour
         {
             GameInfo.gCombat.mEntitySystem.RemoveSightness(unitId);
             GameInfo.gCombat.mEntitySystem.RemoveHeroDirectly(unitId);
+            GameInfo.gCombat.mEntitySystem.ReorderSightness();
         }
     }
 

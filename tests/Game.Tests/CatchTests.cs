@@ -51,6 +51,7 @@ namespace Game.Tests
                 Assert.Equal(Player(game).candies[0], GameInfo.gPlayerInfo.GetCandyCount(1401));
                 Assert.DoesNotContain(game.Server.State.heroes, h => h.unitId == "w1");
                 Assert.DoesNotContain("Hero w1", game.Screen());
+                Assert.DoesNotContain("hero_0001", game.Screen());
             }
         }
 
