@@ -309,6 +309,9 @@ public class CatchCore : MonoBehaviour
 
             catchHeroStats = result.hero;
             GameInfo.gPlayerInfo.AddHero(result.hero, true);
+            GameInfo.gPlayerInfo.UpdateDust(GameInfo.gPlayerInfo.GetDust() + result.startdust_real);
+            GameInfo.gPlayerInfo.AddCandy(HeroRepo.GetHeroById(result.hero.id).evolveitemid, result.candy_real);
+            RemoveSpawnHero();
             int bonus = (int)score * 10;
             GameInfo.gPlayerInfo.AddXPGain(result.getxp_real + bonus);
 
@@ -328,6 +331,7 @@ public class CatchCore : MonoBehaviour
         {
             monsterController.Release(true);
             yield return new WaitForSeconds(1f);
+            monsterController.Reset();
 
             if (UnityEngine.Random.value < monsterController.data.fleerate)
                 monsterController.FleeThenLeave();
@@ -352,14 +356,18 @@ public class CatchCore : MonoBehaviour
     }
 
     /// <summary>
-    /// The hero that ran away is gone from the map too.
+    /// The hero caught or run away is gone from the map too.
     /// </summary>
     public void RemoveSpawnHero()
     {
         if (unitId == GameInfo.gPlayerInfo.wbunitid)
             GameInfo.gCombat.mEntitySystem.RemoveWorldBossDirectly(unitId);
         else
+        {
+            GameInfo.gCombat.mEntitySystem.RemoveSightness(unitId);
             GameInfo.gCombat.mEntitySystem.RemoveHeroDirectly(unitId);
+            GameInfo.gCombat.mEntitySystem.ReorderSightness();
+        }
     }
 
     public void OnClickLeave()

@@ -44,6 +44,7 @@ public static class UIManager
         { WindowTypes.FamilyCandy, new[] { typeof(UIDialog), typeof(UI_FamilyCandy) } },
         { WindowTypes.Summon, new[] { typeof(UIWindow), typeof(UI_Summon) } },
         { WindowTypes.WorldBoss, new[] { typeof(UIWindow), typeof(UI_WorldBoss) } },
+        { WindowTypes.ScreenShot, new[] { typeof(UIWindow), typeof(ScreenShotWindow) } },
         { WindowTypes.Settings, new[] { typeof(UIDialog), typeof(UI_Settings) } },
         { WindowTypes.DialogStart, new[] { typeof(UIDialog), typeof(UI_HeroSort_Dialog) } },
         { WindowTypes.Dialog_BindAccount, new[] { typeof(UIDialog) } },
@@ -108,6 +109,12 @@ public static class UIManager
     {
         { WindowTypes.HeroStop, new[] { "ChatMessageObj/PlayerName", "ChatMessageObj/TextMessage" } },
     };
+
+    /// <summary>
+    /// The links inside a prefab that blank placeholders cannot give (two parts that are one
+    /// object, a part's reference to another); the host sets them as Unity loads the prefab.
+    /// </summary>
+    public static Action<WindowTypes, GameObject> PrefabLinks;
 
     static GameObject mRoot;
     static readonly Dictionary<WindowTypes, GameObject> mWindows = new Dictionary<WindowTypes, GameObject>();
@@ -287,6 +294,10 @@ public static class UIManager
             {
                 window.transform.Find(part).gameObject.SetActive(false);
             }
+        }
+        if (PrefabLinks != null)
+        {
+            PrefabLinks(type, window);
         }
         return window;
     }
