@@ -11,6 +11,7 @@ namespace Example
     /// Plays Unity's part for the game's scripts: builds the first scene, runs frames and reads typed
     /// lines that play the player's part:
     ///   Class.Method [args]   calls that public method on the active component of that type
+    ///                         (an object argument as JSON without spaces)
     ///   type NAME TEXT        types TEXT into the active input field named NAME
     ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
@@ -98,6 +99,7 @@ namespace Example
         static object Convert(string text, Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, text);
+            if (text.StartsWith("{")) return Newtonsoft.Json.JsonConvert.DeserializeObject(text, type);
             return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
     }

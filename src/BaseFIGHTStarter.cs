@@ -130,6 +130,19 @@ public class BaseFIGHTStarter : MonoBehaviour {
         return agent;
     }
 
+    /// <summary>
+    /// The player's hero at the bag index fights with a copy of its stats, so the fight does not
+    /// change the hero itself; the copy keeps its limit skill and bag index.
+    /// </summary>
+    protected Agent AddPlayerHero(int index)
+    {
+        HeroStats owned = GameInfo.gPlayerInfo.GetHeroByIndex(index);
+        HeroStats stats = owned.Clone();
+        stats.lmsks = owned.lmsks;
+        stats.bagIndex = index;
+        return AddAgent(stats, true, false);
+    }
+
     protected virtual void SetExtraStats(Hero stats, bool isPlayer, bool isBoss) {
         if (isPlayer == false && boss_battle == false) {
             // In normal fights, enemies get double max hp and full hp, plus 2 s cooldowns in place

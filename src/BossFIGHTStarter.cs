@@ -13,8 +13,8 @@ using Assets.Scripts.GUI.UI_Fight;
 public class BossFIGHTStarter : BaseFIGHTStarter
 {
     /// <summary>
-    /// The heroes fight with copies of their stats, so the fight does not change the player's own
-    /// heroes; the boss starts at the hp the guild server gave for it.
+    /// The heroes fight with copies of their stats; the boss starts at the hp the guild server gave
+    /// for it.
     /// </summary>
     public void InitFamilyBossFight(List<int> heroIndexes, BossInfo boss)
     {
@@ -22,15 +22,13 @@ public class BossFIGHTStarter : BaseFIGHTStarter
 
         foreach (int index in heroIndexes)
         {
-            HeroStats owned = GameInfo.gPlayerInfo.GetHeroByIndex(index);
-            HeroStats stats = owned.Clone();
-            stats.lmsks = owned.lmsks;
-            stats.bagIndex = index;
-            AddAgent(stats, true, false);
+            AddPlayerHero(index);
         }
 
+        // The guild server gives no level; level 0 has no CP multiplier, so no attack or defence.
         HeroStats boss_stats = new HeroStats();
         boss_stats.id = boss.serialid;
+        boss_stats.lv = 1;
         Agent boss_agent = AddAgent(boss_stats, false, true, true);
         boss_agent.hero.stats.hp = boss.hp;
         boss_agent.SetModelLocalY(FamilyRepo.GetBossById(boss.serialid).fighty);

@@ -46,7 +46,7 @@ public class UI_SummonTeamDialog : MonoBehaviour
         heroes.InitSwitchHeroes(available);
     }
 
-    void OnHeroSelected(int slot, int index)
+    public void OnHeroSelected(int slot, int index)
     {
         UIManager.GetWindowGameObject(WindowTypes.Heroes).GetComponent<UIWindow>().closeButton.onClick.Invoke();
 

@@ -21,6 +21,7 @@ public enum WindowTypes
     GymScoreBoard,
     Family,
     FamilyBossFight,
+    CrystalFight,
     Follower,
     FollowerAr,
     PetPick,

@@ -1,4 +1,7 @@
+using System.Linq;
 using UnityEngine;
+using Zallevex.JsonContractor;
+using Zallevex.Repository;
 
 namespace Zallevex.Common.Entities
 {
@@ -62,6 +65,27 @@ namespace Zallevex.Common.Entities
             {
                 mHelpLine.SetColor(color == "blue" ? Color.blue : Color.red);
             }
+        }
+
+        /// <summary>
+        /// A flag of another family that can be attacked opens the flag fight with the player's
+        /// strongest hero fit to fight.
+        /// </summary>
+        public override void Interact()
+        {
+            if (!canBattle || mGID == GameInfo.gPlayerInfo.guildId)
+                return;
+
+            IndexHeroStats hero = GameInfo.gPlayerInfo.GetFightAvailableHero().Where(h => !h.disabledBtn).OrderByDescending(h => h.herostats.cp).FirstOrDefault();
+            if (hero == null)
+            {
+                UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("family_Fight_NoHeroSelected", null), true);
+                return;
+            }
+            UIManager.OpenWindow(WindowTypes.CrystalFight, (GameObject window) =>
+            {
+                window.GetComponent<CrystalFIGHTStarter>().InitFlagFight(hero.index, this);
+            });
         }
 
         public void EnableGuildHelpLine(bool enabled)

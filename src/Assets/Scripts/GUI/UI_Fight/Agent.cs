@@ -239,17 +239,17 @@ namespace Assets.Scripts.GUI.UI_Fight
             // LimitSkillEffectBase lists them.
             switch ((int)limitSkillClass.skilltype)
             {
-                case 0: return new LimitSkill_Damage(skill.id, this, defender);        // DAMAGE
-                case 1: return new LimitSkill_Debuff_Def(skill.id, this, defender);    // DEBUFF_DEF
-                case 2: return new LimitSkill_Debuff_Atk(skill.id, this, defender);    // DEBUFF_ATK
-                case 3: return new LimitSkill_Debuff_All(skill.id, this, defender);    // DEBUFF_ALL
-                case 4: return new LimitSkill_Buff_Atk(skill.id, this, defender);      // BUFF_ATK
-                case 5: return new LimitSkill_Buff_Def(skill.id, this, defender);      // BUFF_DEF
-                case 6: return new LimitSkill_Buff_All(skill.id, this, defender);      // BUFF_ALL
-                case 7: return new LimitSkill_Stun(skill.id, this, defender);          // STUN
-                case 8: return new LimitSkill_Heal(skill.id, this, defender);          // HEAL
-                case 9: return new LimitSkill_Draw_HP(skill.id, this, defender);       // DRAW_HP
-                case 10: return new LimitSkill_Reduce_Eng(skill.id, this, defender);   // REDUCE_ENG
+                case 0: return new LimitSkill_Damage(skill.skillid, this, defender);        // DAMAGE
+                case 1: return new LimitSkill_Debuff_Def(skill.skillid, this, defender);    // DEBUFF_DEF
+                case 2: return new LimitSkill_Debuff_Atk(skill.skillid, this, defender);    // DEBUFF_ATK
+                case 3: return new LimitSkill_Debuff_All(skill.skillid, this, defender);    // DEBUFF_ALL
+                case 4: return new LimitSkill_Buff_Atk(skill.skillid, this, defender);      // BUFF_ATK
+                case 5: return new LimitSkill_Buff_Def(skill.skillid, this, defender);      // BUFF_DEF
+                case 6: return new LimitSkill_Buff_All(skill.skillid, this, defender);      // BUFF_ALL
+                case 7: return new LimitSkill_Stun(skill.skillid, this, defender);          // STUN
+                case 8: return new LimitSkill_Heal(skill.skillid, this, defender);          // HEAL
+                case 9: return new LimitSkill_Draw_HP(skill.skillid, this, defender);       // DRAW_HP
+                case 10: return new LimitSkill_Reduce_Eng(skill.skillid, this, defender);   // REDUCE_ENG
             }
             return null;
         }
@@ -327,7 +327,7 @@ namespace Assets.Scripts.GUI.UI_Fight
         }
 
         /// <summary>
-        /// The HUD shows the name and level, the hp bar and the energy bar (the first and second
+        /// The HUD shows the name, level and hp, the hp bar and the energy bar (the first and second
         /// bars under it).
         /// </summary>
         void RefreshHUD()
@@ -337,7 +337,7 @@ namespace Assets.Scripts.GUI.UI_Fight
 
             Text label = hud.GetComponentInChildren<Text>();
             if (label != null)
-                label.text = string.Format("{0} Lv{1}", string.IsNullOrEmpty(hero.stats.name) ? SafeHeroRepo.GetHeroById(hero.stats.id).localizedname : hero.stats.name, hero.stats.lv);
+                label.text = string.Format("{0} Lv{1} HP {2}/{3}", string.IsNullOrEmpty(hero.stats.name) ? SafeHeroRepo.GetHeroById(hero.stats.id).localizedname : hero.stats.name, hero.stats.lv, hero.stats.hp, hero.stats.hpMax);
 
             UI_ProgressBarC[] bars = hud.GetComponentsInChildren<UI_ProgressBarC>();
             if (bars.Length > 0)

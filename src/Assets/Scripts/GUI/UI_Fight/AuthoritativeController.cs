@@ -79,6 +79,14 @@ namespace Assets.Scripts.GUI.UI_Fight
             StopAllCoroutines();
         }
 
+        /// <summary>
+        /// The window's next fight brings new agents, as the manager's clean-up drops these.
+        /// </summary>
+        void OnDisable()
+        {
+            agents.Clear();
+        }
+
         public void ReceiveMessage(Messages m, string data)
         {
             switch (m)
