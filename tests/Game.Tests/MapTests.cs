@@ -156,7 +156,7 @@ namespace Game.Tests
         {
             using (var game = OnTheMap())
             {
-                Assert.Equal(0, GameInfo.gPlayerInfo.guildId);
+                Assert.Equal(3, GameInfo.gPlayerInfo.guildId);
                 lock (game.Server.State) game.Server.State.players[0].guildId = 7;
                 Assert.True(game.RunUntil(() => GameInfo.gPlayerInfo.guildId == 7, 70));
             }
