@@ -129,7 +129,7 @@ namespace Game.Tests
 
                 game.Do("tap AgreeButton 1");
                 game.Do("UI_YesNoDialog.OnClickYes");
-                Assert.True(game.RunUntil(() => game.Screen().Contains("Funds [Text \"510\"]") && !game.Screen().Contains("Hourglass")));
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Funds [Text \"810\"]") && !game.Screen().Contains("Hourglass")));
                 Assert.Equal(9, GameInfo.gPlayerInfo.GetCandyCount(1404));
                 Assert.Equal(2, Family(game).candy.Single(c => c.uid == 2101).candyamount);
 
@@ -154,8 +154,8 @@ namespace Game.Tests
                 game.Do("UI_YesNoDialog.OnClickYes");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Message [Text \"糖果不足。\"]")));
                 Assert.Equal(0, Family(game).candy.Single(c => c.uid == 2102).candyamount);
-                Assert.Contains("Funds [Text \"500\"]", game.Screen());
-                Assert.Equal(500, Family(game).funds);
+                Assert.Contains("Funds [Text \"800\"]", game.Screen());
+                Assert.Equal(800, Family(game).funds);
             }
         }
     }
