@@ -97,11 +97,11 @@ public static class ClientUtils
     }
 
     /// <summary>
-    /// Milliseconds until the timestamp; zero or less once it has passed.
+    /// Milliseconds until the timestamp; zero once it has passed.
     /// </summary>
     public static long GetTimeLeft(long timestamp)
     {
-        return timestamp - NowMilliseconds();
+        return Math.Max(0L, timestamp - NowMilliseconds());
     }
 
     /// <summary>

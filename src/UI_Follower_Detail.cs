@@ -531,6 +531,7 @@ public class UI_Follower_Detail : MonoBehaviour
                 followerInventory.expitem = result.expitem;
 
                 FollowerInfo.OnExpChanged();
+                CheckUpLevel(result.id);
                 break;
             default:
                 UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_RequestFail"));

@@ -28,7 +28,7 @@ public class UI_Follower_WardrobePrefab : MonoBehaviour
         int[] itemIds = new int[] { suitJson.itemid1, suitJson.itemid2, suitJson.itemid3, suitJson.itemid4 };
         bool suitGot = true;
         FollowerInfo followerInfo = GameInfo.gPlayerInfo.followerInventory.GetFollowerInfo(followerid);
-        for (int i = 0; i < Icons.Length; ++i)
+        for (int i = 0; i < itemIds.Length; ++i)
         {
             int itemid = itemIds[i];
             // A non-positive id means the slot is unused, so its icon is hidden.

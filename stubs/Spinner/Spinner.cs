@@ -1,6 +1,7 @@
 // Stand-in for UIWidgets.Spinner of the "New UI Widgets" asset (Asset Store): an int up/down input
 // field. The value is kept within Min and Max, shown as the field's text, and each change is sent
-// to onValueChangeInt; Plus and Minus are its two buttons, moving it by Step.
+// to onValueChangeInt; Plus and Minus are its two buttons, moving it by Step, and a number typed
+// in the field sets it.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -65,6 +66,11 @@ namespace UIWidgets
         {
             base.Awake();
             text = _value.ToString();
+            onValueChanged.AddListener(typed =>
+            {
+                int v;
+                if (int.TryParse(typed, out v)) Value = v;
+            });
         }
 
         public void Plus()
