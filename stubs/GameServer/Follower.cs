@@ -84,10 +84,10 @@ namespace StubServer
 
         /// <summary>
         /// The wardrobe lists that hold a piece: the shared one for eye, colours and background,
-        /// else those of every follower it fits (followerid 0 fits all). None for body colour or an
-        /// item that is no piece.
+        /// else those of every follower it fits (followerid 0 fits all), or of the one follower asked
+        /// for. None for body colour or an item that is no piece.
         /// </summary>
-        static List<JArray> PieceLists(JObject inventory, int itemId)
+        static List<JArray> PieceLists(JObject inventory, int itemId, string followerId = null)
         {
             List<JArray> lists = new List<JArray>();
             JObject item = Row("Item", itemId);
@@ -101,7 +101,7 @@ namespace StubServer
             {
                 foreach (JProperty f in ((JObject)inventory["followers"]).Properties())
                 {
-                    if ((int)detail["2"] <= 0 || (int)detail["2"] == int.Parse(f.Name))
+                    if (((int)detail["2"] <= 0 || (int)detail["2"] == int.Parse(f.Name)) && (followerId == null || followerId == f.Name))
                     {
                         lists.Add((JArray)f.Value["wardrobe"][slot]);
                     }
@@ -156,7 +156,7 @@ namespace StubServer
                     return Result(0);
                 }
                 JObject detail = Row("FollowerItemDetail", itemId);
-                if (itemId != 0 && PieceLists(req.Player.followerInventory, itemId).Any(l => !Owned(l, (int)detail["4"])))
+                if (itemId != 0 && PieceLists(req.Player.followerInventory, itemId, req["id"]).Any(l => !Owned(l, (int)detail["4"])))
                 {
                     return Result(0);
                 }
