@@ -77,9 +77,10 @@ namespace StubServer
             return ExpByLv(Rows("FollowerExp").Count() - 1);
         }
 
-        JObject Follower(Request req, string field = "id")
+        // The follower the request's id names, or null.
+        JObject Follower(Request req)
         {
-            return req.Player.followerInventory["followers"][req.Int(field).ToString()] as JObject;
+            return req.Player.followerInventory["followers"][req.Int("id").ToString()] as JObject;
         }
 
         /// <summary>

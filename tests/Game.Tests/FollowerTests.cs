@@ -54,7 +54,10 @@ namespace Game.Tests
 
                 game.Do("UI_Follower_Detail.OnClicked_ChangeFollower");
                 Object.FindObjectsOfType<UI_Follower_GameIcon>().First(i => i.Name.text == "小兔").OnClick();
-                Assert.True(game.RunUntil(() => Shown(WindowTypes.Follower, "Name") == "小兔", 2));
+                Assert.True(game.RunUntil(() => Detail.ScreenInteract.Model != null, 2));
+                Assert.Equal("小兔", Shown(WindowTypes.Follower, "Name"));
+                game.Do("UI_Follower_Interact.OnClicked");
+                Assert.Contains(Detail.FollowerAsyncModel.mModel.GetComponent<Animation>().Cast<AnimationState>(), clip => clip.name == "Jump");
                 game.Do("UI_Follower_Detail.OnClicked_OpenMenu");
                 game.Do("UI_Follower_Menu.OnToggleReplace true");
                 Assert.True(game.RunUntil(() => GameInfo.gLocalPlayer.AnimObj.GetComponentsInChildren<Transform>().Any(t => t.name == "F_Hair_2(Clone)"), 3));
@@ -90,16 +93,18 @@ namespace Game.Tests
                 game.Do("UI_Follower_Explore.OnClicked_Yes");
                 Assert.True(game.RunUntil(() => (int)fox["action"]["type"] == 2, 3));
                 Assert.False(Detail.ExploreBtn.interactable);
-                // The hour has passed, on the server's clock and on the device's.
-                fox["action"]["time"] = (long)fox["action"]["time"] - 3600000;
-                Detail.mFollowerInfo.action.time -= 3600000;
+
+                // The seed's second follower is back from an hour's explore.
+                game.Do("UI_Follower_Detail.ChangeFollower 2");
+                Assert.Equal("領取獎勵", Shown(WindowTypes.Follower, "ExploreText"));
+                JToken rabbit = ServerBag(game)["followers"]["2"];
                 int bag = game.Server.State.players[0].items.Skip(11).Sum();
                 game.Do("UI_Follower_Detail.EndSearch");
                 Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Dialog_Reward).activeSelf, 3));
-                Assert.Equal(new[] { 0, 1050 }, new[] { (int)fox["action"]["type"], (int)fox["exp"] });
+                Assert.Equal(new[] { 0, 100 }, new[] { (int)rabbit["action"]["type"], (int)rabbit["exp"] });
                 Assert.Equal(bag + 2, game.Server.State.players[0].items.Skip(11).Sum());
                 Assert.Equal(bag + 2, GameInfo.gPlayerInfo.items.Skip(11).Sum());
-                Assert.True(Detail.ExploreBtn.interactable);
+                Assert.True(game.RunUntil(() => Shown(WindowTypes.Follower, "Level") == "2", 3));
             }
         }
 
