@@ -49,9 +49,10 @@ namespace StubServer
             }
         }
 
-        static JToken Row(string table, int id)
+        // A table's row whose column "1" (the item or level id) is the value, or null.
+        static JObject Row(string table, int id)
         {
-            return GameData[table].Children<JProperty>().Select(p => p.Value).FirstOrDefault(v => (int)v["1"] == id);
+            return (JObject)GameData[table].Children<JProperty>().Select(p => p.Value).FirstOrDefault(v => (int)v["1"] == id);
         }
 
         static float CpMultiplier(int lv)
