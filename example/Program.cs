@@ -98,6 +98,7 @@ namespace Example
         static object Convert(string text, Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, text);
+            if (text == "null" && !type.IsValueType) return null;
             return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
     }

@@ -17,6 +17,6 @@ public class UI_TradingMessage : MonoBehaviour
 
 	public void OnButtonClick()
 	{
-
+		UIManager.CloseDialog(WindowTypes.Dialog_TradingMessage);
 	}
 }

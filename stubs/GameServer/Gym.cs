@@ -1,6 +1,9 @@
 // Stand-in for the game's servers: the gym server's entry and the gym window's data (gym/*), as
-// PlayerGhost.OnGymInteract, UI_Gym and UI_MasterGym send and read them.
+// PlayerGhost.OnGymInteract, UI_Gym and UI_MasterGym send and read them; my gyms' rewards and
+// removals, as UI_MyGym sends and reads them.
+using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace StubServer
@@ -77,6 +80,106 @@ namespace StubServer
             JObject answer = Result(1);
             answer["id"] = gym.id;
             return answer;
+        }
+
+        // Time between two collections of the gyms' rewards, ms.
+        const long GymRewardInterval = 24L * 3600 * 1000;
+
+        /// <summary>
+        /// The gyms where the player has heroes (GymRewardInfo): the player's rank and the time
+        /// it was placed come from its trainer entry there.
+        /// </summary>
+        JObject OpenReward(Request req)
+        {
+            JObject answer = Result(1);
+            answer["gyminfo"] = new JArray(PlayerGyms(req.Player).Select(gym =>
+            {
+                JObject trainer = gym.trainers.Find(t => (int)t["uid"] == req.Player.id);
+                return new JObject(
+                    new JProperty("id", gym.id),
+                    new JProperty("name", gym.name),
+                    new JProperty("rank", trainer == null ? 0 : (int)trainer["rank"]),
+                    new JProperty("locallevel", gym.locallevel),
+                    new JProperty("reward", JArray.FromObject(gym.reward)),
+                    new JProperty("timestamp", trainer == null ? 0 : (long)trainer["ts"]));
+            }));
+            return answer;
+        }
+
+        /// <summary>
+        /// Gives the rewards of the player's gyms and starts the wait for the next (result 2,
+        /// MyGymGetRewardInfo); 0 before it is due or without a gym.
+        /// </summary>
+        JObject GetReward(Request req)
+        {
+            Player player = req.Player;
+            JsonConvert.DeserializeObject<int[]>(req["ranks"]);
+            List<GymSite> gyms = PlayerGyms(player);
+            long now = ServerState.Now();
+            if (now < player.gymreward || gyms.Count == 0)
+            {
+                return Result(0);
+            }
+            JArray reward = new JArray();
+            foreach (IGrouping<int, ItemAmount> item in gyms.SelectMany(g => g.reward).GroupBy(r => r.id))
+            {
+                player.AddItem(item.Key, item.Sum(r => r.amount));
+                reward.Add(new JObject(new JProperty("id", item.Key), new JProperty("amount", item.Sum(r => r.amount))));
+            }
+            player.gymreward = now + GymRewardInterval;
+            JObject answer = Result(2);
+            answer["reward"] = reward;
+            answer["timestamp"] = player.gymreward;
+            return answer;
+        }
+
+        /// <summary>
+        /// Takes the player's heroes out of the gym it has entered (DeleteHeroInfo); 0 for another.
+        /// </summary>
+        JObject RemoveHero(Request req)
+        {
+            Player player = req.Player;
+            int gymid = req.Int("gymid");
+            GymSite gym = State.FindGym(gymid);
+            if (player.gymIn != gymid || !PlayerGyms(player).Contains(gym))
+            {
+                return Result(0);
+            }
+            foreach (JObject hero in player.heros.Where(h => GymOf(h) == gymid))
+            {
+                hero["gym"] = "";
+            }
+            gym.trainers.RemoveAll(t => (int)t["uid"] == player.id);
+            JObject answer = Result(1);
+            answer["gymid"] = gymid;
+            return answer;
+        }
+
+        /// <summary>
+        /// Unregisters a gym of the player (DeleteGymInfo); 0 for one it has not registered.
+        /// </summary>
+        JObject UnregistGym(Request req)
+        {
+            int id = req.Int("id");
+            if (req.Player.registedgymids.RemoveAll(g => g.id == id) == 0)
+            {
+                return Result(0);
+            }
+            JObject answer = Result(1);
+            answer["id"] = id;
+            return answer;
+        }
+
+        List<GymSite> PlayerGyms(Player player)
+        {
+            return player.heros.Select(GymOf).Distinct().Select(State.FindGym).Where(g => g != null).ToList();
+        }
+
+        // The gym a hero is in, as HeroStats.CorrectParse reads "gym": -1 for none.
+        static int GymOf(JObject hero)
+        {
+            string gym = (string)hero["gym"];
+            return string.IsNullOrEmpty(gym) ? -1 : int.Parse(gym.Split('_')[0]);
         }
     }
 }

@@ -250,7 +250,14 @@ namespace UnityEngine
                 }
                 return Array.CreateInstance(et, 0);
             }
-            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                // A list of sprites is the prefab's art: ten blank ones, as an array of references gets.
+                var list = (System.Collections.IList)Activator.CreateInstance(ft);
+                if (ft.GetGenericArguments()[0] == typeof(Sprite))
+                    for (int i = 0; i < 10; i++) list.Add(new Sprite { name = name + " (" + i + ")" });
+                return list;
+            }
             if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
                 && (typeof(Events.UnityEventBase).IsAssignableFrom(ft) || (ft.IsSerializable && !(ft.Namespace ?? "").StartsWith("System")))
                 && ft.GetConstructor(Type.EmptyTypes) != null)
