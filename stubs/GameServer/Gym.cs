@@ -13,7 +13,7 @@ namespace StubServer
         /// <summary>
         /// Two forms. Without lat: asks to enter the gym's server (result 1 for a known gym), which
         /// gym/login then completes. With lat and lng: the gym's data (GymInfo) for a player inside
-        /// it: its trainers by CP and its rankers by rank; result 0 outside it.
+        /// it (or entering it): its trainers by CP and its rankers by rank; result 0 outside it.
         /// </summary>
         JObject InteractiveGym(Request req)
         {
@@ -29,7 +29,9 @@ namespace StubServer
                 player.gymPending = gymid;
                 return Result(1);
             }
-            if (player.gymIn != gymid)
+            // The gym's ready signal comes with the answer to entering, so the data may be asked
+            // for before gym/login has answered.
+            if (player.gymIn != gymid && player.gymPending != gymid)
             {
                 return Result(0);
             }

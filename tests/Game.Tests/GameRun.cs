@@ -31,6 +31,7 @@ namespace Game.Tests
             Engine.Reset();
             typeof(LoginData).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             NetworkHandler.CookieStr = string.Empty;
+            GameInfo.gIsInGymServer = false;
             SceneTable.Start();
             Engine.RunSeconds(1);
         }

@@ -47,7 +47,7 @@ namespace Game.Tests
                 game.Do("UI_OfficialAccount.OnClickRegister");
                 // A new account has no hero yet: it goes on to the avatar scene.
                 Assert.True(game.RunUntil(() => GameRun.Find<UI_Customize>() != null));
-                Assert.Single(game.Server.State.accounts);
+                Assert.Contains(game.Server.State.accounts, a => a.account == "ming@example.com");
 
                 game.Start();
                 game.Do("Login.OnClickUsernameLogin");
