@@ -10,7 +10,7 @@ namespace Example
     /// <summary>
     /// Plays Unity's part for the game's scripts: builds the first scene, runs frames and reads typed
     /// lines that play the player's part:
-    ///   Class.Method [args]   calls that public method on the active component of that type
+    ///   Class.Method [args]   calls that public method on the active component of that type (null: no object)
     ///   type NAME TEXT        types TEXT into the active input field named NAME
     ///   tap NAME [X Y Z]      taps the active object named NAME (at that world point)
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
