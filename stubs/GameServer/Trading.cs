@@ -3,7 +3,6 @@
 // A gym's market holds listings {idx, seller, hero, diamond, pw}; the seller's records.trading
 // holds its one listing {hero, diamond, pw, gymid, timestamp, sold} until the sale is checked.
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -11,9 +10,6 @@ namespace StubServer
 {
     public sealed partial class GameServer
     {
-        // The game data the client computes CP from (src/Resources, copied beside the program).
-        static JObject sGameData;
-
         /// <summary>
         /// The market of the gym the player is in (AuctionHero rows); 0 in any other.
         /// </summary>
@@ -209,15 +205,10 @@ namespace StubServer
         /// <summary>
         /// CP as the client's HeroRepo.CalculateHeroCP computes it from the game data.
         /// </summary>
-        static int Cp(JObject hero)
+        int Cp(JObject hero)
         {
-            if (sGameData == null)
-            {
-                string dir = Path.GetDirectoryName(typeof(GameServer).Assembly.Location);
-                sGameData = JObject.Parse(File.ReadAllText(Path.Combine(dir, "Resources", "GameData_GameRepo", "gamedata.json")));
-            }
-            JToken monster = ((JObject)sGameData["Monster"]).Properties().Select(p => p.Value).First(m => (int)m["0"] == (int)hero["id"]);
-            JToken level = ((JObject)sGameData["CPMultiplier"]).Properties().Select(p => p.Value).FirstOrDefault(l => (int)l["1"] == (int)hero["lv"]);
+            JToken monster = GameData["Monster"].Values().First(m => (int)m["0"] == (int)hero["id"]);
+            JToken level = GameData["CPMultiplier"].Values().FirstOrDefault(l => (int)l["1"] == (int)hero["lv"]);
             float m = level == null ? 0f : (float)level["2"];
             JToken info = hero["info"];
             double cp = ((int)monster["13"] + (int)info["atk"]) * Math.Sqrt((int)monster["14"] + (int)info["def"]) *

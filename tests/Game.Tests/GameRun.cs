@@ -20,16 +20,20 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
             Engine.Quiet = true;
             Engine.PersistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
+            // The seeded player has signed in today already, so no daily login window covers the
+            // map; a test of the first sign-in of a day clears it.
+            Server.State.FindPlayer(1).extra["signgroup"]["last"] = DateTime.UtcNow.ToString("yyyy-MM-dd");
             Start();
         }
 
         /// <summary>
-        /// Starts the game again as a new process would: no objects, no signed-in account in memory.
+        /// Starts the game again as a new process would: no objects, no signed-in account or settings in memory.
         /// </summary>
         public void Start()
         {
             Engine.Reset();
             typeof(LoginData).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            GameSettings.InitializeGameSettings(new SettingsData());
             NetworkHandler.CookieStr = string.Empty;
             GameInfo.gIsInGymServer = false;
             SceneTable.Start();
