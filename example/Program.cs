@@ -13,7 +13,7 @@ namespace Example
     /// Plays Unity's part for the game's scripts: builds the first scene, runs frames and reads typed
     /// lines that play the player's part:
     ///   Class.Method [args]   calls that method (public, or a button's handler) on the active component of that type
-    ///                         (an object argument as JSON without spaces)
+    ///                         (an object argument as JSON without spaces; null: no object)
     ///   type NAME TEXT        types TEXT into the active input field named NAME
     ///   tap NAME [N] [X Y Z]  taps the active object named NAME (its Nth; at that world point); a UI
     ///                         button or toggle is clicked
@@ -129,6 +129,7 @@ namespace Example
         static object Convert(string text, Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, text);
+            if (text == "null" && !type.IsValueType) return null;
             if (text.StartsWith("{")) return Newtonsoft.Json.JsonConvert.DeserializeObject(text, type);
             return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }

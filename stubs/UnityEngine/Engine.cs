@@ -245,6 +245,7 @@ namespace UnityEngine
             RaycastHook = null;
             Resources.ClearCache();
             EventSystems.EventSystem.current = null;
+            GameObject.ForgetCodeAdded();
         }
 
         // ---- input ----

@@ -109,12 +109,18 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType)
         {
-            if (activeInHierarchy && !isPlaceholder) lock (codeAdded) codeAdded.Add(componentType);
+            if (activeInHierarchy && !isPlaceholder && !typeof(Transform).IsAssignableFrom(componentType)) lock (codeAdded) codeAdded.Add(componentType);
             return AddComponentInternal(componentType, true);
         }
 
-        // Types that code adds to live objects itself: a prefab does not hold them.
+        // Types that code adds to live objects itself: a prefab does not hold them. Every object has
+        // a transform, so a RectTransform added by code says nothing of the prefabs.
         static readonly HashSet<Type> codeAdded = new HashSet<Type>();
+
+        internal static void ForgetCodeAdded()
+        {
+            lock (codeAdded) codeAdded.Clear();
+        }
 
         internal Component AddComponentInternal(Type type, bool fill)
         {

@@ -35,6 +35,7 @@ namespace Game.Tests
             typeof(LoginData).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             GameSettings.InitializeGameSettings(new SettingsData());
             NetworkHandler.CookieStr = string.Empty;
+            GameInfo.gIsInGymServer = false;
             SceneTable.Start();
             Engine.RunSeconds(1);
         }

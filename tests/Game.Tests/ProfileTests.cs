@@ -108,8 +108,10 @@ namespace Game.Tests
                 game.Do("tap toggleSFX");
                 game.Do("UI_Settings.ToggleSoundFX");
 
+                // The next start signs in by itself; its settings are read at once.
                 game.Start();
                 Assert.False(GameSettings.SoundFXEnabled);
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
                 game.Do("open Settings");
                 Assert.Contains("toggleSFX [Toggle off]", game.Screen());
                 game.Do("UI_Settings.OnClickLicenses");
@@ -141,13 +143,13 @@ namespace Game.Tests
                 UI_Leaderboard board = GameRun.Find<UI_Leaderboard>();
                 List<string> Rows() => board.RankContent.GetComponentsInChildren<UI_Leaderboard_Data>()
                     .Select(r => r.Name.text + " " + r.RankValue.text.Split(' ').Last()).ToList();
-                Assert.True(game.RunUntil(() => Rows().Count == 3, 2));
-                Assert.Equal(new[] { "Dai 22", "Aki 15", "Ming 12" }, Rows());
+                Assert.True(game.RunUntil(() => Rows().Count == 4, 2));
+                Assert.Equal(new[] { "Dai 22", "Aki 15", "Ming 12", "Lin 8" }, Rows());
 
                 board.TypeContent.GetChild(1).GetComponent<UI_Leaderboard_GameIcon>().OnClick();
                 int ming = game.Server.State.FindPlayer(1).records.topone;
                 Assert.True(ming > 0);
-                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dai 1450", "Aki 690", "Ming " + ming }), 2));
+                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dai 1450", "Aki 690", "Ming " + ming, "Lin 0" }), 2));
                 Assert.Equal("Ming " + ming, board.MyRankData.Name.text + " " + board.MyRankData.RankValue.text.Split(' ').Last());
 
                 board.RankContent.GetChild(0).GetComponent<UI_Leaderboard_Data>().OnClick_HeroDetail();
