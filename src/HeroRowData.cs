@@ -124,10 +124,6 @@ public class HeroRowData : MonoBehaviour
 
     void OpenHeroDetail(int bagIndex, HeroData data)
     {
-        HeroScrollView scrollView = GetComponentInParent<HeroScrollView>();
-        UIManager.OpenWindow(WindowTypes.HeroDetail, (GameObject window) =>
-        {
-            scrollView.OpenHeroDetail(data.dataIndex);
-        });
+        GetComponentInParent<HeroScrollView>().OpenHeroDetail(data.dataIndex);
     }
 }

@@ -18,7 +18,7 @@ public class HeroScrollView : MonoBehaviour {
     Transform contentTransform;
     VerticalLayoutGroup verticalLayout;
     [Tooltip("Additional rows for scroll padding. Default 2"), Range(2, 4)]
-    public int paddingRows;
+    public int paddingRows = 2;
     public GameObject rowPrefab;
     bool bInitialized;
     List<GameObject> contentRowList;
@@ -292,9 +292,11 @@ public class HeroScrollView : MonoBehaviour {
     public void OpenHeroDetail(int index)
     {
         var data = heroes[index];
-        GameObject dialog = UIManager.GetWindowGameObject(WindowTypes.HeroDetail);
-        UI_Hero_Detail detailUI = dialog.GetComponent<UI_Hero_Detail>();
-        detailUI.Init(index, data.index, data.herostats, UI_Hero_Detail.HeroDetailSetting.Default);
+        UIManager.OpenWindow(WindowTypes.HeroDetail, (GameObject dialog) =>
+        {
+            UI_Hero_Detail detailUI = dialog.GetComponent<UI_Hero_Detail>();
+            detailUI.Init(index, data.index, data.herostats, UI_Hero_Detail.HeroDetailSetting.Default);
+        });
     }
 
     public int FindDisplayIndex(HeroStats stats)

@@ -168,6 +168,8 @@ public class IncubatorData : MonoBehaviour {
                 player.UpdateItemCount(retdata.itemid, retdata.amount);
             }
             player.RemoveEgg(retdata.index);
+            player.AddHero(retdata.hero);
+            UIManager.GetWindowGameObject(WindowTypes.Heroes).GetComponent<Play_HeroHatch>().PlayHeroHatchCutscene(retdata.hero.id, _incubatorId);
         }
         else if (retdata.result == 2)
         {

@@ -18,7 +18,7 @@ public static class UIManager
     {
         { WindowTypes.MainMenu, new[] { typeof(UIWindow) } },
         { WindowTypes.Profile, new[] { typeof(UIWindow), typeof(UI_Profile) } },
-        { WindowTypes.Heroes, new[] { typeof(UIWindow), typeof(UI_HeroToggle), typeof(UI_Heroes), typeof(UI_HeroEggs) } },
+        { WindowTypes.Heroes, new[] { typeof(UIWindow), typeof(UI_HeroToggle), typeof(Play_HeroHatch) } },
         { WindowTypes.HeroDetail, new[] { typeof(UIWindow), typeof(UI_Hero_Detail) } },
         { WindowTypes.HeroDexDetail, new[] { typeof(UIWindow), typeof(UI_HeroDexDetail) } },
         { WindowTypes.HeroCatch, new[] { typeof(UICatchWindow), typeof(CatchCore) } },
@@ -60,6 +60,7 @@ public static class UIManager
         { WindowTypes.Dialog_TradingMessage, new[] { typeof(UIDialog), typeof(UI_TradingMessage) } },
         { WindowTypes.Dialog_YesNo, new[] { typeof(UIDialog), typeof(UI_YesNoDialog) } },
         { WindowTypes.Dialog_Ok, new[] { typeof(UIDialog), typeof(UI_OkDialog) } },
+        { WindowTypes.UseLuckyPickDialog, new[] { typeof(UIDialog), typeof(UI_UseLuckyPickDialog) } },
     };
 
     static GameObject mRoot;

@@ -1,17 +1,19 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Zallevex.JsonContractor;
 using Zallevex.Repository;
 
 /// <summary>
 /// Dialog of one egg: its name and incubation time. An egg not yet in an incubator lists the
-/// incubators the player holds, each an IncubatorData tile that starts the incubation when tapped.
+/// incubators the player holds, each an IncubatorData tile that starts the incubation when tapped;
+/// an incubating egg shows its incubator, whose tap breaks the egg open.
 /// </summary>
 public class UI_HeroEggIncubate_Dialog : MonoBehaviour
 {
-    // Incubator item ids; 38 is the limited one PlayerInfo.GetUsedLimitedIncubators counts.
-    private static readonly int[] IncubatorIds = { 37, 38 };
+    // Incubator item ids: 34 the one of the game data, 38 the limited one PlayerInfo.GetUsedLimitedIncubators counts.
+    private static readonly int[] IncubatorIds = { 34, 38 };
 
     [SerializeField] private Image eggIcon;
     [SerializeField] private Text eggName;
@@ -33,15 +35,9 @@ public class UI_HeroEggIncubate_Dialog : MonoBehaviour
         }
         mIncubators.Clear();
 
-        // An egg already incubating only shows its time left.
+        // An egg already incubating shows only its incubator, whose tap breaks the egg.
         bool incubating = egg.incubatorid > 0;
-        incubatorContent.gameObject.SetActive(!incubating);
-        if (incubating)
-        {
-            return;
-        }
-
-        foreach (int incubatorId in IncubatorIds)
+        foreach (int incubatorId in incubating ? new[] { egg.incubatorid } : IncubatorIds)
         {
             int stackcount = GameInfo.gPlayerInfo.GetItemCount(incubatorId);
             if (stackcount <= 0)
@@ -51,7 +47,7 @@ public class UI_HeroEggIncubate_Dialog : MonoBehaviour
             GameObject go = Instantiate(incubatorPrefab);
             go.transform.SetParent(incubatorContent, false);
             IncubatorData incubator = go.GetComponent<IncubatorData>();
-            incubator.InitIncubatorData(egg, eggIndex, incubatorId, stackcount, incubator.OnClickIncubate);
+            incubator.InitIncubatorData(egg, eggIndex, incubatorId, stackcount, incubating ? (UnityAction)incubator.OpenBreakEggDialog : incubator.OnClickIncubate);
             mIncubators.Add(go);
         }
     }

@@ -31,12 +31,10 @@ public class UI_HeroEggs : MonoBehaviour
         List<Egg> eggs = GameInfo.gPlayerInfo.eggs;
         for (int i = 0; i < eggs.Count; i++)
         {
-            Egg egg = eggs[i];
             int eggIndex = i;
-            int secondsLeft = SecondsLeft(egg);
             GameObject row = Instantiate(eggPrefab);
             row.transform.SetParent(eggContent, false);
-            row.GetComponent<HeroEggData>().Init(egg, secondsLeft, () => OpenIncubateDialog(egg, eggIndex, secondsLeft));
+            row.GetComponent<HeroEggData>().Init(eggs[i], SecondsLeft(eggs[i]), () => OnClicked_Egg(eggIndex));
             mRows.Add(row);
         }
         eggCountText.text = string.Format("{0}/9", eggs.Count);
@@ -58,11 +56,15 @@ public class UI_HeroEggs : MonoBehaviour
         return used;
     }
 
-    void OpenIncubateDialog(Egg egg, int eggIndex, int secondsLeft)
+    /// <summary>
+    /// The tap on an egg's row: opens the incubate dialog of that egg.
+    /// </summary>
+    public void OnClicked_Egg(int eggIndex)
     {
+        Egg egg = GameInfo.gPlayerInfo.eggs[eggIndex];
         UIManager.OpenDialog(WindowTypes.Dialog_HeroEggIncubate, (GameObject window) =>
         {
-            window.GetComponent<UI_HeroEggIncubate_Dialog>().InitEggData(egg, eggIndex, secondsLeft);
+            window.GetComponent<UI_HeroEggIncubate_Dialog>().InitEggData(egg, eggIndex, SecondsLeft(egg));
         });
     }
 

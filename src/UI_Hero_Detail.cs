@@ -51,6 +51,15 @@ public class UI_Hero_Detail : MonoBehaviour
     private Action mOnAction;
 
     /// <summary>
+    /// The editor and the cutscene call back into this window, as the prefab links them.
+    /// </summary>
+    void Awake()
+    {
+        EditNick.parent = this;
+        Evolve.HeroDetail = this;
+    }
+
+    /// <summary>
     /// bagIndex is the hero's index in the player's hero list, or the listing index for a trading
     /// hero; listIndex (its place in the list it was opened from, -1 for none) is not needed here.
     /// </summary>
@@ -153,10 +162,16 @@ public class UI_Hero_Detail : MonoBehaviour
     }
 
     /// <summary>
-    /// A name holding a vulgar word is refused before sending, as the avatar nickname is.
+    /// An empty name or one holding a vulgar word is refused before sending, as the avatar
+    /// nickname is.
     /// </summary>
     public void SubmitNickname(string nick)
     {
+        if (string.IsNullOrEmpty(nick))
+        {
+            UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_NickNameHasInvalidChar"));
+            return;
+        }
         var vulgar = VulgaritiesRepo.GetVulgarities(nick, false);
         if (!string.IsNullOrEmpty(vulgar))
         {

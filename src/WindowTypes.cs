@@ -48,4 +48,5 @@ public enum WindowTypes
     Dialog_TradingMessage,
     Dialog_YesNo,
     Dialog_Ok,
+    UseLuckyPickDialog,
 }

@@ -239,6 +239,13 @@ namespace UnityEngine
             // A reference back to a component being filled is the scene's own object, which the host sets.
             if (filling.Contains(ft) || (ft.IsArray && filling.Contains(ft.GetElementType()))) return null;
             if (IsSceneRef(ft)) return Placeholder(ft, name, owner);
+            if (ft == typeof(Sprite[]) || ft == typeof(List<Sprite>))
+            {
+                // The prefab's art: ten blank sprites, as an array of references gets ten placeholders.
+                var sprites = new List<Sprite>();
+                for (int i = 0; i < 10; i++) { Sprite sprite = Sprite.Create(null, new Rect(), Vector2.zero); sprite.name = name + " (" + i + ")"; sprites.Add(sprite); }
+                return ft.IsArray ? (object)sprites.ToArray() : sprites;
+            }
             if (ft.IsArray)
             {
                 Type et = ft.GetElementType();

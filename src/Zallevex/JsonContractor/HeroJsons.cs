@@ -377,6 +377,7 @@ namespace Zallevex.JsonContractor
         public int index;
         public int itemid;
         public int amount;
+        public HeroStats hero; // the hero that came out of the egg
     }
 
     public class ItemInfo
