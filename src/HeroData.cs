@@ -6,7 +6,7 @@ using Zallevex.JsonContractor;
 using Zallevex.Repository;
 
 /// <summary>
-/// One hero tile of the hero lists: icon, name, CP and HP. A tap runs the action handed to
+/// One hero tile of the hero lists: icon, name, CP and HP, and a badge on a hero new to the dex. A tap runs the action handed to
 /// InitHeroData, otherwise the list callback with the hero's bag index and this tile.
 /// </summary>
 public class HeroData : MonoBehaviour
@@ -19,6 +19,7 @@ public class HeroData : MonoBehaviour
     [SerializeField] private GameObject disabledMask;
     [SerializeField] private GameObject selectedMark;
     [SerializeField] private GameObject sellMark;
+    [SerializeField] private UI_Hero_New newBadge;
     public UI_ProgressBarC hpBar;
 
     private int mBagIndex = -1;
@@ -59,6 +60,7 @@ public class HeroData : MonoBehaviour
         icon.sprite = ClientUtils.LoadHeroIcon(hero.id);
         nameText.text = string.IsNullOrEmpty(hero.name) ? HeroRepo.GetHeroById(hero.id).localizedname : hero.name;
         cpText.text = hero.cp.ToString();
+        newBadge.gameObject.SetActive(hero.isNew);
         hpBar.Max = hero.hpMax;
         hpBar.Value = hero.hp;
         info.SetActive(true);

@@ -48,6 +48,8 @@ public class UI_HeroEggIncubate_Dialog : MonoBehaviour
             go.transform.SetParent(incubatorContent, false);
             IncubatorData incubator = go.GetComponent<IncubatorData>();
             incubator.InitIncubatorData(egg, eggIndex, incubatorId, stackcount, incubating ? (UnityAction)incubator.OpenBreakEggDialog : incubator.OnClickIncubate);
+            // The egg's own incubator is in use, yet its tap (breaking the egg) stays open.
+            incubator.clickButton.interactable |= incubating;
             mIncubators.Add(go);
         }
     }

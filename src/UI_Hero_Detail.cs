@@ -35,6 +35,7 @@ public class UI_Hero_Detail : MonoBehaviour
     [SerializeField] private Text EvolveCostText;
     [SerializeField] private UI_ProgressBarC HPBar;
     [SerializeField] private HeroRarityIcon RarityIcon;
+    [SerializeField] private UI_Hero_SFX_EX_SS_S RaritySFX;
     [SerializeField] private HeroAsyncModel HeroModel;
     [SerializeField] private HeroInteract HeroInteract;
     [SerializeField] private GameObject EditButtons;
@@ -99,6 +100,7 @@ public class UI_Hero_Detail : MonoBehaviour
         LevelText.text = mHero.lv.ToString();
         IVText.text = string.Format("{0}%", mHero.info.iv);
         RarityIcon.Setup(json.rarity);
+        RaritySFX.Setup(json.rarity);
         DustText.text = info.GetDust().ToString();
         CandyText.text = info.GetCandyCount(json.evolveitemid).ToString();
 

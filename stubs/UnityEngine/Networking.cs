@@ -158,7 +158,9 @@ namespace UnityEngine.Networking
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public long responseCode { get; private set; }
-        public bool isDone { get { return task != null && task.IsCompleted; } }
+        // As in Unity, a request is never done in the frame that sent it, however fast the answer.
+        int sentFrame;
+        public bool isDone { get { return task != null && task.IsCompleted && Time.frameCount > sentFrame; } }
         public bool isNetworkError { get { return isDone && networkError; } }
         public bool isHttpError { get { return isDone && !networkError && responseCode >= 400; } }
         public bool isError { get { return isNetworkError; } }
@@ -176,6 +178,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (task != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
+            sentFrame = Time.frameCount;
             task = Run();
             lock (Engine.webTasks) Engine.webTasks.Add(task);
             return new UnityWebRequestAsyncOperation { webRequest = this, doneWhen = () => isDone };

@@ -1,0 +1,211 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using StubServer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HeroTests
+    {
+        // Signed in as the seeded player, on the map, with the Heroes window open.
+        static GameRun InTheHeroes()
+        {
+            var game = new GameRun();
+            game.Do("Login.OnClickGuestLogin");
+            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+            game.Do("open Heroes");
+            return game;
+        }
+
+        static Player Player(GameRun game)
+        {
+            return game.Server.State.players[0];
+        }
+
+        static bool Shown(WindowTypes type)
+        {
+            return UIManager.GetWindowGameObject(type).activeSelf;
+        }
+
+        static string Message()
+        {
+            return UIManager.GetWindowGameObject(WindowTypes.Dialog_SystemMessage).GetComponent<UI_OkDialog>().Message.text;
+        }
+
+        static void RunUntilAnswered(GameRun game)
+        {
+            Assert.True(game.RunUntil(() => !GameRun.Find<UI_Hourglass>(), 5));
+        }
+
+        [Fact]
+        public void ARowOpensTheDetailAndARenameShowsInDetailAndList()
+        {
+            using (var game = InTheHeroes())
+            {
+                Assert.Contains("heroCountText [Text \"4/250\"]", game.Screen());
+                game.Do("HeroScrollView.OpenHeroDetail 0");
+                Assert.True(Shown(WindowTypes.HeroDetail));
+                Assert.Contains("CPText [Text \"107\"]", game.Screen());
+
+                game.Do("UI_Hero_Detail.OnClicked_EditNick");
+                game.Do("type InputField Foxy");
+                game.Do("UI_Hero_EditNick.OnClicked_Submit");
+                RunUntilAnswered(game);
+                Assert.Equal("Foxy", (string)Player(game).heros[0]["name"]);
+                Assert.Contains("NameText [Text \"Foxy\"]", game.Screen());
+                game.Do("UI_HeroToggle.OnClicked_Dex");
+                game.Do("UI_HeroToggle.OnClicked_Heroes");
+                Assert.Contains("nameText [Text \"Foxy\"]", game.Screen());
+            }
+        }
+
+        [Fact]
+        public void AnEmptyOrVulgarNicknameIsRefusedAndNotSent()
+        {
+            using (var game = InTheHeroes())
+            {
+                game.Do("HeroScrollView.OpenHeroDetail 0");
+                game.Do("UI_Hero_Detail.OnClicked_EditNick");
+                game.Do("type InputField 笨蛋");
+                game.Do("UI_Hero_EditNick.OnClicked_Submit");
+                Assert.Equal("含有不當字詞 [笨蛋]", Message());
+
+                game.Do("UI_Hero_Detail.OnClicked_EditNick");
+                GameRun.Find<UI_Hero_EditNick>().InputField.text = "";
+                game.Do("UI_Hero_EditNick.OnClicked_Submit");
+                Assert.Equal("暱稱含有無效字元。", Message());
+                game.RunUntil(() => false, 1);
+                Assert.Equal("", (string)Player(game).heros[0]["name"]);
+            }
+        }
+
+        [Fact]
+        public void PowerUpTakesDustAndCandyAndEvolveTurnsTheHeroIntoItsNextForm()
+        {
+            using (var game = InTheHeroes())
+            {
+                game.Do("HeroScrollView.OpenHeroDetail 0");
+                game.Do("UI_Hero_Detail.OnClicked_PowerUp");
+                Assert.Contains("DustCost [Text \"600\"]", game.Screen());
+                game.Do("UI_Hero_Dialog_PowerUp.OnClicked_PowerUp");
+                game.Do("UI_YesNoDialog.OnClickYes");
+                RunUntilAnswered(game);
+                Assert.Equal(11, (int)Player(game).heros[0]["lv"]);
+                Assert.Equal(2400, Player(game).Item(2));
+                Assert.Equal(24, Player(game).candies[0]);
+                Assert.Contains("LevelText [Text \"11\"]", game.Screen());
+                Assert.Contains("DustText [Text \"2400\"]", game.Screen());
+
+                // 24 candies are short of the 25 an evolution costs.
+                game.Do("UI_Hero_Detail.OnClicked_Evolve");
+                Assert.Equal("糖果不足。", Message());
+                lock (game.Server.State) Player(game).candies[0] = 25;
+                GameInfo.gPlayerInfo.UpdateCandy(1401, 25);
+                game.Do("UI_Hero_Detail.OnClicked_Evolve");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("NameText [Text \"炎狐\"]"), 10));
+                Assert.Equal(2, (int)Player(game).heros[0]["id"]);
+                Assert.Equal(2, Player(game).records.caught[2]);
+                Assert.Equal(2, GameInfo.gHeroDex.GetHeroDexEntry(2).caught);
+                Assert.Equal(1900, Player(game).Item(2));
+            }
+        }
+
+        [Fact]
+        public void PowerUpIsRefusedWhenTheDustIsShort()
+        {
+            using (var game = new GameRun())
+            {
+                Player(game).items[2] = 500;
+                game.Do("Login.OnClickGuestLogin");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+                game.Do("open Heroes");
+                game.Do("HeroScrollView.OpenHeroDetail 0");
+                game.Do("UI_Hero_Detail.OnClicked_PowerUp");
+                Assert.Contains("OkBtn [Button disabled]", game.Screen());
+
+                game.Do("UI_Hero_Dialog_PowerUp.OnClicked_PowerUp");
+                game.Do("UI_YesNoDialog.OnClickYes");
+                RunUntilAnswered(game);
+                Assert.Equal("請求失敗。", Message());
+                Assert.Equal(10, (int)Player(game).heros[0]["lv"]);
+                Assert.Equal(500, Player(game).Item(2));
+                Assert.Contains("LevelText [Text \"10\"]", game.Screen());
+            }
+        }
+
+        [Fact]
+        public void TheDexTabShowsEveryEntryAndAnEntryOpensItsDetail()
+        {
+            using (var game = InTheHeroes())
+            {
+                game.Do("UI_HeroToggle.OnClicked_Dex");
+                UI_HeroDexIcon[] icons = Object.FindObjectsOfType<UI_HeroDexIcon>();
+                Assert.Equal(GameInfo.gHeroDex.dic_entry.Count, icons.Length);
+                // Hero 17 is neither seen nor caught: a frame with no tap.
+                Assert.Equal(icons.Length - 1, icons.Count(i => i.transform.Find("iconbase").gameObject.activeSelf));
+
+                game.Do("UI_HeroDexIcon.Execute");
+                Assert.True(Shown(WindowTypes.HeroDexDetail));
+                string screen = game.Screen();
+                Assert.Contains("nameText [Text \"火狐\"]", screen);
+                Assert.Contains("seenText [Text \"3\"]", screen);
+                Assert.Contains("nameText [Text \"九尾炎狐\"]", screen);
+            }
+        }
+
+        [Fact]
+        public void AnIncubatingEggBrokenOpenGivesAHeroFromItsPool()
+        {
+            using (var game = InTheHeroes())
+            {
+                game.Do("UI_HeroToggle.OnClicked_Eggs");
+                game.Do("UI_HeroEggs.OnClicked_Egg 0");
+                game.Do("IncubatorData.OnClickIncubate");
+                RunUntilAnswered(game);
+                JToken egg = Player(game).extra["eggs"][0];
+                Assert.Equal(34, (int)egg["incubatorid"]);
+                Assert.Contains("timeText [Text \"00:30:00\"]", game.Screen());
+                game.RunUntil(() => false, 5);
+                Assert.Contains("timeText [Text \"00:29:5", game.Screen());
+
+                game.Do("IncubatorData.OpenBreakEggDialog");
+                game.Do("UI_YesNoDialog.OnClickYes");
+                RunUntilAnswered(game);
+                Assert.Empty(Player(game).extra["eggs"]);
+                Assert.Equal(0, Player(game).Item(36));
+                int hero = (int)Player(game).heros[4]["id"];
+                Assert.Contains(hero, new[] { 1, 4 });
+                Assert.Equal(5, GameInfo.gPlayerInfo.heros.Count);
+                Assert.Contains("heroName [Text \"" + (hero == 1 ? "火狐" : "水龜") + "\"]", game.Screen());
+
+                game.Do("UI_HeroToggle.OnClicked_Heroes");
+                Assert.Contains("heroCountText [Text \"5/250\"]", game.Screen());
+            }
+        }
+
+        [Fact]
+        public void ALuckyPickShowsItsContentsAndOpensIntoTheBag()
+        {
+            using (var game = InTheHeroes())
+            {
+                game.Do("open Items");
+                game.Do("UI_LuckyPick.OnClicked_View 10002");
+                Assert.Contains("longDescriptionText [Text \"內含：金幣500或初級火砲5個\"]", game.Screen());
+                int coins = GameInfo.gPlayerInfo.items[0], balls = GameInfo.gPlayerInfo.items[28];
+
+                game.Do("UI_LuckyPick.OnClicked_Use 10002");
+                game.Do("UI_UseLuckyPickDialog.OnClickOK");
+                Assert.True(game.RunUntil(() => Shown(WindowTypes.Dialog_Reward), 5));
+                Assert.Equal(0, Player(game).luckypicks[1]);
+                Assert.Equal(0, GameInfo.gPlayerInfo.GetLuckyPickCount(10002));
+                // One of group G1: 500 coins or 5 fire balls, in the bag on both sides.
+                bool coin = Player(game).Item(0) == 5500;
+                Assert.Equal(coin ? coins + 500 : coins, GameInfo.gPlayerInfo.items[0]);
+                Assert.Equal(coin ? balls : balls + 5, GameInfo.gPlayerInfo.items[28]);
+                string reward = game.Screen().Split("Dialog_Reward")[1];
+                Assert.Contains(coin ? "nameText [Text \"金幣\"]" : "nameText [Text \"初級火砲\"]", reward.Substring(0, reward.IndexOf("rewardPrefab\n")));
+            }
+        }
+    }
+}
