@@ -107,6 +107,11 @@ public class UI_Hero_Detail : MonoBehaviour
         bool canEvolve = !string.IsNullOrEmpty(json.evolvedheroid);
         EvolveButton.gameObject.SetActive(canEvolve);
         EvolveCostText.text = canEvolve ? json.evolveitemcount.ToString() : string.Empty;
+
+        // The hero list behind this window, when shown, shows the same hero.
+        UI_Heroes heroes = UIManager.GetWindowGameObject(WindowTypes.Heroes).GetComponentInChildren<UI_Heroes>();
+        if (heroes != null)
+            heroes.Refresh();
     }
 
     public void OnClicked_Action()

@@ -46,6 +46,14 @@ public class UI_Heroes : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// Rewrites the rows in place, e.g. after a hero was renamed or powered up in its detail.
+    /// </summary>
+    public void Refresh()
+    {
+        heroScrollView.Refresh(ToIndexHeroStats(GameInfo.gPlayerInfo.SortHeroBy(GameSettings.HeroSortSetting)));
+    }
+
     void Populate(List<IndexHeroStats> heroes)
     {
         PlayerInfo info = GameInfo.gPlayerInfo;
