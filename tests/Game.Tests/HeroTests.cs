@@ -176,6 +176,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEggThatHasHatchedIsNotBrokenOpen()
+        {
+            using (var game = InTheHeroes())
+            {
+                game.Do("UI_HeroToggle.OnClicked_Eggs");
+                game.Do("UI_HeroEggs.OnClicked_Egg 0");
+                game.Do("IncubatorData.OnClickIncubate");
+                RunUntilAnswered(game);
+                lock (game.Server.State) Player(game).extra["eggs"][0]["timestamp"] = ServerState.Now() - 1800000;
+                game.Do("IncubatorData.OpenBreakEggDialog");
+                game.Do("UI_YesNoDialog.OnClickYes");
+                RunUntilAnswered(game);
+                Assert.Equal("蛋已經孵化了。", Message());
+                Assert.Equal(1, Player(game).Item(36));
+                Assert.Single(Player(game).extra["eggs"]);
+            }
+        }
+
+        [Fact]
         public void ALuckyPickShowsItsContentsAndOpensIntoTheBag()
         {
             using (var game = InTheHeroes())
