@@ -6,8 +6,9 @@ using Zallevex.JsonContractor;
 using Zallevex.Repository;
 
 /// <summary>
-/// One hero tile of the hero lists: icon, name, CP and HP, and a badge on a hero new to the dex. A tap runs the action handed to
-/// InitHeroData, otherwise the list callback with the hero's bag index and this tile.
+/// One hero tile of the hero lists: icon, name, CP and HP, and a badge on a hero new to the dex.
+/// A tap runs the action handed to InitHeroData, otherwise the list callback with the hero's bag
+/// index and this tile.
 /// </summary>
 public class HeroData : MonoBehaviour
 {

@@ -12,7 +12,8 @@ using Zallevex.Repository;
 /// </summary>
 public class UI_HeroEggIncubate_Dialog : MonoBehaviour
 {
-    // Incubator item ids: 34 the one of the game data, 38 the limited one PlayerInfo.GetUsedLimitedIncubators counts.
+    // Incubator item ids: 34 that of the game data, 38 the limited one
+    // PlayerInfo.GetUsedLimitedIncubators counts.
     private static readonly int[] IncubatorIds = { 34, 38 };
 
     [SerializeField] private Image eggIcon;

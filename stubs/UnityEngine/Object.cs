@@ -246,8 +246,6 @@ namespace UnityEngine
                 for (int i = 0; i < 10; i++) { Sprite sprite = Sprite.Create(null, new Rect(), Vector2.zero); sprite.name = name + " (" + i + ")"; sprites.Add(sprite); }
                 return ft.IsArray ? (object)sprites.ToArray() : sprites;
             }
-            // The prefab's colours: ten, white.
-            if (ft == typeof(List<Color>)) return Enumerable.Repeat(Color.white, 10).ToList();
             if (ft.IsArray)
             {
                 Type et = ft.GetElementType();
