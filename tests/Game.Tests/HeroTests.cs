@@ -8,10 +8,11 @@ namespace Game.Tests
 {
     public class HeroTests
     {
-        // Signed in as the seeded player, on the map, with the Heroes window open.
-        static GameRun InTheHeroes()
+        // Signed in as the seeded player (changed first by seed), on the map, with the Heroes window open.
+        static GameRun InTheHeroes(System.Action<Player> seed = null)
         {
             var game = new GameRun();
+            seed?.Invoke(Player(game));
             game.Do("Login.OnClickGuestLogin");
             Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
             game.Do("open Heroes");
@@ -108,12 +109,8 @@ namespace Game.Tests
         [Fact]
         public void PowerUpIsRefusedWhenTheDustIsShort()
         {
-            using (var game = new GameRun())
+            using (var game = InTheHeroes(p => p.items[2] = 500))
             {
-                Player(game).items[2] = 500;
-                game.Do("Login.OnClickGuestLogin");
-                Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
-                game.Do("open Heroes");
                 game.Do("HeroScrollView.OpenHeroDetail 0");
                 game.Do("UI_Hero_Detail.OnClicked_PowerUp");
                 Assert.Contains("OkBtn [Button disabled]", game.Screen());
@@ -124,6 +121,26 @@ namespace Game.Tests
                 Assert.Equal("請求失敗。", Message());
                 Assert.Equal(10, (int)Player(game).heros[0]["lv"]);
                 Assert.Equal(500, Player(game).Item(2));
+            }
+        }
+
+        [Fact]
+        public void SpecialCandyPaysForAPowerUpWhenToggledOn()
+        {
+            using (var game = InTheHeroes(p => { p.candies[3] = 0; p.AddItem(1535, 5); }))
+            {
+                game.Do("HeroScrollView.OpenHeroDetail 2");
+                game.Do("UI_Hero_Detail.OnClicked_PowerUp");
+                Assert.Contains("OkBtn [Button disabled]", game.Screen());
+                GameRun.Find<UI_Hero_Dialog_PowerUp>().SpecialCandyToggle.isOn = true;
+                game.Do("UI_Hero_Dialog_PowerUp.ToggleUseSpecialCandy");
+                Assert.Contains("SpecialCandyCost [Text \"1\"]", game.Screen());
+                game.Do("UI_Hero_Dialog_PowerUp.OnClicked_PowerUp");
+                game.Do("UI_YesNoDialog.OnClickYes");
+                RunUntilAnswered(game);
+                Assert.Equal(9, (int)Player(game).heros[2]["lv"]);
+                Assert.Equal(4, Player(game).candies[1535 - 1401]);
+                Assert.Equal(4, GameInfo.gPlayerInfo.GetCandyCount(1535));
             }
         }
 
