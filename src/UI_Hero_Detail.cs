@@ -35,6 +35,7 @@ public class UI_Hero_Detail : MonoBehaviour
     [SerializeField] private Text EvolveCostText;
     [SerializeField] private UI_ProgressBarC HPBar;
     [SerializeField] private HeroRarityIcon RarityIcon;
+    [SerializeField] private UI_Hero_SFX_EX_SS_S RaritySFX;
     [SerializeField] private HeroAsyncModel HeroModel;
     [SerializeField] private HeroInteract HeroInteract;
     [SerializeField] private GameObject EditButtons;
@@ -49,6 +50,15 @@ public class UI_Hero_Detail : MonoBehaviour
     private int mBagIndex;
     private HeroStats mHero;
     private Action mOnAction;
+
+    /// <summary>
+    /// The editor and the cutscene call back into this window, as the prefab links them.
+    /// </summary>
+    void Awake()
+    {
+        EditNick.parent = this;
+        Evolve.HeroDetail = this;
+    }
 
     /// <summary>
     /// bagIndex is the hero's index in the player's hero list, or the listing index for a trading
@@ -90,12 +100,18 @@ public class UI_Hero_Detail : MonoBehaviour
         LevelText.text = mHero.lv.ToString();
         IVText.text = string.Format("{0}%", mHero.info.iv);
         RarityIcon.Setup(json.rarity);
+        RaritySFX.Setup(json.rarity);
         DustText.text = info.GetDust().ToString();
         CandyText.text = info.GetCandyCount(json.evolveitemid).ToString();
 
         bool canEvolve = !string.IsNullOrEmpty(json.evolvedheroid);
         EvolveButton.gameObject.SetActive(canEvolve);
         EvolveCostText.text = canEvolve ? json.evolveitemcount.ToString() : string.Empty;
+
+        // The hero list behind this window, when shown, shows the same hero.
+        UI_Heroes heroes = UIManager.GetWindowGameObject(WindowTypes.Heroes).GetComponentInChildren<UI_Heroes>();
+        if (heroes != null)
+            heroes.Refresh();
     }
 
     public void OnClicked_Action()
@@ -153,10 +169,16 @@ public class UI_Hero_Detail : MonoBehaviour
     }
 
     /// <summary>
-    /// A name holding a vulgar word is refused before sending, as the avatar nickname is.
+    /// An empty name or one holding a vulgar word is refused before sending, as the avatar
+    /// nickname is.
     /// </summary>
     public void SubmitNickname(string nick)
     {
+        if (string.IsNullOrEmpty(nick))
+        {
+            UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_NickNameHasInvalidChar"));
+            return;
+        }
         var vulgar = VulgaritiesRepo.GetVulgarities(nick, false);
         if (!string.IsNullOrEmpty(vulgar))
         {

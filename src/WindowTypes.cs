@@ -50,4 +50,5 @@ public enum WindowTypes
     Dialog_TradingMessage,
     Dialog_YesNo,
     Dialog_Ok,
+    UseLuckyPickDialog,
 }

@@ -239,6 +239,13 @@ namespace UnityEngine
             // A reference back to a component being filled is the scene's own object, which the host sets.
             if (filling.Contains(ft) || (ft.IsArray && filling.Contains(ft.GetElementType()))) return null;
             if (IsSceneRef(ft)) return Placeholder(ft, name, owner);
+            if (ft == typeof(Sprite[]) || ft == typeof(List<Sprite>))
+            {
+                // The prefab's art: ten blank sprites, as an array of references gets ten placeholders.
+                var sprites = new List<Sprite>();
+                for (int i = 0; i < 10; i++) { Sprite sprite = Sprite.Create(null, new Rect(), Vector2.zero); sprite.name = name + " (" + i + ")"; sprites.Add(sprite); }
+                return ft.IsArray ? (object)sprites.ToArray() : sprites;
+            }
             if (ft.IsArray)
             {
                 Type et = ft.GetElementType();
@@ -250,14 +257,7 @@ namespace UnityEngine
                 }
                 return Array.CreateInstance(et, 0);
             }
-            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                // A list of sprites is the prefab's art: ten blank ones, as an array of references gets.
-                var list = (System.Collections.IList)Activator.CreateInstance(ft);
-                if (ft.GetGenericArguments()[0] == typeof(Sprite))
-                    for (int i = 0; i < 10; i++) list.Add(new Sprite { name = name + " (" + i + ")" });
-                return list;
-            }
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
                 && (typeof(Events.UnityEventBase).IsAssignableFrom(ft) || (ft.IsSerializable && !(ft.Namespace ?? "").StartsWith("System")))
                 && ft.GetConstructor(Type.EmptyTypes) != null)
