@@ -21,8 +21,7 @@ namespace Game.Tests
         {
             var game = new GameRun();
             game.Server.Random = new Draw(draw);
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Hero w1")));
+            game.SignIn();
             game.Do("tap Hero w1");
             Assert.True(game.RunUntil(() => game.Screen().Contains("Text_HeroNameandCP")));
             return game;

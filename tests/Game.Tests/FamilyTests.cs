@@ -9,9 +9,7 @@ namespace Game.Tests
         // Signed in as the seeded player, the leader of family 3, with its family window open.
         static GameRun InTheFamily()
         {
-            var game = new GameRun();
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => GameRun.Find<ClientCombat>() != null));
+            var game = new GameRun().SignIn();
             game.Do("open Family");
             Assert.True(game.RunUntil(() => game.Screen().Contains("FamilyName [Text \"Jade Lotus\"]")));
             return game;

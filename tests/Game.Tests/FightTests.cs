@@ -12,10 +12,7 @@ namespace Game.Tests
         // Signed in as the seeded player, leader of family 3, with Dragon Gate's flags around.
         static GameRun OnTheMap()
         {
-            var game = new GameRun();
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Flag 7_2")));
-            return game;
+            return new GameRun().SignIn();
         }
 
         // The summon window as the family window hands it the family.

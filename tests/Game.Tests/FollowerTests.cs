@@ -11,9 +11,7 @@ namespace Game.Tests
         // Signed in as the seeded player, with the follower screen open on its first follower.
         static GameRun OnTheFollowerScreen(GameRun game = null)
         {
-            game = game ?? new GameRun();
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+            game = (game ?? new GameRun()).SignIn();
             game.Do("open Follower");
             Assert.True(game.RunUntil(() => Detail.FollowerAsyncModel.mModel != null, 5));
             return game;

@@ -40,6 +40,22 @@ namespace Game.Tests
             Engine.RunSeconds(1);
         }
 
+        /// <summary>
+        /// Signs in as the seeded player, standing where the GPS says when a position is given, and
+        /// runs until the map shows what is around it.
+        /// </summary>
+        public GameRun SignIn(float latitude = 0, float longitude = 0)
+        {
+            if (latitude != 0)
+            {
+                Engine.InputState.latitude = latitude;
+                Engine.InputState.longitude = longitude;
+            }
+            Do("Login.OnClickGuestLogin");
+            if (!RunUntil(() => Screen().Contains("Stop s"))) throw new TimeoutException("no map");
+            return this;
+        }
+
         /// <summary>A typed line of the example.</summary>
         public string Do(string line)
         {

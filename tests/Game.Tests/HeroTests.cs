@@ -13,8 +13,7 @@ namespace Game.Tests
         {
             var game = new GameRun();
             seed?.Invoke(Player(game));
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+            game.SignIn();
             game.Do("open Heroes");
             return game;
         }

@@ -10,10 +10,7 @@ namespace Game.Tests
         // Signed in as the seeded player, on the map with what is around it.
         static GameRun OnTheMap()
         {
-            var game = new GameRun();
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
-            return game;
+            return new GameRun().SignIn();
         }
 
         static GameObject Named(string name)

@@ -11,10 +11,7 @@ namespace Game.Tests
     {
         static GameRun OnTheMap()
         {
-            var game = new GameRun();
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => GameRun.Find<ClientCombat>() != null));
-            return game;
+            return new GameRun().SignIn();
         }
 
         // Signed in as a player that has no profile yet: the avatar screen.

@@ -8,13 +8,6 @@ namespace Game.Tests
 {
     public class RewardTests
     {
-        static GameRun SignIn(GameRun game)
-        {
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
-            return game;
-        }
-
         static string SystemMessage()
         {
             return UIManager.GetWindowGameObject(WindowTypes.Dialog_SystemMessage).GetComponent<UI_OkDialog>().Message.text;
@@ -26,7 +19,7 @@ namespace Game.Tests
             using (var game = new GameRun())
             {
                 game.Server.State.FindPlayer(1).extra["signgroup"]["last"] = "";
-                SignIn(game);
+                game.SignIn();
                 UI_DailyLogin window = GameRun.Find<UI_DailyLogin>();
                 Assert.NotNull(window);
                 Assert.Equal("金幣\nx300", window.currentDayLootCountText.text);
@@ -45,7 +38,7 @@ namespace Game.Tests
         [Fact]
         public void MailIsCollectedOnceAndItsIconGoes()
         {
-            using (var game = SignIn(new GameRun()))
+            using (var game = new GameRun().SignIn())
             {
                 game.Do("UIHud.OnClickMail");
                 Assert.True(game.RunUntil(() => GameRun.Find<UI_Mail_Detail>() != null));
@@ -67,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void AchievementsShowProgressAndOnlyAFinishedCollectionIsClaimedOnce()
         {
-            using (var game = SignIn(new GameRun()))
+            using (var game = new GameRun().SignIn())
             {
                 game.Do("open AchievementCommon");
                 Assert.Contains("[Text \"捕捉達人\\n捕捉武將\\n12 / 50\"]", game.Screen());

@@ -10,11 +10,7 @@ namespace Game.Tests
         // Signed in as the seeded player, standing at stop s1, with its window open after the visit.
         static GameRun AtStopS1()
         {
-            var game = new GameRun();
-            Engine.InputState.latitude = 25.0335f;
-            Engine.InputState.longitude = 121.5650f;
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
+            var game = new GameRun().SignIn(25.0335f, 121.5650f);
             game.Do("tap Stop s1");
             Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Dialog_Reward).activeSelf, 5));
             return game;
@@ -31,9 +27,7 @@ namespace Game.Tests
 
         static GameRun InTheShop()
         {
-            var game = new GameRun();
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => GameRun.Find<ClientCombat>() != null));
+            var game = new GameRun().SignIn();
             game.Do("open Shop");
             Assert.True(game.RunUntil(() => GameRun.Find<UI_ShopItemData>() != null, 5));
             return game;

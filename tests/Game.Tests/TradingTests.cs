@@ -13,12 +13,7 @@ namespace Game.Tests
         // Signed in as the seeded player, on the map.
         static GameRun OnTheMap()
         {
-            var game = new GameRun();
-            Engine.InputState.latitude = 25.0327f;
-            Engine.InputState.longitude = 121.5644f;
-            game.Do("Login.OnClickGuestLogin");
-            Assert.True(game.RunUntil(() => game.Screen().Contains("Gym 101")));
-            return game;
+            return new GameRun().SignIn(25.0327f, 121.5644f);
         }
 
         // Standing at gym 101, with the gym's window open.
