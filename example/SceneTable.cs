@@ -90,14 +90,28 @@ namespace Example
         }
 
         /// <summary>
+        /// What the window prefabs hold beyond their components' blank fields.
+        /// </summary>
+        static void PrefabLinks(WindowTypes type, GameObject window)
+        {
+            switch (type)
+            {
+                case WindowTypes.HeroCatch: CatchWindow(window); break;
+                case WindowTypes.HeroStop: StopWindow(window); break;
+                case WindowTypes.Shop: window.transform.Find("TopupRewardDialog").gameObject.SetActive(false); break;
+                case WindowTypes.AchievementCommon: AchievementWindow(window); break;
+                case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
+            }
+        }
+
+        /// <summary>
         /// The catch window's prefab: its 3-D scene under coreGameObject (the hunter with the camera
         /// and the launcher, the monster, the dummy its capture clip moves, the director, the catch
         /// effect); the camera is the AR view; the hunter's radar watches the monster; the monster's
         /// result effects by name; the wheel's drag area turns the wheel.
         /// </summary>
-        static void PrefabLinks(WindowTypes type, GameObject window)
+        static void CatchWindow(GameObject window)
         {
-            if (type != WindowTypes.HeroCatch) return;
             CatchCore core = window.GetComponent<CatchCore>();
             MonsterController monster = core.monsterController;
             Transform scene = core.coreGameObject.transform;
@@ -114,6 +128,49 @@ namespace Example
             // The reward and boss panels are hidden until a catch or a fight shows them.
             core.heroRewardWindow.gameObject.SetActive(false);
             core.worldbossFightWindow.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// The stop window's big map and lure parts start hidden; a chat row holds its name and text.
+        /// </summary>
+        static void StopWindow(GameObject window)
+        {
+            foreach (string part in new[] { "Big", "LureObjAnimator", "LureOnObj" })
+                window.transform.Find(part).gameObject.SetActive(false);
+            Transform row = window.transform.Find("ChatMessageObj");
+            foreach (string part in new[] { "PlayerName", "TextMessage" })
+            {
+                GameObject text = new GameObject(part);
+                text.transform.SetParent(row, false);
+                text.AddComponent<Text>();
+            }
+        }
+
+        /// <summary>
+        /// The achievement tab starts on, and each tab's list sits in its scroll view.
+        /// </summary>
+        static void AchievementWindow(GameObject window)
+        {
+            UI_AchievementCommon achievements = window.GetComponent<UI_AchievementCommon>();
+            achievements.achToggle.isOn = true;
+            achievements.uiAchievement.transform.SetParent(achievements.achScrollView.transform, false);
+            achievements.uiCollection.transform.SetParent(achievements.collectScrollView.transform, false);
+        }
+
+        /// <summary>
+        /// The daily login grid holds its seven days and the accumulated-days slot.
+        /// </summary>
+        static void DailyLoginWindow(GameObject window)
+        {
+            UI_DailyLogin dailyLogin = window.GetComponent<UI_DailyLogin>();
+            for (int i = 0; i < 7; i++)
+            {
+                GameObject day = new GameObject("rewardIcons (" + i + ")");
+                day.transform.SetParent(window.transform, false);
+                day.AddComponent<DailyLoginRewardData>();
+                dailyLogin.rewardIcons.Add(day);
+            }
+            dailyLogin.accumulatedDayRewardIcon.AddComponent<DailyLoginRewardData>().rewardType = (DailyLoginRewardType)1;
         }
 
         static readonly List<GameObject> loaded = new List<GameObject>();

@@ -66,55 +66,9 @@ public static class UIManager
     };
 
     /// <summary>
-    /// What the prefabs set beyond their components' defaults: the achievement tab starts on and each
-    /// tab's list sits in its scroll view; the daily login grid holds its seven days and the
-    /// accumulated-days slot.
-    /// </summary>
-    static readonly Dictionary<WindowTypes, Action<GameObject>> PrefabStates = new Dictionary<WindowTypes, Action<GameObject>>
-    {
-        { WindowTypes.AchievementCommon, window =>
-            {
-                UI_AchievementCommon achievements = window.GetComponent<UI_AchievementCommon>();
-                achievements.achToggle.isOn = true;
-                achievements.uiAchievement.transform.SetParent(achievements.achScrollView.transform, false);
-                achievements.uiCollection.transform.SetParent(achievements.collectScrollView.transform, false);
-            }
-        },
-        { WindowTypes.DailyLogin, window =>
-            {
-                UI_DailyLogin dailyLogin = window.GetComponent<UI_DailyLogin>();
-                for (int i = 0; i < 7; i++)
-                {
-                    GameObject day = new GameObject("rewardIcons (" + i + ")");
-                    day.transform.SetParent(window.transform, false);
-                    day.AddComponent<DailyLoginRewardData>();
-                    dailyLogin.rewardIcons.Add(day);
-                }
-                dailyLogin.accumulatedDayRewardIcon.AddComponent<DailyLoginRewardData>().rewardType = (DailyLoginRewardType)1;
-            }
-        },
-    };
-
-    /// <summary>
-    /// Parts that a window prefab holds hidden until the window shows them.
-    /// </summary>
-    static readonly Dictionary<WindowTypes, string[]> HiddenParts = new Dictionary<WindowTypes, string[]>
-    {
-        { WindowTypes.HeroStop, new[] { "Big", "LureObjAnimator", "LureOnObj" } },
-        { WindowTypes.Shop, new[] { "TopupRewardDialog" } },
-    };
-
-    /// <summary>
-    /// Texts that parts of a window prefab hold under these names, where its code finds them.
-    /// </summary>
-    static readonly Dictionary<WindowTypes, string[]> TextParts = new Dictionary<WindowTypes, string[]>
-    {
-        { WindowTypes.HeroStop, new[] { "ChatMessageObj/PlayerName", "ChatMessageObj/TextMessage" } },
-    };
-
-    /// <summary>
-    /// The links inside a prefab that blank placeholders cannot give (two parts that are one
-    /// object, a part's reference to another); the host sets them as Unity loads the prefab.
+    /// What a prefab holds that blank placeholders cannot give (two parts that are one object, a
+    /// part's reference to another, parts it keeps hidden); the host sets it as Unity loads the
+    /// prefab.
     /// </summary>
     public static Action<WindowTypes, GameObject> PrefabLinks;
 
@@ -272,30 +226,6 @@ public static class UIManager
         foreach (Type component in WindowComponents[type])
         {
             window.AddComponent(component);
-        }
-        Action<GameObject> prefabState;
-        if (PrefabStates.TryGetValue(type, out prefabState))
-        {
-            prefabState(window);
-        }
-        string[] parts;
-        if (TextParts.TryGetValue(type, out parts))
-        {
-            foreach (string part in parts)
-            {
-                int slash = part.LastIndexOf('/');
-                GameObject text = new GameObject(part.Substring(slash + 1));
-                text.transform.SetParent(window.transform.Find(part.Substring(0, slash)), false);
-                text.AddComponent<UnityEngine.UI.Text>();
-            }
-        }
-        string[] hidden;
-        if (HiddenParts.TryGetValue(type, out hidden))
-        {
-            foreach (string part in hidden)
-            {
-                window.transform.Find(part).gameObject.SetActive(false);
-            }
         }
         if (PrefabLinks != null)
         {
