@@ -19,6 +19,7 @@ namespace Example
             Engine.Scenes["Customisation"] = Customisation;
             Engine.Scenes["Map"] = Map;
             UIManager.PrefabLinks = PrefabLinks;
+            Engine.ClipPlayed = ClipPlayed;
         }
 
         /// <summary>Loads the first scene and runs its first frame.</summary>
@@ -90,6 +91,16 @@ namespace Example
         }
 
         /// <summary>
+        /// The clips whose end hides their object, where the game waits for that: the summon
+        /// window's close before the fight and its team dialog's exit.
+        /// </summary>
+        static void ClipPlayed(Animator animator, string state)
+        {
+            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide")
+                animator.gameObject.SetActive(false);
+        }
+
+        /// <summary>
         /// What the window prefabs hold beyond their components' blank fields.
         /// </summary>
         static void PrefabLinks(WindowTypes type, GameObject window)
@@ -101,6 +112,7 @@ namespace Example
                 case WindowTypes.Shop: window.transform.Find("TopupRewardDialog").gameObject.SetActive(false); break;
                 case WindowTypes.AchievementCommon: AchievementWindow(window); break;
                 case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
+                case WindowTypes.FamilyCandy: CandyWindow(window); break;
             }
         }
 
@@ -155,6 +167,17 @@ namespace Example
             achievements.achToggle.isOn = true;
             achievements.uiAchievement.transform.SetParent(achievements.achScrollView.transform, false);
             achievements.uiCollection.transform.SetParent(achievements.collectScrollView.transform, false);
+        }
+
+        /// <summary>
+        /// The candy bag starts hidden, and its close button hides it.
+        /// </summary>
+        static void CandyWindow(GameObject window)
+        {
+            UI_FamilyCandy candy = window.GetComponent<UI_FamilyCandy>();
+            GameObject bag = (GameObject)Field(candy, "FakeDialog_CandyBag");
+            bag.SetActive(false);
+            ((Button)Field(candy, "closeBtn")).onClick.AddListener(() => bag.SetActive(false));
         }
 
         /// <summary>

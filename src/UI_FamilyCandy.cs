@@ -53,13 +53,6 @@ public class UI_FamilyCandy : BaseWindowBehaviour {
     Family_Candy selfData;
     GameTimer refreshIntervalTimer;
 
-    // As the prefab holds it: the candy bag starts hidden and its hidden close button hides it.
-    void Awake()
-    {
-        FakeDialog_CandyBag.SetActive(false);
-        closeBtn.onClick.AddListener(() => FakeDialog_CandyBag.SetActive(false));
-    }
-
     public override void OnOpenWindow () {
 
         StartCoroutine(RefreshTradeList());

@@ -387,7 +387,6 @@ public class UI_Summon : BaseWindowBehaviour
         }
 
         TeamDialog.GetComponent<Animator>().Play("TeamSettingGoHide");
-        TeamDialog.SetActive(false);
 
         UIManager.StartHourglass(10f, false, null, true);
         Dictionary<string, string> parameters = new Dictionary<string, string>();
@@ -411,8 +410,6 @@ public class UI_Summon : BaseWindowBehaviour
             // The fight itself starts in OnDisable once this close animation deactivates the
             // window, using mHeroListFight and mBossInfo.
             this.GetComponent<Animator>().Play("UI_Close_Fight_SummonBoss");
-            // The clip ends by hiding the window; no clips play here, so it is hidden at once.
-            gameObject.SetActive(false);
         }
         else // result fail
         {
