@@ -83,7 +83,6 @@ namespace Example
             saver.AddComponent<CanvasGroup>();
             saver.AddComponent<BatterySaver>();
             Root("HUD").AddComponent<UIHud>();
-            Root("HUD_WBCatchTimer").AddComponent<HUD_WBCatchTimer>();
             // Not public in the game's assembly; the scene names it all the same.
             Root("ViewportAmbientLightSetter").AddComponent(typeof(global::Login).Assembly.GetType("ViewportAmbientLightSetter"));
             Activate();
@@ -93,10 +92,18 @@ namespace Example
         /// The catch window's prefab: its 3-D scene under coreGameObject (the hunter with the camera
         /// and the launcher, the monster, the dummy its capture clip moves, the director, the catch
         /// effect); the camera is the AR view; the hunter's radar watches the monster; the monster's
-        /// result effects by name; the wheel's drag area turns the wheel.
+        /// result effects by name; the wheel's drag area turns the wheel; the boss fight's parts sit in
+        /// its HUD and dialogs. The world boss window's dialogs and fight effect are hidden until its
+        /// buttons show them.
         /// </summary>
         static void PrefabLinks(WindowTypes type, GameObject window)
         {
+            if (type == WindowTypes.WorldBoss)
+            {
+                foreach (string part in new[] { "RewardDialog", "LeaderboardDialog", "TimetableDialog", "MapDialog", "GameObject_Fight_DEFAULTOFF" })
+                    ((GameObject)Field(window.GetComponent<UI_WorldBoss>(), part)).SetActive(false);
+                return;
+            }
             if (type != WindowTypes.HeroCatch) return;
             CatchCore core = window.GetComponent<CatchCore>();
             MonsterController monster = core.monsterController;
@@ -111,6 +118,21 @@ namespace Example
             foreach (string effect in new[] { "monster_flee_1", "monster_flee_2", "kimotiii_effect_S", "kimotiii_effect_M", "kimotiii_effect_L", "get_hero_n", "get_hero_s", "get_hero_ss" })
                 monster.effectSystem.effectList.Add(Resources.Load<GameObject>("Effects_hero_prefab/" + effect));
             Wire(core.radialShortcut.gameObject.AddComponent<ShortcutInput>(), "shortcut", core.radialShortcut);
+            // The boss fight's parts: its HUD, the hero's death dialog, the results and the leaderboard.
+            WorldBossFightWindow fight = core.worldbossFightWindow;
+            foreach (Component part in new Component[] { fight.Text_BossName, fight.ProgressBarFill_BossHpBar, fight.ProgressBarFill_BossMPBar,
+                fight.Fullbar_FightTime, fight.Image_BossHpBarTop, fight.Image_BossHpBarBottom, fight.Text_BarValue, fight.Text_TotalDamage,
+                fight.ComboTextGameObject.transform, fight.Button_Skill, fight.Text_HeroName, fight.ProgressBarFill_HeroHP, fight.ProgressBarFill_HeroMP })
+                part.transform.SetParent(fight.GameObject_root_WorldBoss.transform, false);
+            fight.Text_ComboTextValue.transform.SetParent(fight.ComboTextGameObject.transform, false);
+            foreach (Component part in new Component[] { fight.PotionNotEnough.transform, fight.Button_Resurrection, fight.Text26_UseResurrectionItem, fight.Text_LeaveFightReciprocal })
+                part.transform.SetParent(fight.FakeDialog_HeroDeath.transform, false);
+            fight.PotionNotEnough.SetActive(false);
+            foreach (Component part in new Component[] { fight.WinImage, fight.Text26WinResultsText, fight.Text_ExcellentHitValue, fight.Text_NiceHitValue,
+                fight.Text_GoodHitValue, fight.Text_TopComboValue, fight.Text_TotalDamageValue, fight.rankLabelGameObject.transform, fight.Text_RankValue })
+                part.transform.SetParent(fight.FakeDialog_Win.transform, false);
+            fight.leaderboardContent.SetParent(fight.FakeDialog_LeaderBoard_DEFAULTOFF.transform, false);
+            fight.leaderboardSelfContent.SetParent(fight.FakeDialog_LeaderBoard_DEFAULTOFF.transform, false);
             // The reward and boss panels are hidden until a catch or a fight shows them.
             core.heroRewardWindow.gameObject.SetActive(false);
             core.worldbossFightWindow.gameObject.SetActive(false);

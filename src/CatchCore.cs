@@ -522,10 +522,15 @@ public class CatchCore : MonoBehaviour
 
     void SendDamage()
     {
+        StartCoroutine(DamageReport());
+    }
+
+    IEnumerator DamageReport()
+    {
         Dictionary<string, string> param = BossParams();
         param.Add("damage", unsentDamage.ToString());
         unsentDamage = 0;
-        StartCoroutine(NetworkHandler.SendWebRequest("worldboss/update", param, OnBattleUpdateCB));
+        return NetworkHandler.SendWebRequest("worldboss/update", param, OnBattleUpdateCB);
     }
 
     void OnBattleUpdateCB(object res)
@@ -591,8 +596,13 @@ public class CatchCore : MonoBehaviour
     void EndBossFight()
     {
         gameControl.SetActive(false);
-        SendDamage();
-        StartCoroutine(NetworkHandler.SendWebRequest("worldboss/getdamagelist", BossParams(), OnDamageListCB));
+        StartCoroutine(LastReport());
+    }
+
+    IEnumerator LastReport()
+    {
+        yield return StartCoroutine(DamageReport());
+        yield return StartCoroutine(NetworkHandler.SendWebRequest("worldboss/getdamagelist", BossParams(), OnDamageListCB));
     }
 
     void OnDamageListCB(object res)
@@ -612,6 +622,20 @@ public class CatchCore : MonoBehaviour
 
         worldbossFightWindow.ShowTranscripts(excellentCount, niceCount, goodCount, maxCombo, rank, list.real_selfdmg, localDamage, worldbossdead);
         worldbossFightWindow.InitLeaderBoard(list, rank, localDamage);
+        if (CanCatchWorldBoss())
+            StartCoroutine(NetworkHandler.SendWebRequest("users/userinfo", OnCatchChanceCB));
+    }
+
+    /// <summary>
+    /// The catch chance of the fallen boss comes in the player's info; the map's HUD counts it down.
+    /// </summary>
+    void OnCatchChanceCB(object res)
+    {
+        PlayerInfo info = ((JObject)res).ToObject<PlayerInfo>();
+        GameInfo.gPlayerInfo.wbunitid = info.wbunitid;
+        GameInfo.gPlayerInfo.wbcatchtimestamp = info.wbcatchtimestamp;
+        UIManager.UIHud.WBCatchTimer.StartTimer();
+        UIManager.UIHud.WBCatchTimer.gameObject.SetActive(true);
     }
 
     /// <summary>

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using Zallevex.JsonContractor;
 
 /// <summary>
-/// The map HUD: sightings bar, daily quest button, buff timers, mail button and the player's
-/// portrait. It registers itself as UIManager.UIHud when it wakes; a local player that entered
+/// The map HUD: sightings bar, daily quest button, buff timers, the world boss catch timer, mail
+/// button and the player's portrait. It registers itself as UIManager.UIHud when it wakes; a local player that entered
 /// the game before it gets its buffs, news and mail set up then.
 /// </summary>
 [RequireComponent(typeof(Canvas))]
@@ -15,6 +15,7 @@ public class UIHud : MonoBehaviour
     public TimerHUD IncenseHUD;
     public TimerHUD LuckyEggHUD;
     public TimerHUD SelfStopHUD;
+    public HUD_WBCatchTimer WBCatchTimer;
     public GameObject Mail;
 
     public Text Nickname;

@@ -57,14 +57,14 @@ public class UI_WorldBossTimeTableDialog : MonoBehaviour
         {
             foreach (WorldBossPosJson position in positions)
             {
-                // latlong is "lng,lat", read as WorldBossRepo reads it.
+                // latlong is "lat,lng", read as WorldBossRepo's nearest search reads it.
                 string[] val = position.latlong.Split(',');
                 if (val.Length != 2)
                 {
                     continue;
                 }
-                float lng = float.Parse(val[0]);
-                float lat = float.Parse(val[1]);
+                float lat = float.Parse(val[0]);
+                float lng = float.Parse(val[1]);
 
                 GameObject gameobj = Instantiate(PositionData);
                 gameobj.transform.SetParent(PositionContent, false);

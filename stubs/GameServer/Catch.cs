@@ -1,5 +1,5 @@
-// Stand-in for the game's servers: catching a wild hero (hero/meet, hero/hit) and the catch item
-// (item/use), as CatchCore sends and reads them. Rates, stats and item kinds come from the game
+// Stand-in for the game's servers: catching a wild hero or the world boss's (hero/meet, hero/hit)
+// and the catch item (item/use), as CatchCore sends and reads them. Rates, stats and item kinds come from the game
 // data (gamedata.json beside the program, the client's own).
 using System;
 using System.Collections.Generic;
@@ -61,13 +61,28 @@ namespace StubServer
         }
 
         /// <summary>
+        /// The wild hero of this unit, or the world boss's hero while the player's catch chance of its
+        /// unit (wbunitid) lasts.
+        /// </summary>
+        WildHero FindWild(Player player, string unitid)
+        {
+            WorldBossSite boss = State.worldbosses.Find(w => w.unitid == unitid);
+            if (boss != null && player.extra.ContainsKey("wbunitid") && (string)player.extra["wbunitid"] == unitid &&
+                (long)player.extra["wbcatchtimestamp"] > ServerState.Now())
+            {
+                return new WildHero() { unitId = unitid, id = boss.bossid, lat = boss.lat, lng = boss.lng };
+            }
+            return State.heroes.Find(h => h.unitId == unitid);
+        }
+
+        /// <summary>
         /// MeetHeroResult of a wild hero within sight of the player: its id, level and CP. Its level
         /// (1 to the player's) and stats are drawn when it is first met and kept until it is caught.
         /// </summary>
         JObject MeetHero(Request req)
         {
             Player player = req.Player;
-            WildHero wild = State.heroes.Find(h => h.unitId == req["unitid"]);
+            WildHero wild = FindWild(player, req["unitid"]);
             if (wild == null || Distance(player.lat, player.lng, wild.lat, wild.lng) > SightRange)
             {
                 return Result(0);
@@ -98,7 +113,7 @@ namespace StubServer
             int itemid = req.Int("itemid");
             string unitid = req["unitid"];
             JToken item = Row("Item", itemid);
-            WildHero wild = State.heroes.Find(h => h.unitId == unitid);
+            WildHero wild = FindWild(player, unitid);
             JObject hero;
             JObject answer;
             if (wild == null || !mMetHeroes.TryGetValue(unitid, out hero) || item == null || (int)item["3"] != ItemTypeBall || player.Item(itemid) <= 0)
@@ -111,6 +126,8 @@ namespace StubServer
                 if (Random.NextDouble() < CatchRate(player, hero, itemid))
                 {
                     State.heroes.Remove(wild);
+                    player.extra.Remove("wbunitid");
+                    player.extra.Remove("wbcatchtimestamp");
                     mMetHeroes.Remove(unitid);
                     hero["ts"] = ServerState.Now();
                     player.heros.Add(hero);
@@ -196,7 +213,7 @@ namespace StubServer
             hero["id"] = id;
             hero["lv"] = lv;
             hero["info"] = new JObject(new JProperty("sta", sta), new JProperty("atk", atk), new JProperty("def", def));
-            hero["hp"] = Math.Max(10, (int)Math.Floor(((int)data["15"] + sta) * CpMultiplier(lv)));
+            hero["hp"] = MaxHp(hero);
             hero["sk"] = new JObject(new JProperty("bsid", int.Parse(basic[Random.Next(basic.Length)])),
                 new JProperty("spid", int.Parse(special[Random.Next(special.Length)])));
             hero["ts"] = 0;
@@ -206,6 +223,15 @@ namespace StubServer
             hero["mf"] = "0";
             hero["flag"] = 0;
             return hero;
+        }
+
+        /// <summary>
+        /// Full hp as the client counts it (HeroRepo.CalculateHeroMaxHP).
+        /// </summary>
+        static int MaxHp(JObject hero)
+        {
+            int sta = (int)Row("Monster", (int)hero["id"])["15"] + (int)hero["info"]["sta"];
+            return Math.Max(10, (int)Math.Floor(sta * CpMultiplier((int)hero["lv"])));
         }
 
         /// <summary>

@@ -83,7 +83,8 @@ namespace StubServer
             {
                 if (Distance(lat, lng, w.lat, w.lng) <= SightRange)
                 {
-                    worldbosses.Add(JObject.FromObject(w));
+                    worldbosses.Add(new JObject(new JProperty("unitid", w.unitid), new JProperty("bossid", w.bossid),
+                        new JProperty("lat", w.lat), new JProperty("lng", w.lng)));
                 }
             }
 
