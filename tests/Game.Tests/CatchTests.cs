@@ -9,7 +9,7 @@ namespace Game.Tests
     public class CatchTests
     {
         // The server's draws all give this value: 0 catches at the first hit, 0.99 never.
-        sealed class Draw : System.Random
+        internal sealed class Draw : System.Random
         {
             readonly double value;
             public Draw(double value) { this.value = value; }

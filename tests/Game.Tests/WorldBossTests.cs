@@ -6,14 +6,6 @@ namespace Game.Tests
 {
     public class WorldBossTests
     {
-        // The server's draws all give this value: 0 catches at the first hit.
-        sealed class Draw : System.Random
-        {
-            readonly double value;
-            public Draw(double value) { this.value = value; }
-            protected override double Sample() { return value; }
-        }
-
         // Signed in as the seeded player, the boss window's fight view open near wb1.
         static GameRun AtTheBossWindow()
         {
@@ -126,7 +118,7 @@ namespace Game.Tests
         static GameRun WithACatchChance(long left)
         {
             var game = new GameRun();
-            game.Server.Random = new Draw(0);
+            game.Server.Random = new CatchTests.Draw(0);
             Player player = game.Server.State.FindPlayer(1);
             player.extra["wbunitid"] = "wb1";
             player.extra["wbcatchtimestamp"] = ServerState.Now() + left;
