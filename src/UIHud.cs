@@ -4,8 +4,8 @@ using Zallevex.JsonContractor;
 
 /// <summary>
 /// The map HUD: sightings bar, daily quest button, buff timers, the world boss catch timer, mail
-/// button and the player's portrait. It registers itself as UIManager.UIHud when it wakes; a local player that entered
-/// the game before it gets its buffs, news and mail set up then.
+/// button and the player's portrait. It registers itself as UIManager.UIHud when it wakes; a local
+/// player that entered the game before it gets its buffs, news and mail set up then.
 /// </summary>
 [RequireComponent(typeof(Canvas))]
 public class UIHud : MonoBehaviour

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: catching a wild hero or the world boss's (hero/meet, hero/hit)
-// and the catch item (item/use), as CatchCore sends and reads them. Rates, stats and item kinds come from the game
-// data (gamedata.json beside the program, the client's own).
+// and the catch item (item/use), as CatchCore sends and reads them. Rates, stats and item kinds
+// come from the game data (gamedata.json beside the program, the client's own).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -26,7 +26,7 @@ namespace StubServer
         const int ItemTypePotion = 2;
 
         /// <summary>
-        /// The boss of the schedule (WorldBoss id) at the position (its enterid), or null.
+        /// The boss of the schedule (its scheduleid) at the position (its enterid), or null.
         /// </summary>
         WorldBossSite BossSite(Request req, out JToken schedule)
         {

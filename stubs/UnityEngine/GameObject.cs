@@ -109,11 +109,12 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType)
         {
-            if (activeInHierarchy && !isPlaceholder) lock (codeAdded) codeAdded.Add(componentType);
+            if (activeInHierarchy && !isPlaceholder && componentType != typeof(RectTransform)) lock (codeAdded) codeAdded.Add(componentType);
             return AddComponentInternal(componentType, true);
         }
 
-        // Types that code adds to live objects itself: a prefab does not hold them.
+        // Types that code adds to live objects itself: a prefab does not hold them. A RectTransform
+        // is every UI object's transform, so code adding one to its own object does not count.
         static readonly HashSet<Type> codeAdded = new HashSet<Type>();
 
         internal Component AddComponentInternal(Type type, bool fill)
