@@ -312,6 +312,9 @@ namespace StubServer
         }
     }
 
+    /// <summary>
+    /// A player's damage to a family or world boss, as WorldBossDamage.
+    /// </summary>
     public sealed class BossDamage
     {
         public int uid;
