@@ -4,7 +4,6 @@
 // data (gamedata.json, copied beside the program).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
