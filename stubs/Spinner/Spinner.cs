@@ -52,13 +52,15 @@ namespace UIWidgets
             get { return _value; }
             set
             {
+                // The value it holds changes nothing; the field shows the value kept.
+                if (value == _value) return;
                 int v = value < _min ? _min : value > _max ? _max : value;
                 if (v != _value)
                 {
                     _value = v;
-                    text = _value.ToString();
                     onValueChangeInt.Invoke(_value);
                 }
+                text = _value.ToString();
             }
         }
 

@@ -156,6 +156,8 @@ namespace Game.Tests
                 game.Do("UI_Follower_Detail.OnClicked_Feed");
                 game.Do("type Spinner 9");
                 Assert.Equal(5, GameRun.Find<UI_Follower_Feed>().Spinner.Value);
+                game.Do("type Spinner 7");
+                Assert.Contains("Spinner [InputField \"5\"]", game.Screen());
                 game.Do("UI_Follower_Feed.OnClicked_Cancel");
                 game.Do("UI_Follower_Detail.UseExpItem 9");
                 Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Dialog_SystemMessage).activeSelf, 3));

@@ -108,9 +108,14 @@ namespace Game.Tests
         [Fact]
         public void PowerUpIsRefusedWhenTheDustIsShort()
         {
-            using (var game = InTheHeroes(p => p.items[2] = 500))
+            using (var game = InTheHeroes(p => p.items[2] = 1100))
             {
+                // One power-up of 600 leaves the dust short of the next: the dialog opens again refusing it.
                 game.Do("HeroScrollView.OpenHeroDetail 0");
+                game.Do("UI_Hero_Detail.OnClicked_PowerUp");
+                game.Do("UI_Hero_Dialog_PowerUp.OnClicked_PowerUp");
+                game.Do("UI_YesNoDialog.OnClickYes");
+                RunUntilAnswered(game);
                 game.Do("UI_Hero_Detail.OnClicked_PowerUp");
                 Assert.Contains("OkBtn [Button disabled]", game.Screen());
 
@@ -118,7 +123,7 @@ namespace Game.Tests
                 game.Do("UI_YesNoDialog.OnClickYes");
                 RunUntilAnswered(game);
                 Assert.Equal("請求失敗。", Message());
-                Assert.Equal(10, (int)Player(game).heros[0]["lv"]);
+                Assert.Equal(11, (int)Player(game).heros[0]["lv"]);
                 Assert.Equal(500, Player(game).Item(2));
             }
         }
@@ -230,6 +235,11 @@ namespace Game.Tests
                 Assert.Equal(coin ? balls : balls + 5, GameInfo.gPlayerInfo.items[28]);
                 string reward = game.Screen().Split("Dialog_Reward")[1];
                 Assert.Contains(coin ? "nameText [Text \"金幣\"]" : "nameText [Text \"初級火砲\"]", reward.Substring(0, reward.IndexOf("rewardPrefab\n")));
+
+                // A pick the player holds none of: the server refuses it.
+                game.Do("UI_LuckyPick.OnClicked_Use 10003");
+                game.Do("UI_UseLuckyPickDialog.OnClickOK");
+                Assert.True(game.RunUntil(() => Message() == "使用福袋失敗。", 5));
             }
         }
     }
