@@ -108,6 +108,7 @@ namespace Example
             {
                 case WindowTypes.HeroCatch: CatchWindow(window); break;
                 case WindowTypes.HeroStop: StopWindow(window); break;
+                case WindowTypes.HeroDetail: LimitSkillRow(window); break;
                 case WindowTypes.Shop: window.transform.Find("TopupRewardDialog").gameObject.SetActive(false); break;
                 case WindowTypes.AchievementCommon: AchievementWindow(window); break;
                 case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
@@ -176,6 +177,18 @@ namespace Example
                 text.transform.SetParent(row, false);
                 text.AddComponent<Text>();
             }
+        }
+
+        /// <summary>
+        /// The limit skill row holds its skills' colours and the layout element it turns on and off.
+        /// </summary>
+        static void LimitSkillRow(GameObject window)
+        {
+            GameObject row = (GameObject)Field(window.GetComponentInChildren<UI_Hero_LimitSkill>(true), "LimitSkillItemPrefab");
+            row.AddComponent<LayoutElement>();
+            // Not public in the game's assembly, as the light setter.
+            Component ability = row.GetComponent(typeof(global::Login).Assembly.GetType("UI_Hero_LimitSkill_Ability"));
+            ((List<Color>)Field(ability, "skillColorList")).AddRange(new[] { Color.red, Color.yellow, Color.blue });
         }
 
         /// <summary>

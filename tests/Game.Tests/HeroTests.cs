@@ -53,6 +53,13 @@ namespace Game.Tests
                 Assert.Equal("Foxy", (string)Player(game).heros[0]["name"]);
                 Assert.Contains("NameText [Text \"Foxy\"]", game.Screen());
                 Assert.Contains("nameText [Text \"Foxy\"]", game.Screen());
+
+                // Blaze has a limit skill, listed in its detail.
+                game.Do("HeroScrollView.OpenHeroDetail 1");
+                string screen = game.Screen();
+                Assert.Contains("NameText [Text \"Blaze\"]", screen);
+                Assert.Contains("CPText [Text \"304\"]", screen);
+                Assert.Contains("Name [Text \"烈火\"]", screen);
             }
         }
 

@@ -106,20 +106,21 @@ namespace Game.Tests
                 game.Do("UI_TradingDetail.OnSortingPress");
                 game.Do("UI_HeroSort_Dialog.OnClicked_Sort 5");
                 Assert.Contains("heroSortButtonImg [Image sortBySprite (5)]", game.Screen());
-                game.Do("UI_TradingDetail.OnPress 0 null");
+                // Blaze, a hero with a limit skill.
+                game.Do("UI_TradingDetail.OnPress 1 null");
                 game.Do("UI_Hero_Detail.OnClicked_Action");
                 game.Do("type priceInput 70");
                 game.Do("UI_DialogInputPrice.OnConfirmPress");
                 Assert.True(game.RunUntil(() => GameInfo.gTradingHeroInfo.isTradingHero(), 5));
                 Assert.Equal(90, GameInfo.gPlayerInfo.GetDiamond());
-                Assert.DoesNotContain(GameInfo.gPlayerInfo.heros, h => h.guid == "h-0001");
-                Assert.Equal(70, (int)Listing(game, "h-0001")["diamond"]);
+                Assert.DoesNotContain(GameInfo.gPlayerInfo.heros, h => h.guid == "h-0002");
+                Assert.Equal(70, (int)Listing(game, "h-0002")["diamond"]);
                 Assert.True(game.RunUntil(() => game.Screen().Contains("coinText [Text \"70\"]"), 5));
 
                 game.Do("UI_Trading.OnRetrieveHeroBack");
                 Assert.True(game.RunUntil(() => !GameInfo.gTradingHeroInfo.isTradingHero(), 10));
-                Assert.Contains(GameInfo.gPlayerInfo.heros, h => h.guid == "h-0001");
-                Assert.Null(Listing(game, "h-0001"));
+                Assert.Contains(GameInfo.gPlayerInfo.heros, h => h.guid == "h-0002");
+                Assert.Null(Listing(game, "h-0002"));
                 Assert.Null(game.Server.State.FindPlayer(1).records.trading);
                 Assert.True(game.RunUntil(() => !game.Screen().Contains("coinText [Text \"70\"]"), 5));
             }
