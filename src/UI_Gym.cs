@@ -10,7 +10,7 @@ using Zallevex.Repository;
 /// Gym window: the gym's name and its trainers by CP, a button to register the gym and one to open
 /// its trading market.
 /// </summary>
-public class UI_Gym : MonoBehaviour
+public class UI_Gym : BaseWindowBehaviour
 {
     [SerializeField]
     private Text GymName;
@@ -106,5 +106,21 @@ public class UI_Gym : MonoBehaviour
     void OnDisable()
     {
         ClearTrainers();
+    }
+
+    public override void OnCloseWindow()
+    {
+        Leave();
+    }
+
+    /// <summary>
+    /// A closed gym window leaves the gym as the map's own leave path does: the gym state goes back
+    /// to idle and the gym server's session ends.
+    /// </summary>
+    public static void Leave()
+    {
+        GameInfo.gLocalPlayer.LeaveGym(string.Empty);
+        UIManager.StartHourglass(10f, true);
+        MonoSingleton<Coroutiner>.Instance.StartCoroutine(NetworkHandler.SendWebRequest("gym/leave-gym", GameInfo.OnGymLogoutCB));
     }
 }

@@ -8,7 +8,7 @@ using Zallevex.Repository;
 /// <summary>
 /// Master gym window: the gym's name under the master or normal title and its ranked trainers.
 /// </summary>
-public class UI_MasterGym : MonoBehaviour
+public class UI_MasterGym : BaseWindowBehaviour
 {
     [SerializeField]
     private Text Title;
@@ -60,5 +60,10 @@ public class UI_MasterGym : MonoBehaviour
     void OnDisable()
     {
         ClearRankers();
+    }
+
+    public override void OnCloseWindow()
+    {
+        UI_Gym.Leave();
     }
 }

@@ -64,6 +64,16 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Gym).activeSelf, 5));
                 Assert.True(GameInfo.gIsInGymServer);
                 Assert.Contains("GymName [Text \"" + game.Server.State.gyms.First(g => g.id == 101).name + "\"]", game.Screen());
+
+                // Closing a gym's window leaves the gym: the master gym opens, then this one again.
+                UIManager.GetWindowGameObject(WindowTypes.Gym).GetComponent<UIWindow>().ClickClose();
+                Assert.True(game.RunUntil(() => !GameInfo.gIsInGymServer, 5));
+                game.Do("tap Gym 102");
+                Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.MasterGym).activeSelf, 5));
+                UIManager.GetWindowGameObject(WindowTypes.MasterGym).GetComponent<UIWindow>().ClickClose();
+                Assert.True(game.RunUntil(() => !GameInfo.gIsInGymServer, 5));
+                game.Do("tap Gym 101");
+                Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Gym).activeSelf, 5));
             }
         }
 

@@ -174,11 +174,12 @@ namespace Game.Tests
             {
                 game.Do("UI_Gym.OnRegisterButton");
                 Assert.True(game.RunUntil(() => GameInfo.gPlayerInfo.IsRegistedGym(101), 5));
-                Coroutiner.Instance.StartCoroutine(NetworkHandler.SendWebRequest("gym/leave-gym", GameInfo.OnGymLogoutCB));
+                UIManager.GetWindowGameObject(WindowTypes.Gym).GetComponent<UIWindow>().ClickClose();
                 Assert.True(game.RunUntil(() => !GameInfo.gIsInGymServer, 5));
 
                 game.Do("open MyGym");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("RightData(Clone)"), 5));
+                Assert.Contains("LeftData(Clone)", game.Screen());
                 Assert.Contains("GymName [Text \"Songshou Gym\"]", game.Screen().Split("RightContent")[1]);
                 game.Do("UI_RightData.OnClickDelete");
                 game.Do("UI_YesNoDialog.OnClickYes");
