@@ -104,8 +104,9 @@ namespace StubServer
         /// <summary>
         /// A ball hits the met hero: the ball is used up and the hero is caught when a draw falls
         /// below its catch rate (the game data's rate for its level, raised by the ball and the
-        /// buff). A catch moves it to the player's heroes and dex, off the map, with xp, stardust
-        /// and candies (HitHeroResult); else it broke free. Result 0 when the hero was not met or
+        /// buff). A catch moves it to the player's heroes and dex, off the map, with xp (and the
+        /// throw's bonus, score × 10, that the client adds), stardust and candies (HitHeroResult);
+        /// else it broke free. Result 0 when the hero was not met or
         /// no such ball is left; itemid and remnants always give the ball's count.
         /// </summary>
         JObject HitHero(Request req)
@@ -133,7 +134,7 @@ namespace StubServer
                     hero["ts"] = ServerState.Now();
                     player.heros.Add(hero);
                     player.AddToDex(wild.id);
-                    player.AddItem(1, CatchXp);
+                    player.AddItem(1, CatchXp + req.Int("score") * 10);
                     player.AddItem(2, CatchStardust);
                     player.AddItem((int)Row("Monster", wild.id)["5"], CatchCandy);
                     answer = Result(1);

@@ -47,6 +47,9 @@ namespace Game.Tests
                 Assert.Equal(29, Player(game).Item(11));
                 Assert.Equal(29, GameInfo.gPlayerInfo.GetItemCount(11));
                 Assert.Equal(Player(game).Item(2), GameInfo.gPlayerInfo.GetDust());
+                // The throw's bonus xp (score × 10, beside the catch's 100) is the server's too.
+                Assert.True(GameInfo.gPlayerInfo.xpGain > 100);
+                Assert.Equal(Player(game).Item(1), GameInfo.gPlayerInfo.GetXP() + GameInfo.gPlayerInfo.xpGain);
                 Assert.Equal(Player(game).candies[0], GameInfo.gPlayerInfo.GetCandyCount(1401));
                 Assert.DoesNotContain(game.Server.State.heroes, h => h.unitId == "w1");
                 Assert.DoesNotContain("Hero w1", game.Screen());
