@@ -91,7 +91,7 @@ namespace StubServer
             JObject hero;
             if (!mMetHeroes.TryGetValue(wild.unitId, out hero))
             {
-                hero = NewHero(wild.id, Random.Next(1, player.level + 1));
+                hero = NewHero(wild.id, player);
                 mMetHeroes[wild.unitId] = hero;
             }
             JObject answer = Result(1);
@@ -202,11 +202,12 @@ namespace StubServer
         }
 
         /// <summary>
-        /// A hero (HeroStats) of this id and level with stats of 0 to 15 drawn, full hp and one
-        /// basic and one special skill of its lists.
+        /// A hero (HeroStats) of this id with its level (1 to the player's) and stats of 0 to 15
+        /// drawn, full hp and one basic and one special skill of its lists.
         /// </summary>
-        JObject NewHero(int id, int lv)
+        JObject NewHero(int id, Player player)
         {
+            int lv = Random.Next(1, player.level + 1);
             JToken data = Row("Monster", id);
             int sta = Random.Next(16), atk = Random.Next(16), def = Random.Next(16);
             string[] basic = ((string)data["19"]).Split(';');

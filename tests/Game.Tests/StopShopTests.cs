@@ -57,6 +57,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASpunHeroIsDrawnAsACaughtOne()
+        {
+            using (var game = new GameRun())
+            {
+                game.Server.Random = new CatchTests.Draw(0.99);
+                game.SignIn(25.0322f, 121.5661f);
+                game.Do("tap Stop s2");
+                Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Dialog_Reward).activeSelf, 5));
+                int heroes = GameInfo.gPlayerInfo.heros.Count;
+                game.Do("UI_Stop.OnClicked_Roll");
+                Assert.True(game.RunUntil(() => GameInfo.gPlayerInfo.heros.Count == heroes + 1, 5));
+                // Its level (1 to the player's 12) and stats are drawn, as a met hero's are.
+                var hero = GameInfo.gPlayerInfo.heros.Last();
+                Assert.Equal((4, 12, 15, 15, 15), (hero.id, hero.lv, hero.info.sta, hero.info.atk, hero.info.def));
+                Assert.Equal(hero.guid, (string)game.Server.State.players[0].heros.Last()["guid"]);
+            }
+        }
+
+        [Fact]
         public void ASecondVisitDuringTheCoolDownIsRefused()
         {
             using (var game = AtStopS1())
