@@ -148,7 +148,7 @@ namespace StubServer
 
         /// <summary>
         /// Takes the player's unsold listing in this gym off the market and gives the hero back; 0
-        /// when there is none.
+        /// when there is none, 2 within 24 hours of its listing.
         /// </summary>
         JObject TakeBackHero(Request req)
         {
@@ -158,6 +158,10 @@ namespace StubServer
             if (listing == null)
             {
                 return Result(0);
+            }
+            if (ServerState.Now() - (long)player.records.trading["timestamp"] < TradingHold)
+            {
+                return Result(2);
             }
             gym.market.Remove(listing);
             player.heros.Add((JObject)listing["hero"]);
@@ -184,6 +188,9 @@ namespace StubServer
         }
 
         const int Diamond = 3;
+
+        // How long a listing stays up before it can be taken back, ms.
+        const long TradingHold = 86400000;
 
         static JObject TradingAnswer(Player player)
         {

@@ -140,13 +140,13 @@ namespace Game.Tests
                 UI_Leaderboard board = GameRun.Find<UI_Leaderboard>();
                 List<string> Rows() => board.RankContent.GetComponentsInChildren<UI_Leaderboard_Data>()
                     .Select(r => r.Name.text + " " + r.RankValue.text.Split(' ').Last()).ToList();
-                Assert.True(game.RunUntil(() => Rows().Count == 4, 2));
-                Assert.Equal(new[] { "Dai 22", "Aki 15", "Ming 12", "Lin 8" }, Rows());
+                Assert.True(game.RunUntil(() => Rows().Count == 5, 2));
+                Assert.Equal(new[] { "Dai 22", "Aki 15", "Ming 12", "Lin 8", "Wu 5" }, Rows());
 
                 board.TypeContent.GetChild(1).GetComponent<UI_Leaderboard_GameIcon>().OnClick();
                 int ming = game.Server.State.FindPlayer(1).records.topone;
                 Assert.True(ming > 0);
-                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dai 1450", "Aki 690", "Ming " + ming, "Lin 0" }), 2));
+                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dai 1450", "Aki 690", "Ming " + ming, "Lin 0", "Wu 0" }), 2));
                 Assert.Equal("Ming " + ming, board.MyRankData.Name.text + " " + board.MyRankData.RankValue.text.Split(' ').Last());
 
                 board.RankContent.GetChild(0).GetComponent<UI_Leaderboard_Data>().OnClick_HeroDetail();

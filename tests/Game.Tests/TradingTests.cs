@@ -116,6 +116,15 @@ namespace Game.Tests
                 Assert.Equal(70, (int)Listing(game, "h-0001")["diamond"]);
                 Assert.True(game.RunUntil(() => game.Screen().Contains("coinText [Text \"70\"]"), 5));
 
+                // Within 24 hours of its listing it stays up.
+                game.Do("UI_Trading.OnRetrieveHeroBack");
+                Assert.True(game.RunUntil(() => Message(game) == GUILocalizationRepo.GetLocalizedSysMsgByName("sys_RequestFail"), 10));
+                game.RunUntil(() => false, 2);
+                Assert.True(GameInfo.gTradingHeroInfo.isTradingHero());
+                Assert.NotNull(Listing(game, "h-0001"));
+                game.Do("UI_OkDialog.OnClickOk");
+
+                lock (game.Server.State) game.Server.State.FindPlayer(1).records.trading["timestamp"] = ServerState.Now() - 86400000;
                 game.Do("UI_Trading.OnRetrieveHeroBack");
                 Assert.True(game.RunUntil(() => !GameInfo.gTradingHeroInfo.isTradingHero(), 10));
                 Assert.Contains(GameInfo.gPlayerInfo.heros, h => h.guid == "h-0001");
