@@ -15,7 +15,7 @@ namespace StubServer
 
         /// <summary>
         /// The board's rows, rank 1 first, and the asker's own row (its family's on the family
-        /// board; none without a family); 0 for an unknown board.
+        /// board, with the family's icon and level; none without a family); 0 for an unknown board.
         /// </summary>
         JObject GetRanking(Request req)
         {
@@ -28,7 +28,8 @@ namespace StubServer
                 for (int i = 0; i < guilds.Count; i++)
                 {
                     JObject row = RankingRow(guilds[i].name, guilds[i].energy, i + 1);
-                    row["icon"] = "";
+                    row["icon"] = string.Format("[{0},{1},{2}]", guilds[i].iconid, guilds[i].iconcolorid, guilds[i].bordercolorid);
+                    row["level"] = guilds[i].level;
                     rows.Add(row);
                     if (guilds[i].id == req.Player.guildId)
                     {

@@ -62,6 +62,7 @@ namespace Game.Tests
                 Assert.Equal(2, (int)ServerBag(game)["replaceid"]);
 
                 game.Do("UI_Follower_Detail.OnClicked_ARCamera");
+                Assert.Contains("Button_PlayAction(Clone) [Text \"待機\"]", game.Screen());
                 game.Do("UI_FollowerAR.ScreenShot");
                 game.RunUntil(() => false, 0.5f);
                 game.Do("UI_FollowerAR.SavePhoto");
@@ -87,6 +88,7 @@ namespace Game.Tests
                 JToken fox = ServerBag(game)["followers"]["1"];
                 Assert.Equal(new[] { 4, 950, 0 }, new[] { (int)fox["lv"], (int)fox["exp"], (int)ServerBag(game)["expitem"] });
 
+                Assert.Equal("探索", Shown(WindowTypes.Follower, "ExploreText"));
                 game.Do("UI_Follower_Detail.OnClicked_Explore");
                 game.Do("UI_Follower_Explore.OnClicked_Yes");
                 Assert.True(game.RunUntil(() => (int)fox["action"]["type"] == 2, 3));
@@ -118,6 +120,7 @@ namespace Game.Tests
                 Assert.Equal(5000, GameInfo.gPlayerInfo.GetCoin());
 
                 game.Do("UI_Follower_Gacha.OnClicked_DrawTen");
+                Assert.Equal("將使用2700金幣，確定嗎？", Shown(WindowTypes.Dialog_YesNo, "Message"));
                 game.Do("UI_YesNoDialog.OnClickYes");
                 Assert.True(game.RunUntil(() => Shown(WindowTypes.PetPick, "ItemTexts (9)") != "", 3));
                 Assert.Equal(2300, game.Server.State.players[0].items[0]);

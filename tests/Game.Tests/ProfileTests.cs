@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using StubServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zallevex.Repository;
 
@@ -146,11 +147,19 @@ namespace Game.Tests
                 board.TypeContent.GetChild(1).GetComponent<UI_Leaderboard_GameIcon>().OnClick();
                 int ming = game.Server.State.FindPlayer(1).records.topone;
                 Assert.True(ming > 0);
-                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dai 1450", "Aki 690", "Ming " + ming, "Lin 0", "Wu 0" }), 2));
+                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dai 1021", "Aki 690", "Ming " + ming, "Lin 0", "Wu 0" }), 2));
                 Assert.Equal("Ming " + ming, board.MyRankData.Name.text + " " + board.MyRankData.RankValue.text.Split(' ').Last());
 
                 board.RankContent.GetChild(0).GetComponent<UI_Leaderboard_Data>().OnClick_HeroDetail();
                 Assert.True(game.RunUntil(() => game.Screen().Contains("NameText [Text \"" + HeroRepo.GetHeroById(3).localizedname + "\"]"), 2));
+                // Dai's stored power is his top hero's CP.
+                Assert.Contains("[Text \"1021\"]", game.Screen());
+
+                // Family rows carry their family's icon and level.
+                board.TypeContent.GetChild(2).GetComponent<UI_Leaderboard_GameIcon>().OnClick();
+                Assert.True(game.RunUntil(() => Rows().SequenceEqual(new[] { "Dragon Gate 120", "Jade Lotus 0" }), 2));
+                Assert.Equal(new[] { "Tiger 2", "Dragon 1" }, board.RankContent.GetComponentsInChildren<UI_FamilyIcon>()
+                    .Select(i => i.transform.Find("Icon").GetComponent<Image>().sprite.name + " " + i.transform.Find("Level").GetComponent<Text>().text));
             }
         }
     }

@@ -49,10 +49,18 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => GameRun.Find<UI_RewardDialog>() != null));
                 game.RunUntil(() => false, 1);
 
-                Assert.Null(GameRun.Find<UI_Mail_Detail>());
-                Assert.Empty(game.Server.State.FindPlayer(1).records.mails);
                 Assert.Equal(5500, game.Server.State.FindPlayer(1).items[0]);
                 Assert.Equal(5500, GameInfo.gPlayerInfo.items[0]);
+
+                // The second mail, sent two days before the server's start, has 28 days left.
+                row = GameRun.Find<UI_Mail_Detail>();
+                Assert.Equal("Gym week", row.Title.text);
+                Assert.StartsWith("671:5", row.Expiry.text);
+                Assert.True(UIManager.UIHud.Mail.activeSelf);
+                row.OnClicked_Collect();
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_Mail_Detail>() == null));
+                Assert.Empty(game.Server.State.FindPlayer(1).records.mails);
+                Assert.Equal(120, GameInfo.gPlayerInfo.GetDiamond());
                 Assert.False(UIManager.UIHud.Mail.activeSelf);
             }
         }
