@@ -91,7 +91,7 @@ namespace StubServer
             JObject hero;
             if (!mMetHeroes.TryGetValue(wild.unitId, out hero))
             {
-                hero = NewHero(wild.id, Random.Next(1, player.level + 1));
+                hero = NewHero(wild.id, player);
                 mMetHeroes[wild.unitId] = hero;
             }
             JObject answer = Result(1);
@@ -104,8 +104,9 @@ namespace StubServer
         /// <summary>
         /// A ball hits the met hero: the ball is used up and the hero is caught when a draw falls
         /// below its catch rate (the game data's rate for its level, raised by the ball and the
-        /// buff). A catch moves it to the player's heroes and dex, off the map, with xp, stardust
-        /// and candies (HitHeroResult); else it broke free. Result 0 when the hero was not met or
+        /// buff). A catch moves it to the player's heroes and dex, off the map, with xp (and the
+        /// throw's bonus, score × 10, that the client adds), stardust and candies (HitHeroResult);
+        /// else it broke free. Result 0 when the hero was not met or
         /// no such ball is left; itemid and remnants always give the ball's count.
         /// </summary>
         JObject HitHero(Request req)
@@ -133,7 +134,7 @@ namespace StubServer
                     hero["ts"] = ServerState.Now();
                     player.heros.Add(hero);
                     player.AddToDex(wild.id);
-                    player.AddItem(1, CatchXp);
+                    player.AddItem(1, CatchXp + req.Int("score") * 10);
                     player.AddItem(2, CatchStardust);
                     player.AddItem((int)Row("Monster", wild.id)["5"], CatchCandy);
                     answer = Result(1);
@@ -201,11 +202,12 @@ namespace StubServer
         }
 
         /// <summary>
-        /// A hero (HeroStats) of this id and level with stats of 0 to 15 drawn, full hp and one
-        /// basic and one special skill of its lists.
+        /// A hero (HeroStats) of this id with its level (1 to the player's) and stats of 0 to 15
+        /// drawn, full hp and one basic and one special skill of its lists.
         /// </summary>
-        JObject NewHero(int id, int lv)
+        JObject NewHero(int id, Player player)
         {
+            int lv = Random.Next(1, player.level + 1);
             JToken data = Row("Monster", id);
             int sta = Random.Next(16), atk = Random.Next(16), def = Random.Next(16);
             string[] basic = ((string)data["19"]).Split(';');
