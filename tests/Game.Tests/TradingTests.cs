@@ -122,7 +122,7 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => Message(game) == GUILocalizationRepo.GetLocalizedSysMsgByName("sys_RequestFail"), 10));
                 game.RunUntil(() => false, 2);
                 Assert.True(GameInfo.gTradingHeroInfo.isTradingHero());
-                Assert.NotNull(Listing(game, "h-0001"));
+                Assert.NotNull(Listing(game, "h-0002"));
                 game.Do("UI_OkDialog.OnClickOk");
 
                 lock (game.Server.State) game.Server.State.FindPlayer(1).records.trading["timestamp"] = ServerState.Now() - 86400000;
