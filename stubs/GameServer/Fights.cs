@@ -58,8 +58,9 @@ namespace StubServer
 
         /// <summary>
         /// Summons the rank's boss for the family, taking its energy cost from the family's funds.
-        /// SummonBossResult: 3 fewer flags than the rank needs, 4 funds short, 6 a boss already
-        /// summoned, 7 a rank above the one after the highest killed; 0 no family or no such rank.
+        /// SummonBossResult: 2 a member neither leader nor officer, 3 fewer flags than the rank
+        /// needs, 4 funds short, 6 a boss already summoned, 7 a rank above the one after the
+        /// highest killed; 0 no family or no such rank.
         /// </summary>
         JObject SummonBoss(Request req)
         {
@@ -68,6 +69,10 @@ namespace StubServer
             if (guild == null || !State.bossranks.TryGetValue(req["rankid"], out rank))
             {
                 return Result(0);
+            }
+            if (guild.Member(req.Player.id).guildposition > 2)
+            {
+                return Result(2);
             }
             GuildBoss boss = guild.boss;
             if (BossAlive(boss, false))
@@ -135,8 +140,8 @@ namespace StubServer
 
         /// <summary>
         /// Ends the player's joined fight: the damage (at most the boss's hp) goes on the family's
-        /// damage list and off the boss's hp; a boss brought to 0 counts as killed for its rank.
-        /// 0 for a fight not joined or another boss.
+        /// damage list and off the boss's hp; a boss brought to 0 counts as killed for its rank and
+        /// is settled. 0 for a fight not joined or another boss.
         /// </summary>
         JObject BossFightEnd(Request req)
         {
@@ -161,8 +166,29 @@ namespace StubServer
             {
                 boss.kills[boss.rank] = boss.Kills(boss.rank) + 1;
                 boss.currentrank = Math.Max(boss.currentrank, int.Parse(boss.rank));
+                SettleBoss(boss);
             }
             return Result(1);
+        }
+
+        /// <summary>
+        /// A felled boss's rewards: its rank's clear lucky pick to each member who fought it, its
+        /// hit lucky pick to each who hit it. It is then no longer summoned; its damage list stays.
+        /// </summary>
+        void SettleBoss(GuildBoss boss)
+        {
+            BossRank rank = State.bossranks[boss.rank];
+            foreach (int uid in boss.joins.Keys)
+            {
+                State.FindPlayer(uid)?.AddItem(rank.luckypick, 1);
+            }
+            foreach (BossDamage hit in boss.damages.Where(d => d.damage > 0))
+            {
+                State.FindPlayer(hit.uid)?.AddItem(rank.turnup, 1);
+            }
+            boss.rank = null;
+            boss.endtime = ServerState.Now();
+            boss.fighting.Clear();
         }
 
         /// <summary>
@@ -291,7 +317,8 @@ namespace StubServer
 
     /// <summary>
     /// A family's boss: the highest rank killed, kills by rank, and the boss summoned last (its
-    /// rank, hp, the time it ends, joins by player, players in its fight, damage by player).
+    /// rank, null once settled, hp, the time it ends, joins by player, players in its fight, damage
+    /// by player).
     /// </summary>
     public sealed class GuildBoss
     {

@@ -102,6 +102,16 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => game.Screen().Contains("設定族徽失敗。")));
                 Assert.Contains("Icon [Image Dragon]", game.Screen());
                 Assert.Equal(1, Family(game).iconid);
+
+                // A member neither leader nor officer summons no boss.
+                game.Do("UI_OkDialog.OnClickOk");
+                game.Do("open Summon");
+                game.Do("UI_Summon.Init 3 {\"gid\":3,\"funds\":800}");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("BossData(Clone)")));
+                game.Do("UI_Summon.OnSummonButton 1");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("沒有召喚魔王的權限。")));
+                Assert.Null(Family(game).boss.rank);
+                Assert.Equal(800, Family(game).funds);
             }
         }
 

@@ -86,12 +86,16 @@ namespace Game.Tests
                 Assert.Equal(0, boss.hp);
                 Assert.Equal(2, boss.Kills("1"));
                 Assert.Equal(200, boss.damages.Single(d => d.uid == 1).damage);
+                // Settled: the clear and hit lucky picks (10001, 10002) to the player, who fought and hit it.
+                Assert.Null(boss.rank);
+                Assert.Equal(new[] { 3, 2, 0 }, game.Server.State.FindPlayer(1).luckypicks);
 
                 game.Do("UI_OkDialog.OnClickOk");
                 OpenSummon(game);
+                Assert.Contains("KilledCount [Text \"2\"]", game.Screen());
+                Assert.DoesNotContain("RemainTime [Text \"處理中…\"]", game.Screen());
                 game.Do("UI_Summon.OnLeaderboardButton");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("TotalDamage [Text \"200\"]"), 5));
-                Assert.Contains("RemainTime [Text \"處理中…\"]", game.Screen());
             }
         }
 
