@@ -1,7 +1,8 @@
 // Stand-in for IAPManager of Simple IAP System (Asset Store package, namespace SIS), as customised by
 // the game. The store it talks to answers unpaid: no purchase is ever made or owned, so receipt
-// verification finds none. Only a test may mark a product paid, through SetPaidForTest; its receipt
-// is then verified with the billing server (serverUrl), which credits the pack to the owner.
+// verification finds none. Only a test may mark a product paid, through SetPaidForTest; the store
+// issues its receipt as paid, and the receipt is then verified with the billing server (serverUrl)
+// in the game's session, which asks the store (IsPaid) and credits the pack to the signed-in player.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +15,9 @@ namespace SIS
     public class IAPManager : MonoBehaviour
     {
         static IAPManager instance;
+
+        // Receipts the store issued as paid, by receipt id: their product ids; only SetPaidForTest adds.
+        static Dictionary<string, string> paidReceipts = new Dictionary<string, string>();
 
         // Receipts the store holds and the game has not verified yet; the store stand-in adds none.
         static List<string> unverifiedReceipts = new List<string>();
@@ -48,9 +52,9 @@ namespace SIS
 
             var receipts = new List<string>(unverifiedReceipts);
             unverifiedReceipts.Clear();
-            foreach (var productId in receipts)
+            foreach (var receipt in receipts)
             {
-                StartCoroutine(Verify(productId, null));
+                StartCoroutine(Verify(receipt, null));
             }
         }
 
@@ -60,22 +64,33 @@ namespace SIS
         /// </summary>
         public void PurchaseProduct(string productId, Action<bool> done)
         {
-            if (!unverifiedReceipts.Remove(productId))
+            string receipt = unverifiedReceipts.Find(r => paidReceipts[r] == productId);
+            if (receipt == null)
             {
                 Debug.Log("IAPManager: purchase of " + productId + " not paid");
                 done(false);
                 return;
             }
-            StartCoroutine(Verify(productId, done));
+            unverifiedReceipts.Remove(receipt);
+            StartCoroutine(Verify(receipt, done));
         }
 
-        IEnumerator Verify(string productId, Action<bool> done)
+        IEnumerator Verify(string receipt, Action<bool> done)
         {
+            string productId = paidReceipts[receipt];
             var form = new WWWForm();
             form.AddField("owner", DBManager.mReceiptOwner);
             form.AddField("productid", productId);
+            form.AddField("receipt", receipt);
             using (var www = UnityWebRequest.Post(serverUrl + "billing/verify", form))
             {
+                // The game's session cookie (NetworkHandler.CookieStr); the game's scripts are
+                // another assembly here, so it is read by name.
+                var session = (string)Type.GetType("NetworkHandler, Game")?.GetField("CookieStr")?.GetValue(null);
+                if (!string.IsNullOrEmpty(session))
+                {
+                    www.SetRequestHeader("Cookie", session);
+                }
                 yield return www.SendWebRequest();
                 bool verified = !www.isNetworkError && !www.isHttpError && (int)JObject.Parse(www.downloadHandler.text)["result"] == 1;
                 if (verified)
@@ -90,12 +105,24 @@ namespace SIS
         }
 
         /// <summary>
-        /// FOR TESTS ONLY: the store holds a paid receipt for productId. Nothing in the game or the
-        /// example calls this.
+        /// The store's answer to the billing server: whether it issued the receipt as paid for the product.
         /// </summary>
-        public static void SetPaidForTest(string productId)
+        public static bool IsPaid(string receipt, string productId)
         {
-            unverifiedReceipts.Add(productId);
+            string paid;
+            return receipt != null && paidReceipts.TryGetValue(receipt, out paid) && paid == productId;
+        }
+
+        /// <summary>
+        /// FOR TESTS ONLY: the store holds a paid receipt for productId, whose id is returned. Nothing
+        /// in the game or the example calls this.
+        /// </summary>
+        public static string SetPaidForTest(string productId)
+        {
+            string receipt = Guid.NewGuid().ToString("N");
+            paidReceipts[receipt] = productId;
+            unverifiedReceipts.Add(receipt);
+            return receipt;
         }
     }
 }

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -31,6 +34,21 @@ namespace Game.Tests
             game.Do("open Shop");
             Assert.True(game.RunUntil(() => GameRun.Find<UI_ShopItemData>() != null, 5));
             return game;
+        }
+
+        // A billing/verify request of the pack's receipt sent by hand, with the session cookie or none.
+        static int Verify(GameRun game, string receipt, string cookie)
+        {
+            var form = new Dictionary<string, string>() { { "owner", "Ming" }, { "productid", "diamond_100" }, { "receipt", receipt } };
+            var request = new HttpRequestMessage(HttpMethod.Post, game.Server.Url + "billing/verify") { Content = new FormUrlEncodedContent(form) };
+            if (cookie != null)
+            {
+                request.Headers.Add("Cookie", cookie);
+            }
+            using (var client = new HttpClient(new HttpClientHandler() { UseCookies = false }))
+            {
+                return (int)JObject.Parse(client.Send(request).Content.ReadAsStringAsync().Result)["result"];
+            }
         }
 
         static string Message()
@@ -152,16 +170,21 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => GameRun.Find<UI_HonorShopItemData>() != null, 5));
                 var player = game.Server.State.players[0];
                 var first = player.honorstore;
+                // The last goods of the seed comes first.
+                game.Server.Random = new CatchTests.Draw(0.99);
                 game.Do("UI_Shop.OnHonorShopRefreshButton");
                 Assert.True(game.RunUntil(() => player.honorstore != first && game.Screen().Contains("RefreshCost [Text \"20\"]"), 5));
 
                 var goods = player.honorstore[0];
-                int held = player.Item(goods.coinid);
+                int held = player.Item(goods.coinid), items = player.Item(goods.itemid);
                 game.Do("UI_HonorShopItemData.OnPurchaseItem");
                 game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Soldout"), 5));
                 Assert.True(goods.coin < 0);
                 Assert.Equal(held + goods.coin, player.Item(goods.coinid));
+                // Every goods is an item, in the bag on both sides.
+                Assert.Equal(items + goods.amount, player.Item(goods.itemid));
+                Assert.Equal(items + goods.amount, GameInfo.gPlayerInfo.GetItemCount(goods.itemid));
             }
         }
 
@@ -177,11 +200,19 @@ namespace Game.Tests
                 Assert.Equal("購買失敗。", Message());
                 Assert.Equal(100, game.Server.State.players[0].Item(3));
 
-                SIS.IAPManager.SetPaidForTest("diamond_100");
+                string receipt = SIS.IAPManager.SetPaidForTest("diamond_100");
                 pack.OnPurchaseItem();
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Daimond [Text \"200\"]"), 5));
                 Assert.Equal(200, game.Server.State.players[0].Item(3));
                 Assert.Equal(200, GameInfo.gPlayerInfo.GetDiamond());
+
+                // The same receipt again, and a paid one without a session, are refused.
+                Assert.Equal(0, Verify(game, receipt, NetworkHandler.CookieStr));
+                receipt = SIS.IAPManager.SetPaidForTest("diamond_100");
+                Assert.Equal(0, Verify(game, receipt, null));
+                Assert.Equal(200, game.Server.State.players[0].Item(3));
+                pack.OnPurchaseItem();
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Daimond [Text \"300\"]"), 5));
             }
         }
     }
