@@ -60,10 +60,6 @@ public static class GameSettings
         InitializeGameSettings(settingsData);
     }
 
-    /// <summary>
-    /// GuildSightEnabled is not copied here, so its static field keeps its earlier value until
-    /// SetGuildSightEnabled or ResetGuildSetting runs.
-    /// </summary>
     public static void InitializeGameSettings(SettingsData settingsData)
     {
         MusicEnabled = settingsData.MusicEnabled;
@@ -75,6 +71,7 @@ public static class GameSettings
         StopConfirmationEnabled = settingsData.StopConfirmationEnabled;
         HDEnabled = settingsData.HDEnabled;
         GuildHelpLineEnabled = settingsData.GuildHelpLineEnabled;
+        GuildSightEnabled = settingsData.GuildSightEnabled;
         WorldBossNotficationEnabled = settingsData.WorldBossNotficationEnabled;
         FlagHeroConfirmationEnabled = settingsData.FlagHeroConfirmationEnabled;
         WorldBossAutoHealHeroEnabled = settingsData.WorldBossAutoHealHeroEnabled;

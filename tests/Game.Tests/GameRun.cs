@@ -33,7 +33,8 @@ namespace Game.Tests
         {
             Engine.Reset();
             typeof(LoginData).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            GameSettings.InitializeGameSettings(new SettingsData());
+            foreach (FieldInfo field in typeof(GameSettings).GetFields(BindingFlags.Static | BindingFlags.Public))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
             NetworkHandler.CookieStr = string.Empty;
             GameInfo.gIsInGymServer = false;
             SceneTable.Start();

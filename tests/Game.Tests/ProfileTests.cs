@@ -111,6 +111,7 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Stop s1")));
                 game.Do("open Settings");
                 Assert.Contains("toggleSFX [Toggle off]", game.Screen());
+                Assert.Contains("toggleGuildSightLine [Toggle on]", game.Screen());
                 game.Do("UI_Settings.OnClickLicenses");
                 Assert.Contains("scrollText [Text \"" + GUILocalizationRepo.GetLocalizedString("settings_licenses_text") + "\"]", game.Screen());
             }
