@@ -67,8 +67,9 @@ public class UI_SummonData : MonoBehaviour
     {
         mParent = parent;
         // The rank id comes from the boss type so summon and reward buttons keep working on a
-        // summoned boss card; mRankName is not set here.
+        // summoned boss card.
         mRankId = bossinfo.type.ToString();
+        mRankName = bossinfo.rankname;
         mClearId = rewardinfo.luckypick;
         mHitd = rewardinfo.turnup;
 
@@ -187,7 +188,7 @@ public class UI_SummonData : MonoBehaviour
 
     public void OnRewardButton()
     {
-        mParent.OnRewardButton(mClearId, mHitd, mRankId);
+        mParent.OnRewardButton(mClearId, mHitd, mRankName);
     }
 
     string GetColorByRank(string rank)

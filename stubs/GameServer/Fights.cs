@@ -253,7 +253,7 @@ namespace StubServer
         {
             BossRank rank = State.bossranks[boss.rank];
             return new JObject(new JProperty("bossid", rank.bossid), new JProperty("serialid", rank.serialid),
-                new JProperty("type", int.Parse(boss.rank)), new JProperty("hp", boss.hp));
+                new JProperty("type", int.Parse(boss.rank)), new JProperty("rankname", rank.rankname), new JProperty("hp", boss.hp));
         }
 
         /// <summary>

@@ -92,6 +92,8 @@ namespace Game.Tests
                 game.Do("UI_Summon.OnLeaderboardButton");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("TotalDamage [Text \"200\"]"), 5));
                 Assert.Contains("RemainTime [Text \"處理中…\"]", game.Screen());
+                game.Do("UI_SummonData.OnRewardButton");
+                Assert.Contains("RankName [Text \"Fox Den\"]", game.Screen());
             }
         }
 
