@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.GUI.UI_Fight;
 using StubServer;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zallevex.JsonContractor;
 
@@ -79,8 +81,12 @@ namespace Game.Tests
                 game.Do("UI_SummonTeamDialog.OnHeroSelected 1 1");
                 game.Do("UI_SummonTeamDialog.OnFightButton");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("EnemyHUD (0) [Text \"九尾炎狐 Lv1 HP"), 5));
+                Agent fallen = GameRun.Find<BossFIGHTManager>().GetLivingActiveEnemyAgents()[0];
                 game.Do("BossFIGHTManager.PerformPlayerBlock");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("勝利！造成"), 100));
+                // The killing blow reaches the boss's HUD (hidden then) and plays its fall.
+                Assert.EndsWith("HP 0/1500", fallen.GetHUD().GetComponent<Text>().text);
+                Assert.True(fallen.GetComponentInChildren<Animation>().IsPlaying("dying"));
 
                 GuildBoss boss = Family(game).boss;
                 Assert.Equal(0, boss.hp);
@@ -109,6 +115,7 @@ namespace Game.Tests
                 game.Do("tap Flag 7_2");
                 CrystalFightManager fight = GameRun.Find<CrystalFightManager>();
                 Assert.True(game.RunUntil(() => fight.IsInBattle(), 5));
+                Agent guard = fight.GetLivingActiveEnemyAgents()[0];
                 game.Do("CrystalFightManager.BlockButtonPressed");
                 Assert.False(fight.GuardButton.interactable);
                 while (fight.IsInBattle())
@@ -118,6 +125,8 @@ namespace Game.Tests
                 }
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Text_HonorPoint [Text \"20\"]"), 5));
                 Assert.Contains("    Win", game.Screen());
+                Assert.Contains("EnemyHUD (0) [Text \"九尾炎狐 Lv9 HP 0/88\"]", game.Screen());
+                Assert.True(guard.GetComponentInChildren<Animation>().IsPlaying("dying"));
 
                 Assert.DoesNotContain("Flag 7_2", game.Screen());
                 Assert.DoesNotContain(game.Server.State.flags, f => f.id == 2);

@@ -214,15 +214,18 @@ namespace Assets.Scripts.GUI.UI_Fight
             }
         }
 
+        /// <summary>
+        /// The stats are the manager's, which drops an update for an agent already dead, so the
+        /// defender's new hp is not written here but sent in its update and set by the manager.
+        /// </summary>
         void Damage(Agent attacker, Agent defender, int damage, int energy)
         {
-            defender.hero.stats.hp = Mathf.Max(0, defender.hero.stats.hp - damage);
             fight.ReceiveServerMessage(defender.isPlayer ? BaseBossFightManager.Messages.RECORD_GETHURT : BaseBossFightManager.Messages.RECORD_DAMAGE, damage.ToString());
 
             attacker.hero.CurrentEnergy = Mathf.Min(attacker.hero.TotalEnergy, attacker.hero.CurrentEnergy + energy);
             defender.hero.CurrentEnergy = Mathf.Min(defender.hero.TotalEnergy, defender.hero.CurrentEnergy + DAMAGED_ENERGY);
             SendUpdate(attacker);
-            SendUpdate(defender);
+            SendUpdate(defender, Mathf.Max(0, defender.hero.stats.hp - damage));
 
             CheckDefeated(defender);
         }
@@ -253,7 +256,12 @@ namespace Assets.Scripts.GUI.UI_Fight
 
         void SendUpdate(Agent agent)
         {
-            fight.ReceiveServerMessage(BaseBossFightManager.Messages.UPDATE_AGENT, string.Format("{0}_{1}_{2}", agent.id, agent.hero.stats.hp, agent.hero.CurrentEnergy));
+            SendUpdate(agent, agent.hero.stats.hp);
+        }
+
+        void SendUpdate(Agent agent, int hp)
+        {
+            fight.ReceiveServerMessage(BaseBossFightManager.Messages.UPDATE_AGENT, string.Format("{0}_{1}_{2}", agent.id, hp, agent.hero.CurrentEnergy));
         }
 
         /// <summary>
