@@ -312,6 +312,13 @@ public class CatchCore : MonoBehaviour
             GameInfo.gPlayerInfo.UpdateDust(GameInfo.gPlayerInfo.GetDust() + result.startdust_real);
             GameInfo.gPlayerInfo.AddCandy(HeroRepo.GetHeroById(result.hero.id).evolveitemid, result.candy_real);
             RemoveSpawnHero();
+            if (unitId == GameInfo.gPlayerInfo.wbunitid)
+            {
+                // The boss's hero is caught: its catch chance is spent and the HUD's timer hides.
+                GameInfo.gPlayerInfo.wbunitid = null;
+                GameInfo.gPlayerInfo.wbcatchtimestamp = 0;
+                UIManager.UIHud.WBCatchTimer.StartTimer();
+            }
             int bonus = (int)score * 10;
             GameInfo.gPlayerInfo.AddXPGain(result.getxp_real + bonus);
 

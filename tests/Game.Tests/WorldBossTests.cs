@@ -139,6 +139,11 @@ namespace Game.Tests
                 Assert.Equal(17, (int)player.heros.Last()["id"]);
                 Assert.Equal(17, GameInfo.gPlayerInfo.heros.Last().id);
                 Assert.False(player.extra.ContainsKey("wbunitid"));
+
+                // The chance is spent: back on the map, no catch timer.
+                game.Do("CatchCore.OnClickLeave");
+                Assert.True(game.RunUntil(() => !game.Screen().Contains("HeroCatch"), 5));
+                Assert.DoesNotContain("WBCatchTimer", game.Screen());
             }
         }
 
