@@ -343,7 +343,10 @@ public class CatchCore : MonoBehaviour
             if (UnityEngine.Random.value < monsterController.data.fleerate)
                 monsterController.FleeThenLeave();
             else
-                InitLauncher();
+            {
+                ShowHeroNameAndCP(true);
+                StartCoroutine(Reload(0f));
+            }
         }
     }
 

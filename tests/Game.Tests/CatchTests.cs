@@ -59,12 +59,16 @@ namespace Game.Tests
         {
             using (var game = AtTheCatch(0.99))
             {
+                HeroRepo.GetHeroById(1).fleerate = 0f;
                 game.Do("RadialShortcut.RefreshList");
                 game.Do("Ball.OnClicked");
                 Assert.Equal(12, CatchCore.instance.bulletItemID);
                 game.Do("CatchCore.Throw 1");
                 Assert.True(game.RunUntil(() => Player(game).Item(12) == 9));
                 Assert.Equal(30, Player(game).Item(11));
+                // It breaks free: its name, CP and target ring show again for the next throw.
+                Assert.True(game.RunUntil(() => !game.Screen().Contains("Text_HeroNameandCP")));
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Text_HeroNameandCP") && game.Screen().Contains("HeroLock"), 5));
 
                 game.Do("open ScreenShot");
                 game.Do("ScreenShotWindow.ScreenShot");
