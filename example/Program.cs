@@ -74,11 +74,11 @@ namespace Example
                     int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;
                     string target = string.Join(" ", words.Skip(1).Take(words.Length - 1 - count));
                     GameObject go = Named(target);
-                    // A button or toggle of a window: the event system clicks it.
+                    // A button or toggle of a window: the event system selects it and clicks it.
                     IPointerClickHandler ui = go.GetComponents<IPointerClickHandler>().FirstOrDefault();
                     if (ui != null && count == 0)
                     {
-                        ui.OnPointerClick(new PointerEventData(EventSystem.current));
+                        ui.OnPointerClick(new PointerEventData(EventSystem.current) { selectedObject = go });
                         return "";
                     }
                     float[] xyz = words.Skip(words.Length - count).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -227,8 +228,10 @@ namespace Example
             return go;
         }
 
+        // Each scene holds an event system, which keeps what was last clicked selected.
         static void Activate()
         {
+            Root("EventSystem").AddComponent<EventSystem>();
             foreach (GameObject go in loaded) go.SetActive(true);
             loaded.Clear();
         }

@@ -59,12 +59,20 @@ namespace Game.Tests
         {
             using (var game = AtTheCatch(0.99))
             {
-                game.Do("RadialShortcut.RefreshList");
-                game.Do("Ball.OnClicked");
+                // The wheel's rows: 12, 13, ... then, with 13 loaded, 11, 12, ...
+                game.Do("tap openButton");
+                game.Do("tap itemPrefab(Clone) 2");
+                Assert.Equal(13, CatchCore.instance.bulletItemID);
+                game.Do("tap openButton");
+                game.Do("tap itemPrefab(Clone) 2");
                 Assert.Equal(12, CatchCore.instance.bulletItemID);
                 game.Do("CatchCore.Throw 1");
                 Assert.True(game.RunUntil(() => Player(game).Item(12) == 9));
                 Assert.Equal(30, Player(game).Item(11));
+                // The mating net's row, the last, opens the use-item window.
+                game.Do("tap openButton");
+                game.Do("tap itemPrefab(Clone) 6");
+                Assert.Contains("Text_Name [Text \"喵碰\"]", game.Screen());
 
                 game.Do("open ScreenShot");
                 game.Do("ScreenShotWindow.ScreenShot");
