@@ -109,7 +109,7 @@ namespace Example
             {
                 case WindowTypes.HeroCatch: CatchWindow(window); break;
                 case WindowTypes.HeroStop: StopWindow(window); break;
-                case WindowTypes.Shop: window.transform.Find("TopupRewardDialog").gameObject.SetActive(false); break;
+                case WindowTypes.Shop: ShopWindow(window); break;
                 case WindowTypes.AchievementCommon: AchievementWindow(window); break;
                 case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
                 case WindowTypes.FamilyCandy: CandyWindow(window); break;
@@ -180,6 +180,23 @@ namespace Example
         }
 
         /// <summary>
+        /// The top-up reward dialog starts hidden; the goods row (goods and diamond packs) and the
+        /// honor store row are prefabs whose button buys that row.
+        /// </summary>
+        static void ShopWindow(GameObject window)
+        {
+            window.transform.Find("TopupRewardDialog").gameObject.SetActive(false);
+            UI_Shop shop = window.GetComponent<UI_Shop>();
+            GameObject row = Engine.Prefab("ItemData");
+            Wire(shop, "ItemData", row);
+            Engine.AddPersistentListener(row.AddComponent<Button>().onClick, row.AddComponent<UI_ShopItemData>().OnPurchaseItem);
+            GameObject honorRow = Engine.Prefab("HonorShopItemData");
+            Wire(shop, "HonorShopItemData", honorRow);
+            UI_HonorShopItemData honor = honorRow.AddComponent<UI_HonorShopItemData>();
+            Engine.AddPersistentListener(((Button)Field(honor, "ItemButton")).onClick, honor.OnPurchaseItem);
+        }
+
+        /// <summary>
         /// The achievement tab starts on, and each tab's list sits in its scroll view.
         /// </summary>
         static void AchievementWindow(GameObject window)
@@ -242,12 +259,12 @@ namespace Example
         }
 
         /// <summary>Sets a serialized field as the scene file would; the placeholder it held goes.</summary>
-        static void Wire(Component target, string field, Component value)
+        static void Wire(Component target, string field, UnityEngine.Object value)
         {
             FieldInfo info = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Component placeholder = info.GetValue(target) as Component;
+            GameObject placeholder = info.GetValue(target) as GameObject ?? (info.GetValue(target) as Component)?.gameObject;
             info.SetValue(target, value);
-            if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+            if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder);
         }
     }
 }

@@ -274,6 +274,21 @@ namespace UnityEngine
             InputState.touches = new List<Touch>();
         }
 
+        /// <summary>A blank prefab asset, as the project holds one: not in the scene; its copies are.</summary>
+        public static GameObject Prefab(string name)
+        {
+            return new GameObject(name, true, false) { isPlaceholder = true };
+        }
+
+        /// <summary>
+        /// Wires the event to a handler as a scene or prefab file does (a persistent call): it runs
+        /// before the code's listeners, and Instantiate gives the copy's event the call on the copy's target.
+        /// </summary>
+        public static void AddPersistentListener(Events.UnityEvent unityEvent, Events.UnityAction call)
+        {
+            unityEvent.persistent.Add(call);
+        }
+
         // ---- the screen ----
         /// <summary>The active objects as an indented tree, one line each with what it shows.</summary>
         public static string Screen()

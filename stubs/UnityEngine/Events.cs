@@ -1,6 +1,7 @@
 // Part of the Unity stand-in: UnityEngine.Events (UnityAction, UnityEvent) and UnityEngine.SceneManagement.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -13,11 +14,13 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
+        // The calls a scene or prefab file wires (Engine.AddPersistentListener); the code's Remove calls keep them.
+        internal readonly List<Delegate> persistent = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
+        public int GetPersistentEventCount() { return persistent.Count; }
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { listeners.Remove(d); }
-        protected Delegate[] Snapshot() { return listeners.ToArray(); }
+        protected Delegate[] Snapshot() { return persistent.Concat(listeners).ToArray(); }
     }
 
     [Serializable]

@@ -146,7 +146,14 @@ namespace UnityEngine
             if (src is Behaviour b) ((Behaviour)dst).enabledField = b.enabledField;
             foreach (FieldInfo f in Serialization.SerializedFields(src.GetType()))
             {
-                if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
+                if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+                {
+                    // Of an event only its persistent calls are copied, each to the copy of its target.
+                    if (f.GetValue(src) is Events.UnityEventBase from)
+                        foreach (Delegate d in from.persistent)
+                            ((Events.UnityEventBase)f.GetValue(dst)).persistent.Add(d.Target is Object t && map.TryGetValue(t, out Object m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
+                    continue;
+                }
                 f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
             }
         }

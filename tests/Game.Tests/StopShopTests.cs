@@ -123,6 +123,17 @@ namespace Game.Tests
                 Assert.Equal(3000, game.Server.State.players[0].Item(0));
                 Assert.Equal(50, game.Server.State.players[0].Item(11));
                 Assert.Equal(50, GameInfo.gPlayerInfo.GetItemCount(11));
+
+                // A row's button buys its own goods: the second for coins, the third for diamonds.
+                game.Do("tap ItemData(Clone) 2");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Token [Text \"2500\"]"), 5));
+                Assert.Equal(20, game.Server.State.players[0].Item(28));
+                game.Do("tap ItemData(Clone) 3");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Daimond [Text \"50\"]"), 5));
+                Assert.Equal(4, game.Server.State.players[0].Item(33));
+                Assert.Equal(2500, game.Server.State.players[0].Item(0));
             }
         }
 
@@ -152,6 +163,8 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => GameRun.Find<UI_HonorShopItemData>() != null, 5));
                 var player = game.Server.State.players[0];
                 var first = player.honorstore;
+                // The refresh draws the honor goods in their order: 5 and 8 honor first.
+                game.Server.Random = new CatchTests.Draw(0);
                 game.Do("UI_Shop.OnHonorShopRefreshButton");
                 Assert.True(game.RunUntil(() => player.honorstore != first && game.Screen().Contains("RefreshCost [Text \"20\"]"), 5));
 
@@ -161,6 +174,14 @@ namespace Game.Tests
                 game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Soldout"), 5));
                 Assert.True(goods.coin < 0);
+                Assert.Equal(held + goods.coin, player.Item(goods.coinid));
+
+                // The second row's button buys the second goods.
+                goods = player.honorstore[1];
+                held = player.Item(goods.coinid);
+                game.Do("tap ItemButton 2");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => goods.coin < 0, 5));
                 Assert.Equal(held + goods.coin, player.Item(goods.coinid));
             }
         }
@@ -172,7 +193,7 @@ namespace Game.Tests
             {
                 var pack = GameObject.FindObjectsOfType<UI_ShopItemData>()
                     .First(r => r.transform.Find("Name").GetComponent<Text>().text == "鑽石 x 100");
-                pack.OnPurchaseItem();
+                game.Do("tap ItemData(Clone) 6");
                 game.RunUntil(() => false, 1);
                 Assert.Equal("購買失敗。", Message());
                 Assert.Equal(100, game.Server.State.players[0].Item(3));
