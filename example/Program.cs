@@ -14,7 +14,7 @@ namespace Example
     /// lines that play the player's part:
     ///   Class.Method [args]   calls that method (public, or a button's handler) on the active component of that type
     ///                         (an object argument as JSON without spaces; null: no object)
-    ///   type NAME TEXT        types TEXT into the active input field named NAME
+    ///   type NAME TEXT        types TEXT (a word, or "a quoted text") into the active input field named NAME
     ///   tap NAME [N] [X Y Z]  taps the active object named NAME (its Nth; at that world point); a UI
     ///                         button or toggle is clicked
     ///   open WINDOWTYPE       opens that window or dialog, as a menu button would
@@ -61,9 +61,11 @@ namespace Example
                 case "screen":
                     return Engine.Screen();
                 case "type":
-                    string name = string.Join(" ", words.Skip(1).Take(words.Length - 2));
+                    // The text is the last word, or the quoted text at the end ("" clears the field).
+                    int quote = line.IndexOf('"');
+                    string name = quote < 0 ? string.Join(" ", words.Skip(1).Take(words.Length - 2)) : line.Substring(4, quote - 4).Trim();
                     InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().First(f => f.name == name);
-                    field.text = words[words.Length - 1];
+                    field.text = quote < 0 ? words[words.Length - 1] : line.Substring(quote + 1, line.LastIndexOf('"') - quote - 1);
                     return "";
                 case "open":
                     WindowTypes window = Enum.Parse<WindowTypes>(words[1]);

@@ -68,7 +68,7 @@ namespace Game.Tests
                 Assert.Equal("含有不當字詞 [笨蛋]", Message());
 
                 game.Do("UI_Hero_Detail.OnClicked_EditNick");
-                GameRun.Find<UI_Hero_EditNick>().InputField.text = "";
+                game.Do("type InputField \"\"");
                 game.Do("UI_Hero_EditNick.OnClicked_Submit");
                 Assert.Equal("暱稱含有無效字元。", Message());
                 game.RunUntil(() => false, 1);

@@ -103,12 +103,12 @@ namespace Game.Tests
                 game.Do("type ChatMsgInputField 笨蛋");
                 game.Do("UI_Stop.OnSendChatMessage");
                 Assert.StartsWith("含有不當字詞", Message());
-                game.Do("type ChatMsgInputField again");
+                game.Do("type ChatMsgInputField \"see you\"");
                 game.Do("UI_Stop.OnSendChatMessage");
-                Assert.True(game.RunUntil(() => game.Screen().Contains("TextMessage [Text \"again\"]"), 5));
+                Assert.True(game.RunUntil(() => game.Screen().Contains("TextMessage [Text \"see you\"]"), 5));
 
                 Assert.Contains("TextMessage [Text \"hello\"]", game.Screen());
-                Assert.Equal(new[] { "hello", "again" }, game.Server.State.stops.First(s => s.id == "s1").articles.Select(a => a.msg));
+                Assert.Equal(new[] { "hello", "see you" }, game.Server.State.stops.First(s => s.id == "s1").articles.Select(a => a.msg));
             }
         }
 
