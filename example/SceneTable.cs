@@ -92,11 +92,12 @@ namespace Example
 
         /// <summary>
         /// The clips whose end hides their object, where the game waits for that: the summon
-        /// window's close before the fight and its team dialog's exit.
+        /// window's close before the fight and its team dialog's exit, the stop's lure panel once
+        /// lured, and the customise screen's hourglass at its signal.
         /// </summary>
         static void ClipPlayed(Animator animator, string state)
         {
-            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide")
+            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide" || state == "LureHide" || state == "Signal")
                 animator.gameObject.SetActive(false);
         }
 
@@ -113,6 +114,9 @@ namespace Example
                 case WindowTypes.AchievementCommon: AchievementWindow(window); break;
                 case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
                 case WindowTypes.FamilyCandy: CandyWindow(window); break;
+                // The hatch panel and the search dialog are hidden until the game shows them.
+                case WindowTypes.Heroes: window.GetComponent<Play_HeroHatch>().uiHeroHatch.gameObject.SetActive(false); break;
+                case WindowTypes.Trading: ((Component)Field(window.GetComponent<UI_Trading>(), "fakeDialogSearch")).gameObject.SetActive(false); break;
                 case WindowTypes.WorldBoss:
                     // Its dialogs and the fight's close effect wait for their buttons.
                     foreach (string part in new[] { "RewardDialog", "LeaderboardDialog", "TimetableDialog", "MapDialog", "GameObject_Fight_DEFAULTOFF" })
@@ -197,7 +201,8 @@ namespace Example
         }
 
         /// <summary>
-        /// The achievement tab starts on, and each tab's list sits in its scroll view.
+        /// The achievement tab starts on, and each tab's list sits in its scroll view; the collection
+        /// row is a prefab whose claim button sits in its claim part.
         /// </summary>
         static void AchievementWindow(GameObject window)
         {
@@ -205,6 +210,10 @@ namespace Example
             achievements.achToggle.isOn = true;
             achievements.uiAchievement.transform.SetParent(achievements.achScrollView.transform, false);
             achievements.uiCollection.transform.SetParent(achievements.collectScrollView.transform, false);
+            GameObject prefab = Engine.Prefab("typeCollectionDataPrefab");
+            Wire(achievements.uiCollection, "typeCollectionDataPrefab", prefab);
+            TypeCollectionData row = prefab.AddComponent<TypeCollectionData>();
+            row.collectBtn.transform.SetParent(row.collectBtnObj.transform, false);
         }
 
         /// <summary>

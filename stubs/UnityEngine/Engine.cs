@@ -25,8 +25,8 @@ namespace UnityEngine
         /// <summary>Physics.Raycast asks this (ray, maxDistance, layerMask); null or a null answer is a miss.</summary>
         public static Func<Ray, float, int, RaycastHit?> RaycastHook;
         /// <summary>
-        /// Animator.Play tells this (animator, state): no clip plays, so the host does what the
-        /// end of a clip does where the game relies on it.
+        /// Animator.Play tells this (animator, state; SetTrigger: its trigger): no clip plays, so the
+        /// host does what the end of a clip does where the game relies on it.
         /// </summary>
         public static Action<Animator, string> ClipPlayed;
         /// <summary>The account Social.localUser signs in as (null: sign-in fails).</summary>

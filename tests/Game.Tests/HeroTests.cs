@@ -167,6 +167,7 @@ namespace Game.Tests
         {
             using (var game = InTheHeroes())
             {
+                Assert.DoesNotContain("uiHeroHatch", game.Screen());
                 game.Do("UI_HeroToggle.OnClicked_Eggs");
                 game.Do("UI_HeroEggs.OnClicked_Egg 0");
                 game.Do("IncubatorData.OnClickIncubate");

@@ -40,6 +40,11 @@ namespace Game.Tests
                 game.Do("UI_Customize.OnChangePart Hair");
                 game.Do("UI_Customize.OnNextColor");
                 game.Do("UI_Customize.OnOkButton");
+                // A nickname in use is refused, and the screen's hourglass goes.
+                game.Do("type Nickname Ming");
+                game.Do("UI_Customize.OnNicknameDialogYesButton");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("[Text \"" + GUILocalizationRepo.GetLocalizedSysMsgByName("sys_NickNameUsed") + "\"]"), 5));
+                Assert.DoesNotContain(Under(game.Screen(), "Customisation"), l => l.Contains("Hourglass"));
                 game.Do("type Nickname Kai");
                 game.Do("UI_Customize.OnNicknameDialogYesButton");
                 Assert.True(game.RunUntil(() => GameRun.Find<ClientCombat>() != null));

@@ -74,6 +74,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { 1 }, game.Server.State.FindPlayer(1).records.collection);
                 Assert.Equal(6000, game.Server.State.FindPlayer(1).items[0]);
                 Assert.True(rows[0].collectedBtnObj.activeSelf);
+                Assert.False(rows[0].collectBtn.gameObject.activeInHierarchy);
 
                 rows[0].ClaimReward();
                 Assert.Equal("獎勵已經領取過了。", SystemMessage());

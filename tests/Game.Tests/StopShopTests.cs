@@ -87,6 +87,7 @@ namespace Game.Tests
                 string screen = game.Screen();
                 Assert.Contains("Name [Text \"Ming\"]", screen);
                 Assert.Contains("lure(Clone)", screen);
+                Assert.DoesNotContain("LureObjAnimator", screen);
             }
         }
 

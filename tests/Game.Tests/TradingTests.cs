@@ -54,6 +54,7 @@ namespace Game.Tests
             using (var game = AtTheMarket())
             {
                 Assert.Contains("heroNameText [Text \"九尾炎狐\"]", game.Screen());
+                Assert.DoesNotContain("fakeDialogSearch", game.Screen());
                 game.Do("UI_Trading.OnSearchPress");
                 game.Do("type searchInput 龜");
                 game.Do("UI_SearchDialog.OnSearchPress");
