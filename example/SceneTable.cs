@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -91,11 +92,12 @@ namespace Example
 
         /// <summary>
         /// The clips whose end hides their object, where the game waits for that: the summon
-        /// window's close before the fight and its team dialog's exit.
+        /// window's close before the fight and its team dialog's exit, the stop's lure panel once
+        /// lured, and the customise screen's hourglass at its signal.
         /// </summary>
         static void ClipPlayed(Animator animator, string state)
         {
-            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide")
+            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide" || state == "LureHide" || state == "Signal")
                 animator.gameObject.SetActive(false);
         }
 
@@ -109,10 +111,13 @@ namespace Example
                 case WindowTypes.HeroCatch: CatchWindow(window); break;
                 case WindowTypes.HeroStop: StopWindow(window); break;
                 case WindowTypes.HeroDetail: LimitSkillRow(window); break;
-                case WindowTypes.Shop: window.transform.Find("TopupRewardDialog").gameObject.SetActive(false); break;
+                case WindowTypes.Shop: ShopWindow(window); break;
                 case WindowTypes.AchievementCommon: AchievementWindow(window); break;
                 case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
                 case WindowTypes.FamilyCandy: CandyWindow(window); break;
+                // The hatch panel and the search dialog are hidden until the game shows them.
+                case WindowTypes.Heroes: window.GetComponent<Play_HeroHatch>().uiHeroHatch.gameObject.SetActive(false); break;
+                case WindowTypes.Trading: ((Component)Field(window.GetComponent<UI_Trading>(), "fakeDialogSearch")).gameObject.SetActive(false); break;
                 case WindowTypes.WorldBoss:
                     // Its dialogs and the fight's close effect wait for their buttons.
                     foreach (string part in new[] { "RewardDialog", "LeaderboardDialog", "TimetableDialog", "MapDialog", "GameObject_Fight_DEFAULTOFF" })
@@ -192,7 +197,25 @@ namespace Example
         }
 
         /// <summary>
-        /// The achievement tab starts on, and each tab's list sits in its scroll view.
+        /// The top-up reward dialog starts hidden; the goods row (goods and diamond packs) and the
+        /// honor store row are prefabs whose button buys that row.
+        /// </summary>
+        static void ShopWindow(GameObject window)
+        {
+            window.transform.Find("TopupRewardDialog").gameObject.SetActive(false);
+            UI_Shop shop = window.GetComponent<UI_Shop>();
+            GameObject row = Engine.Prefab("ItemData");
+            Wire(shop, "ItemData", row);
+            Engine.AddPersistentListener(row.AddComponent<Button>().onClick, row.AddComponent<UI_ShopItemData>().OnPurchaseItem);
+            GameObject honorRow = Engine.Prefab("HonorShopItemData");
+            Wire(shop, "HonorShopItemData", honorRow);
+            UI_HonorShopItemData honor = honorRow.AddComponent<UI_HonorShopItemData>();
+            Engine.AddPersistentListener(((Button)Field(honor, "ItemButton")).onClick, honor.OnPurchaseItem);
+        }
+
+        /// <summary>
+        /// The achievement tab starts on, and each tab's list sits in its scroll view; the collection
+        /// row is a prefab whose claim button sits in its claim part.
         /// </summary>
         static void AchievementWindow(GameObject window)
         {
@@ -200,6 +223,10 @@ namespace Example
             achievements.achToggle.isOn = true;
             achievements.uiAchievement.transform.SetParent(achievements.achScrollView.transform, false);
             achievements.uiCollection.transform.SetParent(achievements.collectScrollView.transform, false);
+            GameObject prefab = Engine.Prefab("typeCollectionDataPrefab");
+            Wire(achievements.uiCollection, "typeCollectionDataPrefab", prefab);
+            TypeCollectionData row = prefab.AddComponent<TypeCollectionData>();
+            row.collectBtn.transform.SetParent(row.collectBtnObj.transform, false);
         }
 
         /// <summary>
@@ -240,8 +267,10 @@ namespace Example
             return go;
         }
 
+        // Each scene holds an event system, which keeps what was last clicked selected.
         static void Activate()
         {
+            Root("EventSystem").AddComponent<EventSystem>();
             foreach (GameObject go in loaded) go.SetActive(true);
             loaded.Clear();
         }
@@ -252,12 +281,12 @@ namespace Example
         }
 
         /// <summary>Sets a serialized field as the scene file would; the placeholder it held goes.</summary>
-        static void Wire(Component target, string field, Component value)
+        static void Wire(Component target, string field, UnityEngine.Object value)
         {
             FieldInfo info = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Component placeholder = info.GetValue(target) as Component;
+            GameObject placeholder = info.GetValue(target) as GameObject ?? (info.GetValue(target) as Component)?.gameObject;
             info.SetValue(target, value);
-            if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+            if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder);
         }
     }
 }

@@ -25,8 +25,8 @@ namespace UnityEngine
         /// <summary>Physics.Raycast asks this (ray, maxDistance, layerMask); null or a null answer is a miss.</summary>
         public static Func<Ray, float, int, RaycastHit?> RaycastHook;
         /// <summary>
-        /// Animator.Play tells this (animator, state): no clip plays, so the host does what the
-        /// end of a clip does where the game relies on it.
+        /// Animator.Play tells this (animator, state; SetTrigger: its trigger): no clip plays, so the
+        /// host does what the end of a clip does where the game relies on it.
         /// </summary>
         public static Action<Animator, string> ClipPlayed;
         /// <summary>The account Social.localUser signs in as (null: sign-in fails).</summary>
@@ -272,6 +272,21 @@ namespace UnityEngine
             Step();
             RaycastHook = null;
             InputState.touches = new List<Touch>();
+        }
+
+        /// <summary>A blank prefab asset, as the project holds one: not in the scene; its copies are.</summary>
+        public static GameObject Prefab(string name)
+        {
+            return new GameObject(name, true, false) { isPlaceholder = true };
+        }
+
+        /// <summary>
+        /// Wires the event to a handler as a scene or prefab file does (a persistent call): it runs
+        /// before the code's listeners, and Instantiate gives the copy's event the call on the copy's target.
+        /// </summary>
+        public static void AddPersistentListener(Events.UnityEvent unityEvent, Events.UnityAction call)
+        {
+            unityEvent.persistent.Add(call);
         }
 
         // ---- the screen ----

@@ -63,8 +63,12 @@ namespace Game.Tests
             using (var game = AtTheCatch(0.99))
             {
                 HeroRepo.GetHeroById(1).fleerate = 0f;
-                game.Do("RadialShortcut.RefreshList");
-                game.Do("Ball.OnClicked");
+                // The wheel's rows: 12, 13, ... then, with 13 loaded, 11, 12, ...
+                game.Do("tap openButton");
+                game.Do("tap itemPrefab(Clone) 2");
+                Assert.Equal(13, CatchCore.instance.bulletItemID);
+                game.Do("tap openButton");
+                game.Do("tap itemPrefab(Clone) 2");
                 Assert.Equal(12, CatchCore.instance.bulletItemID);
                 game.Do("CatchCore.Throw 1");
                 Assert.True(game.RunUntil(() => Player(game).Item(12) == 9));
@@ -72,6 +76,10 @@ namespace Game.Tests
                 // It breaks free: its name, CP and target ring show again for the next throw.
                 Assert.True(game.RunUntil(() => !game.Screen().Contains("Text_HeroNameandCP")));
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Text_HeroNameandCP") && game.Screen().Contains("HeroLock"), 5));
+                // The mating net's row, the last, opens the use-item window.
+                game.Do("tap openButton");
+                game.Do("tap itemPrefab(Clone) 6");
+                Assert.Contains("Text_Name [Text \"喵碰\"]", game.Screen());
 
                 game.Do("open ScreenShot");
                 game.Do("ScreenShotWindow.ScreenShot");

@@ -124,6 +124,7 @@ namespace Game.Tests
                 string screen = game.Screen();
                 Assert.Contains("Name [Text \"Ming\"]", screen);
                 Assert.Contains("lure(Clone)", screen);
+                Assert.DoesNotContain("LureObjAnimator", screen);
             }
         }
 
@@ -140,12 +141,12 @@ namespace Game.Tests
                 game.Do("type ChatMsgInputField 笨蛋");
                 game.Do("UI_Stop.OnSendChatMessage");
                 Assert.StartsWith("含有不當字詞", Message());
-                game.Do("type ChatMsgInputField again");
+                game.Do("type ChatMsgInputField \"see you\"");
                 game.Do("UI_Stop.OnSendChatMessage");
-                Assert.True(game.RunUntil(() => game.Screen().Contains("TextMessage [Text \"again\"]"), 5));
+                Assert.True(game.RunUntil(() => game.Screen().Contains("TextMessage [Text \"see you\"]"), 5));
 
                 Assert.Contains("TextMessage [Text \"hello\"]", game.Screen());
-                Assert.Equal(new[] { "hello", "again" }, game.Server.State.stops.First(s => s.id == "s1").articles.Select(a => a.msg));
+                Assert.Equal(new[] { "hello", "see you" }, game.Server.State.stops.First(s => s.id == "s1").articles.Select(a => a.msg));
             }
         }
 
@@ -160,6 +161,17 @@ namespace Game.Tests
                 Assert.Equal(3000, game.Server.State.players[0].Item(0));
                 Assert.Equal(50, game.Server.State.players[0].Item(11));
                 Assert.Equal(50, GameInfo.gPlayerInfo.GetItemCount(11));
+
+                // A row's button buys its own goods: the second for coins, the third for diamonds.
+                game.Do("tap ItemData(Clone) 2");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Token [Text \"2500\"]"), 5));
+                Assert.Equal(20, game.Server.State.players[0].Item(28));
+                game.Do("tap ItemData(Clone) 3");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("Daimond [Text \"50\"]"), 5));
+                Assert.Equal(4, game.Server.State.players[0].Item(33));
+                Assert.Equal(2500, game.Server.State.players[0].Item(0));
             }
         }
 
@@ -189,8 +201,8 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => GameRun.Find<UI_HonorShopItemData>() != null, 5));
                 var player = game.Server.State.players[0];
                 var first = player.honorstore;
-                // The last goods of the seed comes first.
-                game.Server.Random = new CatchTests.Draw(0.99);
+                // The refresh draws the honor goods in their order: 5 and 8 honor first.
+                game.Server.Random = new CatchTests.Draw(0);
                 game.Do("UI_Shop.OnHonorShopRefreshButton");
                 Assert.True(game.RunUntil(() => player.honorstore != first && game.Screen().Contains("RefreshCost [Text \"20\"]"), 5));
 
@@ -204,6 +216,14 @@ namespace Game.Tests
                 // Every goods is an item, in the bag on both sides.
                 Assert.Equal(items + goods.amount, player.Item(goods.itemid));
                 Assert.Equal(items + goods.amount, GameInfo.gPlayerInfo.GetItemCount(goods.itemid));
+
+                // The second row's button buys the second goods.
+                goods = player.honorstore[1];
+                held = player.Item(goods.coinid);
+                game.Do("tap ItemButton 2");
+                game.Do("UI_ShopDetail.OnConfirmPurchaseItem");
+                Assert.True(game.RunUntil(() => goods.coin < 0, 5));
+                Assert.Equal(held + goods.coin, player.Item(goods.coinid));
             }
         }
 
@@ -214,7 +234,7 @@ namespace Game.Tests
             {
                 var pack = GameObject.FindObjectsOfType<UI_ShopItemData>()
                     .First(r => r.transform.Find("Name").GetComponent<Text>().text == "鑽石 x 100");
-                pack.OnPurchaseItem();
+                game.Do("tap ItemData(Clone) 6");
                 game.RunUntil(() => false, 1);
                 Assert.Equal("購買失敗。", Message());
                 Assert.Equal(100, game.Server.State.players[0].Item(3));
