@@ -52,17 +52,24 @@ namespace Example
 
         static void Customisation()
         {
-            UI_Customize screen = Root("Customisation").AddComponent<UI_Customize>();
-            // The nickname dialog, its notification and the hourglass are hidden until shown. The
-            // dialog holds the input field whose text the screen's Nickname shows.
+            CustomizePrefab(Root("Customisation").AddComponent<UI_Customize>());
+            Activate();
+        }
+
+        /// <summary>
+        /// The customise prefab, in its scene and in the profile: the nickname dialog, its
+        /// notification and the hourglass are hidden until shown. The dialog holds the input field
+        /// whose text the screen's Nickname shows, the notification its text.
+        /// </summary>
+        static void CustomizePrefab(UI_Customize screen)
+        {
             GameObject dialog = (GameObject)Field(screen, "NicknameDialog");
             Text nickname = (Text)Field(screen, "Nickname");
             nickname.transform.SetParent(dialog.transform, false);
+            ((Text)Field(screen, "NicknameNotificationText")).transform.SetParent(((GameObject)Field(screen, "NicknameNotification")).transform, false);
             nickname.gameObject.AddComponent<InputField>().onValueChanged.AddListener(text => nickname.text = text);
-            dialog.SetActive(false);
-            ((GameObject)Field(screen, "NicknameNotification")).SetActive(false);
-            ((GameObject)Field(screen, "Hourglass")).SetActive(false);
-            Activate();
+            foreach (string part in new[] { "NicknameDialog", "NicknameNotification", "Hourglass" })
+                ((GameObject)Field(screen, part)).SetActive(false);
         }
 
         static void Map()
@@ -93,11 +100,11 @@ namespace Example
         /// <summary>
         /// The clips whose end hides their object, where the game waits for that: the summon
         /// window's close before the fight and its team dialog's exit, the stop's lure panel once
-        /// lured, and the customise screen's hourglass at its signal.
+        /// lured, the customise screen's hourglass at its signal, and the hourglass's exit.
         /// </summary>
         static void ClipPlayed(Animator animator, string state)
         {
-            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide" || state == "LureHide" || state == "Signal")
+            if (state == "UI_Close_Fight_SummonBoss" || state == "TeamSettingGoHide" || state == "LureHide" || state == "Signal" || state == "Hourglass_Out")
                 animator.gameObject.SetActive(false);
         }
 
@@ -115,8 +122,9 @@ namespace Example
                 case WindowTypes.AchievementCommon: AchievementWindow(window); break;
                 case WindowTypes.DailyLogin: DailyLoginWindow(window); break;
                 case WindowTypes.FamilyCandy: CandyWindow(window); break;
-                // The hatch panel and the search dialog are hidden until the game shows them.
-                case WindowTypes.Heroes: window.GetComponent<Play_HeroHatch>().uiHeroHatch.gameObject.SetActive(false); break;
+                case WindowTypes.Profile: CustomizePrefab((UI_Customize)Field(window.GetComponent<UI_Profile>(), "Customize")); break;
+                case WindowTypes.Heroes: HatchPanel(window); break;
+                // The search dialog is hidden until the game shows it.
                 case WindowTypes.Trading: ((Component)Field(window.GetComponent<UI_Trading>(), "fakeDialogSearch")).gameObject.SetActive(false); break;
                 case WindowTypes.WorldBoss:
                     // Its dialogs and the fight's close effect wait for their buttons.
@@ -185,11 +193,24 @@ namespace Example
         }
 
         /// <summary>
-        /// The limit skill row holds its skills' colours and the layout element it turns on and off.
+        /// The hatch panel is hidden until the game shows it; the panel is its own button, and a tap
+        /// on it hides it again.
+        /// </summary>
+        static void HatchPanel(GameObject window)
+        {
+            GameObject hatch = window.GetComponent<Play_HeroHatch>().uiHeroHatch.gameObject;
+            hatch.SetActive(false);
+            hatch.AddComponent<Button>().onClick.AddListener(() => hatch.SetActive(false));
+        }
+
+        /// <summary>
+        /// The limit skill row is a prefab that holds its skills' colours and the layout element it
+        /// turns on and off.
         /// </summary>
         static void LimitSkillRow(GameObject window)
         {
-            GameObject row = (GameObject)Field(window.GetComponentInChildren<UI_Hero_LimitSkill>(true), "LimitSkillItemPrefab");
+            GameObject row = Engine.Prefab("LimitSkillItemPrefab");
+            Wire(window.GetComponentInChildren<UI_Hero_LimitSkill>(true), "LimitSkillItemPrefab", row);
             row.AddComponent<LayoutElement>();
             // Not public in the game's assembly, as the light setter.
             Component ability = row.GetComponent(typeof(global::Login).Assembly.GetType("UI_Hero_LimitSkill_Ability"));

@@ -178,8 +178,8 @@ public static class UIManager
     }
 
     /// <summary>
-    /// The Hourglass_Out clip ends by hiding the hourglass; no clips play here, so it is hidden
-    /// at once, which also ends its countdown.
+    /// The Hourglass_Out clip ends by hiding the hourglass; it is hidden here at once all the same,
+    /// which also ends its countdown.
     /// </summary>
     public static void StopHourglass()
     {

@@ -60,6 +60,7 @@ namespace Game.Tests
                 Assert.Contains("NameText [Text \"Blaze\"]", screen);
                 Assert.Contains("CPText [Text \"304\"]", screen);
                 Assert.Contains("Name [Text \"烈火\"]", screen);
+                Assert.DoesNotContain("Name [Text \"\"]", screen);
             }
         }
 
@@ -199,8 +200,10 @@ namespace Game.Tests
                 Assert.Contains(hero, new[] { 1, 4 });
                 Assert.Contains("heroName [Text \"" + (hero == 1 ? "火狐" : "水龜") + "\"]", game.Screen());
 
+                game.Do("tap uiHeroHatch");
                 game.Do("UI_HeroToggle.OnClicked_Heroes");
                 Assert.Contains("heroCountText [Text \"5/250\"]", game.Screen());
+                Assert.DoesNotContain("uiHeroHatch", game.Screen());
             }
         }
 
@@ -243,6 +246,8 @@ namespace Game.Tests
                 Assert.Equal(coin ? balls : balls + 5, GameInfo.gPlayerInfo.items[28]);
                 string reward = game.Screen().Split("Dialog_Reward")[1];
                 Assert.Contains(coin ? "nameText [Text \"金幣\"]" : "nameText [Text \"初級火砲\"]", reward.Substring(0, reward.IndexOf("rewardPrefab\n")));
+                // The opening's hourglass goes when it runs out.
+                Assert.True(game.RunUntil(() => !GameRun.Find<UI_Hourglass>(), 3));
 
                 // A pick the player holds none of: the server refuses it.
                 game.Do("UI_LuckyPick.OnClicked_Use 10003");

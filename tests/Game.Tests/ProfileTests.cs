@@ -84,6 +84,7 @@ namespace Game.Tests
             {
                 game.Do("open Profile");
                 game.Do("UI_Profile.OnCustomizeButton");
+                Assert.DoesNotContain(Under(game.Screen(), "UI"), l => l.Contains("NicknameDialog") || l.Contains("Hourglass"));
                 game.Do("UI_Customize.OnGenderButton");
                 game.Do("UI_Customize.OnChangePart Upper");
                 game.Do("UI_Customize.OnNextColor");
