@@ -118,7 +118,9 @@ public static class NetworkHandler
     #region Gym server
     /// <summary>
     /// Enters the gym server of the gym: on result 1 the player is in it until "gym/leave-gym"
-    /// (GameInfo.OnGymLogoutCB), and the gym's data is ready there, which the local player is told.
+    /// (GameInfo.OnGymLogoutCB), and the gym's data is ready there, which the local player is told
+    /// when the log-in is its own gym entry (cb is its callback); the market's and MyGym's log-ins
+    /// are not, so they open no gym window.
     /// </summary>
     public static IEnumerator SendGymLoginRequest(string route, int gymId, Dictionary<string, string> parameters, NetworkRequestDelegate cb)
     {
@@ -127,7 +129,7 @@ public static class NetworkHandler
             if ((int)((JObject)res)["result"] == 1)
             {
                 GameInfo.gIsInGymServer = true;
-                if (GameInfo.gLocalPlayer != null)
+                if (GameInfo.gLocalPlayer != null && cb != null && cb.Target == (object)GameInfo.gLocalPlayer)
                 {
                     GameInfo.gLocalPlayer.OnGetGymInfo();
                 }

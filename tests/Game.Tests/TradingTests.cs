@@ -124,6 +124,8 @@ namespace Game.Tests
                 game.RunUntil(() => false, 2);
                 Assert.True(GameInfo.gTradingHeroInfo.isTradingHero());
                 Assert.NotNull(Listing(game, "h-0002"));
+                // The market's log-ins open no gym window over it.
+                Assert.True(UIManager.GetWindowGameObject(WindowTypes.Trading).transform.GetSiblingIndex() > UIManager.GetWindowGameObject(WindowTypes.Gym).transform.GetSiblingIndex());
                 game.Do("UI_OkDialog.OnClickOk");
 
                 lock (game.Server.State) game.Server.State.FindPlayer(1).records.trading["timestamp"] = ServerState.Now() - 86400000;
