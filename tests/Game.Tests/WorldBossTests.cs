@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using StubServer;
 using Xunit;
@@ -109,6 +110,27 @@ namespace Game.Tests
                 game.RunUntil(() => false, 1);
                 Assert.DoesNotContain("HeroCatch", game.Screen());
                 Assert.Equal(150, Wb1(game).hp);
+            }
+        }
+
+        [Fact]
+        public void ACommaDecimalLocaleStillPlacesTheBossAtItsSite()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var game = new GameRun().SignIn())
+                {
+                    game.Do("open WorldBoss");
+                    game.Do("UI_WorldBoss.InitBossInfo");
+                    game.Do("UI_WorldBoss.OnTimetableButton");
+                    Assert.Contains("PositionData(Clone) [Text \"Taipei101\"]", game.Screen());
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Obsanex.JsonContracts;
 using UnityEngine;
@@ -189,7 +190,7 @@ namespace Zallevex.Repository
           if (value.Length == 2)
           {
             int typeid = int.Parse(value[0]);
-            float diff = float.Parse(value[1]);
+            float diff = float.Parse(value[1], CultureInfo.InvariantCulture);
             map[typeid] = diff;
           }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Obsanex.JsonContracts;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace Zallevex.Repository
 {
@@ -51,7 +52,9 @@ namespace Zallevex.Repository
 			mWorldBossPos.Clear();
 			mWorldBossSchedulePos.Clear();
 			mWorldBossPosEnterIdById.Clear();
+			mWorldBossPosByEnterId.Clear();
 			mWorldBossRankRewardByAmount.Clear();
+			mWorldBossLoseRankRewardByAmount.Clear();
 
 			{
 				// Each position row is indexed three ways by enterid: parsed coordinates, row ids,
@@ -64,7 +67,7 @@ namespace Zallevex.Repository
 					var val = data.Value.latlong.Split(',').Select(i =>
 					{
 						float res;
-						if (!float.TryParse(i, out res))
+						if (!float.TryParse(i, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out res))
 						{
 							Debug.LogWarningFormat("WorldBossPos val type error, id:{0}", data.Key);
 							return 0f;
@@ -305,14 +308,17 @@ namespace Zallevex.Repository
 				{
 					int id = int.Parse(pos[i]);
 					var posiis = GetWorldPosListByEnterId(id);
+					// An enterid with no position rows has no list and offers no spawn point.
+					if (posiis == null)
+						continue;
 					foreach (var posii in posiis)
 					{
 						// Here the first value is passed to NearestWorldBossData as lat, the
 						// reverse of Init's "lng,lat" reading. playerpos must use the same order
 						// as the stored text.
 						var posiiiii = posii.latlong.Split(',');
-						float ss = float.Parse(posiiiii[0]);
-						float dd = float.Parse(posiiiii[1]);
+						float ss = float.Parse(posiiiii[0], CultureInfo.InvariantCulture);
+						float dd = float.Parse(posiiiii[1], CultureInfo.InvariantCulture);
 						Vector2 dest = new Vector2(ss, dd);
 						float m = Mathf.Abs(Vector2.Distance(playerpos, dest));
 						if (m < nearest)
@@ -382,14 +388,15 @@ namespace Zallevex.Repository
 				for (int i = 0; i < pos.Length; i++)
 				{
 					int id = int.Parse(pos[i]);
-					// This returns null for an enterid with no positions, and the foreach below
-					// would then throw.
+					// This returns null for an enterid with no positions, which is skipped.
 					var posiis = GetWorldPosListByEnterId(id);
+					if (posiis == null)
+						continue;
 					foreach (var posii in posiis)
 					{
 						var posiiiii = posii.latlong.Split(',');
-						float ss = float.Parse(posiiiii[0]);
-						float dd = float.Parse(posiiiii[1]);
+						float ss = float.Parse(posiiiii[0], CultureInfo.InvariantCulture);
+						float dd = float.Parse(posiiiii[1], CultureInfo.InvariantCulture);
 						Vector2 dest = new Vector2(ss, dd);
 						float m = Mathf.Abs(Vector2.Distance(playerpos, dest));
 						if (m < nearest)
