@@ -69,7 +69,16 @@ public static class MapCacheStore
         {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open(Application.persistentDataPath + "/maps/maps.dat", FileMode.Open);          
-            CacheDirectory = (MapsCacheDirectory)bf.Deserialize(file);
+            try
+            {
+                CacheDirectory = (MapsCacheDirectory)bf.Deserialize(file);
+            }
+            catch (Exception)
+            {
+                // A corrupt file, or one of an incompatible build, reads as a directory of no
+                // version, so it is recreated below as an outdated one is.
+                CacheDirectory = new MapsCacheDirectory();
+            }
             file.Close();
 
             Debug.LogFormat("Cache Version: {0} Total Entries: {1}", CacheDirectory.Version, CacheDirectory.MapDatas.Count);

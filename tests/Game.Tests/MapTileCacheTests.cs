@@ -31,5 +31,19 @@ namespace Game.Tests
             Assert.Equal(256, tile.tex.width);
             Assert.True(tile.used);
         }
+
+        [Fact]
+        public void ATruncatedDirectoryFileStartsAnEmptyCache()
+        {
+            Engine.PersistentDataPath = Directory.CreateTempSubdirectory("tiles").FullName;
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "maps"));
+            string dirFile = Path.Combine(Application.persistentDataPath, "maps", "maptiles50001.dat");
+            File.WriteAllBytes(dirFile, new byte[] { 0, 1, 0, 0 });
+
+            var manager = new MapTileCacheManager();
+            manager.Init();
+            Assert.False(manager.HasDiskTileCache(5, 7));
+            Assert.False(File.Exists(dirFile));
+        }
     }
 }

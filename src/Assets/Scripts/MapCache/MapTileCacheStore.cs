@@ -185,7 +185,16 @@ namespace Assets.Scripts.MapCache
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 FileStream file = File.Open(Application.persistentDataPath + "/maps/maptiles" + Version + ".dat", FileMode.Open);
-                mapTilesDir = (MapTilesDirectory)bf.Deserialize(file);
+                try
+                {
+                    mapTilesDir = (MapTilesDirectory)bf.Deserialize(file);
+                }
+                catch (Exception)
+                {
+                    // A corrupt or truncated file reads as a directory of no version, so it is
+                    // recreated below as an outdated one is.
+                    mapTilesDir = new MapTilesDirectory();
+                }
                 file.Close();
 
                 Debug.LogFormat("Cache Version: {0}", mapTilesDir.Version);
@@ -258,8 +267,8 @@ namespace Assets.Scripts.MapCache
             string filename;
             mapTilesDir.GetTilePathnames(out tileFolder, out filename, x, y);
 
-            // The write runs off the main thread, and TotalBytesDownloaded is updated there
-            // without locking.
+            // The write runs off the main thread; TotalBytesDownloaded is added to atomically, as
+            // several writers may finish at once.
             Thread txThread = new Thread(() =>
             {
                 if (!Directory.Exists(tileFolder))
@@ -267,7 +276,7 @@ namespace Assets.Scripts.MapCache
                     Directory.CreateDirectory(tileFolder);
                 }
                 File.WriteAllBytes(string.Format("{0}/{1}", tileFolder, filename), texBytes);
-                mapTilesDir.TotalBytesDownloaded += texBytes.Count();
+                Interlocked.Add(ref mapTilesDir.TotalBytesDownloaded, texBytes.Count());
             });
             txThread.Start();
 
