@@ -127,8 +127,8 @@ public static class MapCacheStore
     }
 
     /// <summary>
-    /// Appends the new map as most recently used; the images are written on a background thread, so
-    /// they may not exist yet when a lookup runs right after.
+    /// Appends the new map as most recently used; the images are written on a background thread,
+    /// which a lookup of the map waits for (MapData.WriteThread).
     /// </summary>
     public static void AddMap(double lat, double lon, byte[] detailedBytes, byte[] farBytes)
     {
@@ -147,6 +147,7 @@ public static class MapCacheStore
             File.WriteAllBytes(String.Format("{0}/maps/{1}", dataPath, mapData.GetFarMapFilename()), farBytes);
         });
         txThread.Start();
+        mapData.WriteThread = txThread;
 
         // Only one entry is evicted per call, so the count settles at MAX_MAPS + 1 at most after
         // any call, e.g. the 401st add drops index 0.
@@ -189,6 +190,10 @@ public static class MapCacheStore
                 MapCache mapCache = new MapCache();
                 mapCache.latitude = map.Lat;
                 mapCache.longitude = map.Lon;
+
+                // The images of a map added just now may still be being written.
+                if (map.WriteThread != null)
+                    map.WriteThread.Join();
 
                 // crappy if-then chain to get both maps
                 string filepath = String.Format("{0}/maps/{1}", Application.persistentDataPath, map.GetDetailedMapFilename());
@@ -280,6 +285,12 @@ public class MapData
 {
     public double Lat;
     public double Lon;
+
+    /// <summary>
+    /// The thread AddMap writes the images on; not saved, so a loaded entry has none.
+    /// </summary>
+    [NonSerialized]
+    public Thread WriteThread;
 
     public MapData(double lat, double lon)
     {
