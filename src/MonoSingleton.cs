@@ -47,10 +47,11 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T: MonoBehaviour {
 	protected MonoSingleton() {}
 
 	/// <summary>
-	/// Clearing the reference lets the next access find or create a fresh instance; overrides must
-	/// call this base method.
+	/// Destroying the kept instance clears the reference, so the next access finds or creates a
+	/// fresh one; a destroyed duplicate leaves it. Overrides must call this base method.
 	/// </summary>
 	protected virtual void OnDestroy() {
-		_instance = null;
+		if (_instance == this)
+			_instance = null;
 	}
 }
