@@ -207,13 +207,13 @@ namespace Obsanex.JsonContracts {
 		}
 
 		/// <summary>
-		/// Works out to hash * 31 + value per character, wrapping at 2^32. For "12": 0*31+1 = 1,
-		/// then 1*31+2 = 33, using each digit's numeric value.
+		/// Works out to hash * 31 + value per character, wrapping at 2^32. For "ab": 0*31+97 = 97,
+		/// then 97*31+98 = 3105, using each character's code.
 		/// </summary>
 		static uint GetHashCode(string name) {
 			uint hash = 0u;
 			foreach (char character in name) {
-				uint charValue = (uint)char.GetNumericValue(character);
+				uint charValue = (uint)character;
 				hash = ((hash << 5) - hash) + charValue;
 				hash |= 0u;
 			}
