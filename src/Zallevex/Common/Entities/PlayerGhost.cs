@@ -1270,11 +1270,18 @@ namespace Zallevex.Common.Entities
                 GameInfo.gCombat.mTimers.StopTimer(this._incenseRemoveTimer);
                 this._incenseRemoveTimer = null;
             }
+            if (this._luckyEggRemoveTimer != null)
+            {
+                GameInfo.gCombat.mTimers.StopTimer(this._luckyEggRemoveTimer);
+                this._luckyEggRemoveTimer = null;
+            }
             if (this.mHeroUpdateTimer != null)
             {
                 GameInfo.gCombat.mTimers.StopTimer(this.mHeroUpdateTimer);
                 this.mHeroUpdateTimer = null;
             }
+            this.StopTradingUpdate();
+            this.mTradingUpdateTimer = null;
             if (this._dailyQuestResetTimer != null)
             {
                 GameInfo.gCombat.mTimers.StopTimer(this._dailyQuestResetTimer);
