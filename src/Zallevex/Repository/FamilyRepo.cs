@@ -52,8 +52,8 @@ namespace Zallevex.Repository
 				mFamilyBorderColor.Add(icon.Value.id, icon.Value.color);
 			}
 
-			// Keeps a reference to the source table, not a copy.
-			mFamilyCountry = gameData.Country;
+			// A copy, so the Clear above never empties the source table on a later Init.
+			mFamilyCountry = new Dictionary<int, CountryJson>(gameData.Country);
 			foreach (KeyValuePair<int, CountryJson> obj in gameData.Country)
 			{
 				mFamilyArea.Add(obj.Value.id, new List<string>());
