@@ -13,7 +13,7 @@ namespace Zallevex.Repository
 		public static void Init(GameDBRepo gameData)
 		{
 			// Keys are 0 to Count - 1 in load order, so a random index below Count always hits.
-			// Init does not clear the map, so a second call appends duplicates.
+			mFBShareById.Clear();
 			foreach (KeyValuePair<int, FBShareJson> data in gameData.FBShare)
 			{
 				mFBShareById.Add(mFBShareById.Count, data.Value);
