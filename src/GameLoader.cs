@@ -150,8 +150,9 @@ public class GameLoader : MonoSingleton<GameLoader>
     }
 
     /// <summary>
-    /// Each phase that counts adds 100 / totalPhrase percent. For example, with GameDB, Asset,
-    /// RetrieveDataFromServer and Scene, totalPhrase is 3 and each phase adds about 33.3 %.
+    /// Each phase that counts (all but Patch) adds 100 / totalPhrase percent. For example, with
+    /// Patch, GameDB, Asset and RetrieveDataFromServer, totalPhrase is 3 and each phase adds about
+    /// 33.3 %.
     /// </summary>
     IEnumerator StartLoading(List<TypeOfLoading> list_typeofLoading, System.Action callbackAfterLoading)
     {
@@ -165,7 +166,7 @@ public class GameLoader : MonoSingleton<GameLoader>
         MonoSingleton<SceneLoader>.Instance.GoToSceneType(SceneLoader.SceneType.Loading);
 
         //Total Phrase
-        int totalPhrase = list_typeofLoading.Count - 1;
+        int totalPhrase = list_typeofLoading.Count(type => type != TypeOfLoading.Patch);
 
         //Sort by enum order
         list_typeofLoading.Sort();
@@ -230,27 +231,26 @@ public class GameLoader : MonoSingleton<GameLoader>
                     break;
 
                 case TypeOfLoading.RetrieveDataFromServer:
-                    // Each step sets the bar to the same value, currPhase plus one seventh, so the
-                    // bar moves once and then holds until the whole phase ends.
-                    int total = 7;
+                    // Each of the eight requests moves the bar on by an eighth of the phase.
+                    int total = 8;
                     // The requests run one after another; each callback writes into the shared
                     // player or game state when its response arrives.
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/collect", OnGetHeroDexCB));
                     progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getinvokeinfo", OnGetInvokeHeroesCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (2/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/userhero", OnGetHeroesCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (3/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getachievement", OnGetAchievementCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (4/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getcollection", OnGetCollectionCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (5/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/ahgetmysela", OnGetMyTradingCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (6/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getluckypicks", OnGetLuckyPicksCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (7/(float)total)) * 100 / totalPhrase;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("follower/getbg", OnGetFollowerBagCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (8/(float)total)) * 100 / totalPhrase;
 
                     currPhase += 1;
                     progress = (currPhase * 100f / totalPhrase);
