@@ -193,6 +193,9 @@ public class HeroScrollView : MonoBehaviour {
                     {
                         currentTopIndex = 0;
                     }
+                    // The first row seen follows the rows moved up, so scrolling back up from it
+                    // recycles no further than the first placeholder.
+                    currentFirstRow = currentTopIndex + 1;
                 }
             }
 
@@ -208,7 +211,8 @@ public class HeroScrollView : MonoBehaviour {
 
                 contentRowList.Add(newRow);
             }
-            // Each InitRows call adds one more listener without taking off the previous one.
+            // The previous call's listener is taken off first, so each scroll runs it once.
+            scrollRect.onValueChanged.RemoveListener(OnUpdateScroll);
             scrollRect.onValueChanged.AddListener(OnUpdateScroll);
 
             bInitialized = true;

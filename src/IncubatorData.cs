@@ -196,8 +196,8 @@ public class IncubatorData : MonoBehaviour {
     {
         int usedstack = _uiHeroEggs.GetUsedIncubatorCount(_incubatorId);
         int totalstack = GameInfo.gPlayerInfo.GetItemCount(_incubatorId);
-        // Equality alone counts as full; with more in use than held it still reads as free.
-        return usedstack == totalstack;
+        // More in use than held (after incubators were used up) counts as full too.
+        return usedstack >= totalstack;
     }
     void SetOnClickCallback(UnityAction action)
     {

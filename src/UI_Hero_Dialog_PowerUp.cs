@@ -248,14 +248,16 @@ public class UI_Hero_Dialog_PowerUp : MonoBehaviour
 				Spinner.Value = speccandyBound > 0 ? speccandyBound : 1;
 			}
 		}
-		SetOnBtn();
+		// The target's cost decides the button, as a spinner change does.
+		onValueChangeInt(Spinner.Value);
 	}
 
     private void SetOnBtn()
     {
         PlayerInfo info = GameInfo.gPlayerInfo;
-        // Without the special-candy toggle, the button needs at least one normal candy.
-        if (!SpecialCandyToggle.isOn && info.GetCandyCount(normalCandyID) == 0)
+        // Without the special-candy toggle, the button needs at least one normal candy and a
+        // target that needs no special candy.
+        if (!SpecialCandyToggle.isOn && (info.GetCandyCount(normalCandyID) == 0 || usedSpecCandy > 0))
         {
             OkBtn.interactable = false;
         }

@@ -45,16 +45,19 @@ public class UI_Hero_Fortune : MonoBehaviour
 
 		for (int i = 0; i < length; i++)
 		{
-			// Whitespace also counts toward the seven-character limit and ends a line early
-			// without being shown.
-			++charCount;
+			// Only shown characters count toward the seven-character limit; whitespace is not
+			// shown and ends a line early.
 			bool isWhitespace = char.IsWhiteSpace(poetry[i]);
 			if (!isWhitespace)
+			{
 				poetrySB.Append(poetry[i]);
+				++charCount;
+			}
 
-			// A line ends at whitespace, after seven characters, or at the last character, e.g.
-			// "abcdefghij" becomes "abcdefg" and "hij".
-			if (isWhitespace || charCount >= 7 || i == length - 1)
+			// A line ends at whitespace after shown characters, after seven characters, or at the
+			// last character, e.g. "abcdefghij" becomes "abcdefg" and "hij", and "abcdefg hij"
+			// too.
+			if ((isWhitespace && charCount > 0) || charCount >= 7 || i == length - 1)
 			{
 				txtPoetry[paraCount].text = poetrySB.ToString();
 				charCount = 0;

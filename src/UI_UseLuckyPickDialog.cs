@@ -150,7 +150,7 @@ public class UI_UseLuckyPickDialog : BaseWindowBehaviour
                     rewardItems = rewardItems.Take(7).ToList();
                     RewardItem otherItems = new RewardItem();
                     otherItems.itemid = -100;
-                    otherItems.amount = totalCount - 8;
+                    otherItems.amount = totalCount - 7;
                     rewardItems.Add(otherItems);
                 }
                 UIManager.OpenDialog(WindowTypes.Dialog_Reward, delegate(GameObject window)

@@ -157,6 +157,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PowerUpIsRefusedWhereTheToggleOrTheDustDoesNotPayForIt()
+        {
+            // Blaze's next level costs 2 candies: one of them would be special candy.
+            using (var game = InTheHeroes(p => { p.candies[0] = 1; p.AddItem(1535, 5); }))
+            {
+                game.Do("HeroScrollView.OpenHeroDetail 1");
+                game.Do("UI_Hero_Detail.OnClicked_PowerUp");
+                Assert.Contains("OkBtn [Button disabled]", game.Screen());
+                game.Do("UI_Hero_Dialog_PowerUp.OnClicked_Cancel");
+
+                // 700 dust pays for no level of Blaze's 800: the toggle enables nothing.
+                GameInfo.gPlayerInfo.UpdateDust(700);
+                game.Do("UI_Hero_Detail.OnClicked_PowerUp");
+                game.Do("tap SpecialCandyToggle");
+                game.Do("UI_Hero_Dialog_PowerUp.ToggleUseSpecialCandy");
+                Assert.Contains("OkBtn [Button disabled]", game.Screen());
+            }
+        }
+
+        [Fact]
         public void TheDexTabShowsEveryEntryAndAnEntryOpensItsDetail()
         {
             using (var game = InTheHeroes())
