@@ -67,6 +67,11 @@ public class UI_FollowerAR : MonoBehaviour
         }
         arViewer.EnableGizma(true);
         arViewer.RestartAvatarAnimation();
+        // The snapshot's texture and sprite are not freed by garbage collection either, so a
+        // discarded one is destroyed here (a saved one's texture is gone already).
+        Destroy(texture);
+        texture = null;
+        Destroy(Image_ClickBlocker.sprite);
         Image_ClickBlocker.gameObject.SetActive(false);
         TopContent.gameObject.SetActive(true);
         Save_RemovePhoto.gameObject.SetActive(false);

@@ -2,6 +2,7 @@ using Obsanex.JsonContracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Zallevex.JsonContractor;
@@ -174,14 +175,14 @@ public class UI_Follower_Detail : MonoBehaviour
         // z is kept from the current position, so only x and y come from the config.
         m_bIsMoving = moving;
         m_EndPosition = new Vector3(
-            float.Parse(UIpetConfig[0]),
-            float.Parse(UIpetConfig[1]),
+            float.Parse(UIpetConfig[0], CultureInfo.InvariantCulture),
+            float.Parse(UIpetConfig[1], CultureInfo.InvariantCulture),
             FollowerAsyncModel.AvatarContent.transform.localPosition.z
         );
 
-        m_EndRotation = Quaternion.Euler(new Vector3(0, float.Parse(UIpetConfig[3]), 0));
+        m_EndRotation = Quaternion.Euler(new Vector3(0, float.Parse(UIpetConfig[3], CultureInfo.InvariantCulture), 0));
 
-        float zoom = float.Parse(UIpetConfig[2]);
+        float zoom = float.Parse(UIpetConfig[2], CultureInfo.InvariantCulture);
         m_EndScale = new Vector3(zoom, zoom, zoom);
 
         if (moving)
@@ -197,6 +198,9 @@ public class UI_Follower_Detail : MonoBehaviour
             petTransform.rotation = m_EndRotation;
             petTransform.localPosition = m_EndPosition;
             petTransform.localScale = m_EndScale;
+
+            // A snap ends any easing still under way, which had turned interaction off.
+            ScreenInteract.EnableInterace(true);
         }
         return true;
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -178,6 +179,51 @@ namespace Game.Tests
                 game.RunUntil(() => false, 1);
                 Assert.Equal("夥伴沒有在探索。", Shown(WindowTypes.Dialog_SystemMessage, "Message"));
                 Assert.Equal(back, (long)ServerBag(game)["followers"]["1"]["action"]["time"]);
+            }
+        }
+
+        [Fact]
+        public void FramingReadsItsConfigInACommaLocaleAndASwitchWhileEasingLeavesTheModelTappable()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var game = OnTheFollowerScreen())
+                {
+                    // The fox's face framing is "0;1;1.5;0": a zoom of 1.5.
+                    game.Do("UI_Follower_Detail.OnClicked_OpenCustomize");
+                    game.Do("UI_Follower_Customize.OnClicked_Face");
+                    game.RunUntil(() => false, 3);
+                    Assert.Equal(1.5f, Detail.FollowerAsyncModel.AvatarContent.localScale.x);
+
+                    // Another follower chosen while the eye framing eases snaps to its own.
+                    game.Do("UI_Follower_Customize.OnClicked_Eye");
+                    game.Do("UI_Follower_Detail.ChangeFollower 2");
+                    Assert.True(game.RunUntil(() => Detail.ScreenInteract.Model != null, 2));
+                    game.Do("UI_Follower_Interact.OnPointerDown null");
+                    game.Do("UI_Follower_Interact.OnPointerUp null");
+                    Assert.True(Detail.FollowerAsyncModel.mModel.GetComponent<Animation>().IsPlaying("Jump"));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ADiscardedSnapshotIsDestroyed()
+        {
+            using (var game = OnTheFollowerScreen())
+            {
+                game.Do("UI_Follower_Detail.OnClicked_ARCamera");
+                game.Do("UI_FollowerAR.ScreenShot");
+                game.RunUntil(() => false, 0.5f);
+                Sprite shot = Object.FindObjectsOfType<UnityEngine.UI.Image>().First(i => i.name == "Image_ClickBlocker").sprite;
+                Texture2D texture = shot.texture;
+                game.Do("UI_FollowerAR.CancelScreenShot");
+                Assert.True(shot == null && texture == null);
             }
         }
     }
