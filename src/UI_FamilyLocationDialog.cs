@@ -115,8 +115,7 @@ public class UI_FamilyLocationDialog : MonoBehaviour
             }
 
             int sequenceid = pair.Key;
-            // The listener fires on both on and off changes and ignores t, so switching off still
-            // records this id.
+            // The listener fires on both on and off changes; the handler reads the toggle's state.
             mToggle.onValueChanged.AddListener((bool t) => { OnCountrySelected(sequenceid, mToggle); });
             country.transform.SetParent(LocationContent, false);
 
@@ -190,31 +189,45 @@ public class UI_FamilyLocationDialog : MonoBehaviour
         }
     }
 
+    // A toggle switched off (outside search mode) leaves nothing selected at its level. The rows
+    // of the level just left are switched off as the new level's restored choice comes on; they
+    // change nothing.
     private void OnCountrySelected(int sequenceid, Toggle toggle)
     {
-        // Picking a different country clears the area, but the township is kept until a different
-        // area is picked.
-        if(mSelectedCountry != sequenceid)
+        if(mCurrentState == LocationState.Country)
         {
-            mSelectedArea = string.Empty;
+            int selected = toggle.isOn ? sequenceid : -1;
+            // Picking a different country clears the area and the township.
+            if(mSelectedCountry != selected)
+            {
+                mSelectedArea = string.Empty;
+                mSelectedTownship = -1;
+            }
+            mSelectedCountry = selected;
         }
-        mSelectedCountry = sequenceid;
         UpdateButtonStatus();
     }
 
     private void OnAreaSelected(string area, Toggle toggle)
     {
-        if(mSelectedArea != area)
+        if(mCurrentState == LocationState.Area)
         {
-            mSelectedTownship = -1;
+            string selected = toggle.isOn ? area : string.Empty;
+            if(mSelectedArea != selected)
+            {
+                mSelectedTownship = -1;
+            }
+            mSelectedArea = selected;
         }
-        mSelectedArea = area;
         UpdateButtonStatus();
     }
 
     private void OnTownshipSelected(int sequenceid, Toggle toggle)
     {
-        mSelectedTownship = sequenceid;
+        if(mCurrentState == LocationState.Township)
+        {
+            mSelectedTownship = toggle.isOn ? sequenceid : -1;
+        }
         UpdateButtonStatus();
     }
 

@@ -61,6 +61,13 @@ namespace Game.Tests
                 game.Do("tap LocationData(Clone) 2");
                 game.Do("UI_FamilyLocationDialog.OnNextButton");
                 game.Do("tap LocationData(Clone) 1");
+                // Switched off, the township is not confirmed; picked again, it is kept through a
+                // step back and on.
+                game.Do("tap LocationData(Clone) 1");
+                Assert.Contains("ConfirmButton [Button disabled]", game.Screen());
+                game.Do("tap LocationData(Clone) 1");
+                game.Do("UI_FamilyLocationDialog.OnCancelButton");
+                game.Do("UI_FamilyLocationDialog.OnNextButton");
                 game.Do("UI_FamilyLocationDialog.OnConfirmButton");
                 Assert.True(game.RunUntil(() => game.Screen().Contains("Location [Text \"台灣 新北市 板橋區\"]")));
                 Assert.Equal("新北市", Family(game).area);
