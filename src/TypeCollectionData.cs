@@ -262,6 +262,7 @@ public class TypeCollectionData : MonoBehaviour
             {
                 collectBtnObj.SetActive(true);
                 collectedBtnObj.SetActive(false);
+                collectBtn.interactable = true;
             }
         }
         else
@@ -292,5 +293,8 @@ public class TypeCollectionData : MonoBehaviour
             Destroy(_rewardList[i]);
             _rewardList[i] = null;
         }
+        // The lists are emptied so a second Clear or the next Init does not touch destroyed icons.
+        _targetList.Clear();
+        _rewardList.Clear();
     }
 }

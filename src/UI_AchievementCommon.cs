@@ -42,22 +42,20 @@ public class UI_AchievementCommon : BaseWindowBehaviour
     void OpenDefault()
     {
         // Turning achToggle on fires onValueChanged, which shows the achievement view.
-        // InitAchievement runs only when the toggle was already on.
+        // The achievements are built again on every opening, whichever tab was left selected.
         if(!achToggle.isOn)
         {
             achToggle.isOn = true;
             collectToggle.isOn = false;
         }
-        else
-        {
-            // achievement
-            uiAchievement.InitAchievement();
 
-            // reset scroll view position
-            uiAchievement.AchParent.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
+        // achievement
+        uiAchievement.InitAchievement();
 
-            uiAchievement.UpdateAchievement();
-        }
+        // reset scroll view position
+        uiAchievement.AchParent.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
+
+        uiAchievement.UpdateAchievement();
 
         achScrollView.SetActive(true);
         collectScrollView.SetActive(false);

@@ -92,5 +92,23 @@ namespace Game.Tests
                 Assert.Equal(new[] { 1 }, game.Server.State.FindPlayer(1).records.collection);
             }
         }
+
+        [Fact]
+        public void AchievementsOpenedAgainAfterTheCollectionsTabShowTheirProgressNow()
+        {
+            using (var game = new GameRun().SignIn())
+            {
+                game.Do("open AchievementCommon");
+                game.Do("tap achToggle");
+                game.Do("UIWindow.ClickClose");
+                game.Do("open Heroes");
+                game.Do("HeroScrollView.OpenHeroDetail 0");
+                game.Do("UI_Hero_Detail.OnClicked_Evolve");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("NameText [Text \"炎狐\"]"), 10));
+
+                game.Do("open AchievementCommon");
+                Assert.Contains("[Text \"進化專家\\n進化武將\\n1 / 10\"]", game.Screen());
+            }
+        }
     }
 }
