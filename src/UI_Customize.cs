@@ -406,6 +406,8 @@ public class UI_Customize : BaseWindowBehaviour
     public void OnGenderButton()
     {
         m_Gender = m_Gender == (int)AvatarGender.Male ? (int)AvatarGender.Female : (int)AvatarGender.Male;
+        // The swatch takes the new gender's icon colour.
+        UpdateColor();
         LoadAvatar();
         OnUpdateAvatar();
     }

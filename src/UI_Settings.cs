@@ -148,7 +148,7 @@ public class UI_Settings : BaseWindowBehaviour
         // is saved.
         if (GameInfo.gInGuildBaseMode)
         {
-            toggleShowFlagLine.isOn = true;
+            SetToggle(toggleShowFlagLine, true);
             UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_GuildBase_AlwaysShowFlag"));
             return;
         }
@@ -173,7 +173,7 @@ public class UI_Settings : BaseWindowBehaviour
     {
         if (GameInfo.gInGuildBaseMode)
         {
-            toggleGuildSightLine.isOn = true;
+            SetToggle(toggleGuildSightLine, true);
             UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_GuildBase_AlwaysShowFlag"));
             return;
         }

@@ -98,7 +98,8 @@ public class WrapScrollContent : MonoBehaviour , IBeginDragHandler,IEndDragHandl
         rearrange= Mathf.Abs(scrollRect.horizontalScrollbar.value - 0.5f) > horizontalScrollbarValueamt;
         if (hortMovement)
         {
-            HortMovement(eventData.delta.x > 0 ? true : false);
+            // The whole drag's move gives the direction, not the last frame's delta.
+            HortMovement(eventData.position.x > eventData.pressPosition.x ? true : false);
         }
     }
 
