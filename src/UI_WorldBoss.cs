@@ -150,11 +150,12 @@ public class UI_WorldBoss : MonoBehaviour
                         parameters.Add("scheduleid", mWorldBoss.data.scheduleid.ToString());
                         parameters.Add("pos", mWorldBoss.enterid.ToString());
 
+                        // The ids are those of the boss asked about, whichever boss is current when
+                        // the response arrives.
+                        NearestWorldBossData boss = mWorldBoss;
                         StartCoroutine(NetworkHandler.SendWebRequest("worldboss/getalive", parameters, (res) =>
                         {
-                            // The ids are read from mWorldBoss when the response arrives, so they
-                            // follow whichever boss is current at that moment.
-                            OnCheckBossAliveCB(res, mWorldBoss.data.scheduleid, mWorldBoss.enterid);
+                            OnCheckBossAliveCB(res, boss.data.scheduleid, boss.enterid);
                         }));
                     }
                 }
@@ -371,19 +372,22 @@ public class UI_WorldBoss : MonoBehaviour
 
     public void OnTimetableButton()
     {
+        // These buttons read mWorldBoss directly and do nothing while no boss has been found.
+        if (mWorldBoss == null) { return; }
         TimetableDialog.SetActive(true);
-        // These buttons read mWorldBoss directly and assume a boss has been found.
         TimetableDialog.GetComponent<UI_WorldBossTimeTableDialog>().Init(this, mWorldBoss.enterid, mWorldBoss.data, mWorldBossStats);
     }
 
     public void OnRewardButton()
 	{
+        if (mWorldBoss == null) { return; }
         RewardDialog.SetActive(true);
 		RewardDialog.GetComponent<UI_WorldBossRewardDialog>().Init(mWorldBoss.data.luckypickid, mWorldBoss.data.loseluckypickid, mWorldBoss.data.dmgluckypickid);
 	}
 
 	public void OnMapButton()
 	{
+        if (mWorldBoss == null) { return; }
 		OnOpenMap(mWorldBoss.lat, mWorldBoss.lng);
     }
 

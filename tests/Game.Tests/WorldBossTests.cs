@@ -112,6 +112,23 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void WithNoBossLeftTheInfoButtonsOpenNothing()
+        {
+            using (var game = new GameRun().SignIn())
+            {
+                // The month's bosses are over.
+                Zallevex.Repository.WorldBossRepo.mWorldBoss.Clear();
+                game.Do("open WorldBoss");
+                game.Do("UI_WorldBoss.InitBossInfo");
+                game.Do("UI_WorldBoss.OnTimetableButton");
+                game.Do("UI_WorldBoss.OnRewardButton");
+                game.Do("UI_WorldBoss.OnMapButton");
+                Assert.Contains("BossInfoMenu", game.Screen());
+                Assert.DoesNotContain("TimetableDialog", game.Screen());
+            }
+        }
+
         // Signed in with a catch chance of the boss's unit wb1 that lasts the given time, ms.
         static GameRun WithACatchChance(long left)
         {
