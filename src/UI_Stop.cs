@@ -1,5 +1,6 @@
 #region Using Declarations
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -147,17 +148,18 @@ public class UI_Stop : MonoBehaviour
         var player = GameInfo.gLocalPlayer;
         UIManager.StartHourglass(10f);
         parameters.Clear();
-        parameters.Add("lng", player.Longitude.ToString());
-        parameters.Add("lat", player.Latitude.ToString());
+        parameters.Add("lng", player.Longitude.ToString(CultureInfo.InvariantCulture));
+        parameters.Add("lat", player.Latitude.ToString(CultureInfo.InvariantCulture));
         parameters.Add("id", stopid);
 
         // The server is asked to grant the enter reward only when the cooldown is over, the player
         // is close and the bag has room; otherwise "0" just fetches the info.
         parameters.Add("near", cdFinished && nearToPlayer && !mBagFull ? "1" : "0");
 
-        mFetchShopInfoTime = Time.time;
+        // The stamp and the stop go with the request, to be told from the window's later ones.
+        float fetchShopInfoTime = mFetchShopInfoTime = Time.time;
 
-        MonoSingleton<Coroutiner>.Instance.StartCoroutine(NetworkHandler.SendWebRequest("stop/getstopinfo", parameters, (object res) => OnGetStopInfoCB(res, mFetchShopInfoTime)));
+        MonoSingleton<Coroutiner>.Instance.StartCoroutine(NetworkHandler.SendWebRequest("stop/getstopinfo", parameters, (object res) => OnGetStopInfoCB(res, fetchShopInfoTime, stopid)));
 
         if (CheckSystemMessage())
         {
@@ -247,7 +249,7 @@ public class UI_Stop : MonoBehaviour
         }
     }
 
-    void OnGetStopInfoCB(object res, float fetchShopInfoTime)
+    void OnGetStopInfoCB(object res, float fetchShopInfoTime, string stopid)
     {
         // Unity's overloaded == makes a destroyed component compare equal to null, so this detects
         // a screen torn down while the request was in flight.
@@ -262,10 +264,11 @@ public class UI_Stop : MonoBehaviour
         sd.CorrectParse();
 
         // The enter reward is granted server-side whenever result is 2, so it is booked on the
-        // player even for a stale response, as long as this object still exists.
+        // player, for the stop it was asked for, even for a stale response, as long as this object
+        // still exists.
         if (sd.result == 2 && !isSelfDestroyed) // handle successful stop reward on enter
         {
-            ShowRewardOnEnter(sd);
+            ShowRewardOnEnter(sd, stopid);
         }
 
         if (isValidUICall)
@@ -302,9 +305,10 @@ public class UI_Stop : MonoBehaviour
                 }
                 for (int i = 0; i < ItemIcons.Length; i++)
                 {
-                    // A roulette shorter than the icon row leaves the remaining icons empty;
-                    // mLootItems values below eight could still exceed a short list.
-                    if (i >= stopDetails.roulette.Count) { break; }
+                    // Each of the eight slots shows the roulette entry mLootItems gives it; a slot
+                    // whose entry is past the end of a shorter roulette stays empty.
+                    if (i >= mLootItems.Count) { break; }
+                    if (mLootItems[i] >= stopDetails.roulette.Count) { continue; }
                     int itemid = stopDetails.roulette[mLootItems[i]];
 
                     int heroid = ClientUtils.GetHeroIdByItemid(itemid);
@@ -359,19 +363,19 @@ public class UI_Stop : MonoBehaviour
         }
     }
 
-    void ShowRewardOnEnter(StopDetails stopDetails)
+    void ShowRewardOnEnter(StopDetails stopDetails, string stopid)
     {
         List<RewardItem> rewardItems = new List<RewardItem>();
         PlayerInfo pi = GameInfo.gPlayerInfo;
-        pi.UpdateStopTimestamp(mStopId);
+        pi.UpdateStopTimestamp(stopid);
         pi.AddXPGain(stopDetails.getxp_real);
-        if (mIsSelfStop)
+        if (stopid == "-1")
         {
             GameInfo.gLocalPlayer.UpdateSelfStopCD();
         }
         else
         {
-            GameInfo.gCombat.mEntitySystem.UpdateStopCD(mStopId);
+            GameInfo.gCombat.mEntitySystem.UpdateStopCD(stopid);
             AchievementController.Toggle(AchievementType.Stop);
         }
 
@@ -516,8 +520,8 @@ public class UI_Stop : MonoBehaviour
         else
         {
             parameters.Clear();
-            parameters.Add("lng", player.Longitude.ToString());
-            parameters.Add("lat", player.Latitude.ToString());
+            parameters.Add("lng", player.Longitude.ToString(CultureInfo.InvariantCulture));
+            parameters.Add("lat", player.Latitude.ToString(CultureInfo.InvariantCulture));
             parameters.Add("stopid", mStopId.ToString());
             UIManager.StartHourglass(10f);
             StartCoroutine(NetworkHandler.SendWebRequest("users/uselure", parameters, OnUseLureCallback));
@@ -704,8 +708,9 @@ public class UI_Stop : MonoBehaviour
     {
         if (mIsSelfStop) { return; }
 
-        // Without an active lure there is no board to load, so the big view just opens.
-        if (string.IsNullOrEmpty(stopDetails.nickname))
+        // Without an active lure (or before the stop's info) there is no board to load, so the big
+        // view just opens.
+        if (stopDetails == null || string.IsNullOrEmpty(stopDetails.nickname))
         {
             Big.SetActive(true);
             return;
@@ -814,6 +819,8 @@ public class UI_Stop : MonoBehaviour
         else
         {
             Debug.Log("error" + " : " + (int)jobj["result"]);
+            UIManager.StopHourglass();
+            UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_RequestFail"), true);
         }
     }
 

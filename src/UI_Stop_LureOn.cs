@@ -19,6 +19,10 @@ public class UI_Stop_LureOn : MonoBehaviour
     public void Init(string name, string stopid , GameObject _chatmsgobj , Text _topic, Text _topicbig)
     {
         Name.text = name;
+        // Kept before "enabled = false" below, whose OnDisable clears them for an expired lure.
+        chatmsgObj = _chatmsgobj;
+        topic = _topic;
+        topicbig = _topicbig;
         // Time left is floored to whole seconds, so 12.8 becomes 12; zero or less leaves the
         // component disabled and no countdown runs.
         mCountDown = Mathf.FloorToInt((float)GameInfo.gCombat.mEntitySystem.GetStopLureTimeLeft(stopid));
@@ -33,9 +37,6 @@ public class UI_Stop_LureOn : MonoBehaviour
             this.enabled = false;
         }
         gameObject.SetActive(true);
-        chatmsgObj = _chatmsgobj;
-        topic = _topic;
-        topicbig = _topicbig;
     }
 
     private void Update()

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 using Obsanex.JsonContracts;
 using Newtonsoft.Json.Linq;
 using Zallevex.Repository;
@@ -393,8 +394,8 @@ public class UI_Summon : BaseWindowBehaviour
         parameters.Add("index", strIndex.ToString().TrimEnd(','));
         parameters.Add("hid", strID.ToString().TrimEnd(','));
         parameters.Add("hts", strTS.ToString().TrimEnd(','));
-        parameters.Add("lng", GameInfo.gLocalPlayer.Longitude.ToString());
-        parameters.Add("lat", GameInfo.gLocalPlayer.Latitude.ToString());
+        parameters.Add("lng", GameInfo.gLocalPlayer.Longitude.ToString(CultureInfo.InvariantCulture));
+        parameters.Add("lat", GameInfo.gLocalPlayer.Latitude.ToString(CultureInfo.InvariantCulture));
         StartCoroutine(NetworkHandler.SendGuildWebRequest("guild/joinfight", parameters, OnGotoBossFightCB));
     }
 

@@ -151,6 +151,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStopWithAShortRouletteOpensItsSpins()
+        {
+            using (var game = new GameRun())
+            {
+                game.Server.State.stops.First(s => s.id == "s1").roulette = new List<int>() { 11, 12, 27 };
+                game.SignIn(25.0335f, 121.5650f);
+                game.Do("tap Stop s1");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("SpinGroup"), 5));
+            }
+        }
+
+        [Fact]
+        public void AVisitInACommaDecimalLocaleIsAVisit()
+        {
+            using (var game = new GameRun().SignIn(25.0335f, 121.5650f))
+            {
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    game.Do("tap Stop s1");
+                    Assert.True(game.RunUntil(() => UIManager.GetWindowGameObject(WindowTypes.Dialog_Reward).activeSelf, 5));
+                }
+                finally
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = culture;
+                }
+            }
+        }
+
+        [Fact]
         public void BuyingAnItemTakesItsPriceAndFillsTheBag()
         {
             using (var game = InTheShop())
