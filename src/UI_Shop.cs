@@ -149,13 +149,13 @@ public class UI_Shop : BaseWindowBehaviour
 
 		var jobject                 = (JObject)res;
         UpdateToken();
-        // The parsed list is cached globally even when result is not 1. In that case the next
-        // opening takes the cached branch and asks the server again only once the cache is cleared
-        // elsewhere.
-        GameInfo.gShopItemList      = m_ItemList = jobject.ToObject<ShopItemList>(); //self save from local
+        // Only a list with result 1 is cached globally, so after a failed reply the next opening
+        // asks the server again.
+        m_ItemList                  = jobject.ToObject<ShopItemList>();
 
 		if(m_ItemList.result == 1)
 		{
+			GameInfo.gShopItemList  = m_ItemList; //self save from local
 			InitContentType1();
 			InitContentType2();
 			InitContentType3();

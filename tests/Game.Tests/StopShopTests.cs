@@ -182,6 +182,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedOpeningOfTheShopIsAskedAgainAtTheNext()
+        {
+            using (var game = new GameRun().SignIn())
+            {
+                // The server is out of reach while the shop opens.
+                System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:1/");
+                game.Do("open Shop");
+                System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", game.Server.Url);
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_Hourglass>() == null, 5));
+                UIManager.GetWindowGameObject(WindowTypes.Shop).GetComponent<UIWindow>().ClickClose();
+                game.Do("open Shop");
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_ShopItemData>() != null, 5));
+            }
+        }
+
+        [Fact]
         public void BuyingAnItemTakesItsPriceAndFillsTheBag()
         {
             using (var game = InTheShop())
