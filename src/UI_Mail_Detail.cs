@@ -67,12 +67,9 @@ public class UI_Mail_Detail : MonoBehaviour
     {
         // The reply can arrive after this row is destroyed. Unity's overloaded == treats a
         // destroyed object as null, so row-specific work is skipped while the rewards are still
-        // granted.
+        // granted; the hourglass is stopped either way.
         bool destroyed = this == null || gameObject == null;
-        if (!destroyed && gameObject.activeInHierarchy)
-        {
-            UIManager.StopHourglass();
-        }
+        UIManager.StopHourglass();
 
         JObject j = (JObject)res;
         MailClaimOne claimdata = j.ToObject<MailClaimOne>();

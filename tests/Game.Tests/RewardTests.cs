@@ -66,6 +66,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClaimAnsweredAfterTheMailClosedStopsTheHourglass()
+        {
+            using (var game = new GameRun().SignIn())
+            {
+                game.Do("UIHud.OnClickMail");
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_Mail_Detail>() != null));
+                GameRun.Find<UI_Mail_Detail>().OnClicked_Collect();
+                UIManager.GetWindowGameObject(WindowTypes.Dialog_Mail).GetComponent<UIWindow>().ClickClose();
+                Assert.True(game.RunUntil(() => GameRun.Find<UI_RewardDialog>() != null, 5));
+                Assert.Null(GameRun.Find<UI_Hourglass>());
+            }
+        }
+
+        [Fact]
         public void AchievementsShowProgressAndOnlyAFinishedCollectionIsClaimedOnce()
         {
             using (var game = new GameRun().SignIn())
