@@ -47,7 +47,12 @@ public class ScreenShotWindow : BaseWindowBehaviour
         yield return new WaitForEndOfFrame();
 
         Camera _WC = CatchCore.instance.webCamera;
-        // Each capture creates a new texture and sprite without releasing the previous ones.
+        // Each capture creates a new texture and sprite, so the previous ones are released first.
+        if (texture != null)
+        {
+            Destroy(Image_ScreenShotImage.sprite);
+            Destroy(texture);
+        }
         texture = new Texture2D(CatchCore.instance.webCamera.pixelWidth, CatchCore.instance.webCamera.pixelHeight);
         // Reads from the screen's lower-left corner at the camera's pixel size.
         texture.ReadPixels(new Rect(0, 0, _WC.pixelWidth, _WC.pixelHeight), 0, 0, false);
@@ -83,9 +88,15 @@ public class ScreenShotWindow : BaseWindowBehaviour
                 AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
                 AndroidJavaObject image = Texture2DToAndroidBitmap(texture2D);
                 // insertImage returns the new image's content URI, or null when the insert fails;
-                // the saved message is shown either way.
+                // the saved message is shown only for a stored image.
                 string url = mediaClass.CallStatic<string>("insertImage", new object[] { contentResolver, image, title, description });
-                UIManager.ShowSystemMessage(Zallevex.Repository.GUILocalizationRepo.GetLocalizedSysMsgByName("Pic_Saved"), true);
+                image.Dispose();
+                contentResolver.Dispose();
+                currentActivity.Dispose();
+                if (url != null)
+                {
+                    UIManager.ShowSystemMessage(Zallevex.Repository.GUILocalizationRepo.GetLocalizedSysMsgByName("Pic_Saved"), true);
+                }
                 return url;
             }
         }

@@ -112,12 +112,14 @@ public class WebCamera : MonoBehaviour
         // The offset is along world Z, not the camera's forward direction.
         arPlane.transform.position = this.transform.position + new Vector3(0, 0, distance);
 
+        UnityEngine.Object.Destroy(mesh);
         UnityEngine.Object.Destroy(plane);
     }
 
     private void Awake ()
     {
         mainCamera = this.gameObject.GetComponent<Camera>();
+        rotation = mainCamera.transform.rotation;
     }
 
     void Start ()
@@ -263,7 +265,8 @@ public class WebCamera : MonoBehaviour
             if (camTexture != null && !camTexture.isPlaying)
                 camTexture.Play();
 
-            // Turning AR back on restores the rotation saved when it was last turned off.
+            // Turning AR back on restores the rotation saved when it was last turned off (the
+            // camera's own until then).
             mainCamera.transform.rotation = rotation;
         }
         else
@@ -333,6 +336,15 @@ public class WebCamera : MonoBehaviour
         else
         {
             camTexture.Pause();
+        }
+    }
+
+    void OnDestroy()
+    {
+        // A scene change destroys the camera with its feed still playing; the device is let go.
+        if (camTexture != null)
+        {
+            camTexture.Stop();
         }
     }
 
