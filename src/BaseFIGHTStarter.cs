@@ -183,9 +183,10 @@ public class BaseFIGHTStarter : MonoBehaviour {
                 // string to array
                 if (hero.basic_skill_ids == null)
                 {
-                    // A skill group list is built only when the id text holds ";"; a single id
-                    // leaves the list null and bsid or spid stays at the default of a new Skill.
-                    if (monster_json.basicattgrpid.Contains(";"))
+                    // A skill group list is built from the ";"-separated id text, a single id
+                    // giving a list of one; an empty text leaves the list null and bsid or spid
+                    // at the default of a new Skill.
+                    if (!string.IsNullOrEmpty(monster_json.basicattgrpid))
                     {
                         string[] basicltrs = monster_json.basicattgrpid.Split(';');
                         hero.basic_skill_ids = new List<int>();
@@ -205,7 +206,7 @@ public class BaseFIGHTStarter : MonoBehaviour {
 
                 if (hero.special_skill_ids == null)
                 {
-                    if (monster_json.specattgrpid.Contains(";"))
+                    if (!string.IsNullOrEmpty(monster_json.specattgrpid))
                     {
                         string[] punches = monster_json.specattgrpid.Split(';');
                         hero.special_skill_ids = new List<int>();

@@ -145,6 +145,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFlagGuardWithASingleSpecialSkillFightsWithIt()
+        {
+            using (var game = new GameRun())
+            {
+                // Flag 7_2 guarded by the Fox, whose special skill text is the one id "201".
+                game.Server.State.flags.First(f => f.id == 2).bossid = 1;
+                game.SignIn();
+                game.Do("tap Flag 7_2");
+                CrystalFightManager fight = GameRun.Find<CrystalFightManager>();
+                Assert.True(game.RunUntil(() => fight.IsInBattle(), 5));
+                Assert.Equal(201, fight.GetLivingActiveEnemyAgents()[0].hero.stats.sk.spid);
+            }
+        }
+
+        [Fact]
         public void LimitSkillsChangeTheStatsOfTheirTarget()
         {
             using (var game = OnTheMap())
