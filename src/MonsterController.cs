@@ -488,9 +488,8 @@ public class MonsterController : MonoBehaviour
         }
 
         WorldBossData worldbossdata = monster.GetComponent<WorldBossData>();
-        // This parse is strict: a non-integer id throws here, while BossAIPorcess uses TryParse
-        // instead.
-        List<int> skillList = core.bossStats.specattgrpids.Split(';').Select(i => int.Parse(i)).ToList();
+        // As in BossAIPorcess, a non-integer id (or an empty list) becomes 0 rather than throwing.
+        List<int> skillList = core.bossStats.specattgrpids.Split(';').Select(i => { int id; int.TryParse(i, out id); return id; }).ToList();
         skillList.Add(core.bossStats.basicattgrpid);
         worldbossdata.SetWorldBossScale();
 
@@ -984,8 +983,8 @@ public class MonsterController : MonoBehaviour
 
                     // Both conditions must hold to cast a skill. If the hero is dead or time is
                     // up, the normal attack branch runs.
-                    if(!core.herodead && !core.fighttimeout)
-                    if(prepareCastSkill != null &&
+                    if(!core.herodead && !core.fighttimeout &&
+                       prepareCastSkill != null &&
                        core.worldbossenergy >= prepareCastSkill.energy) // 能量足夠 釋放技能
                     {
                         Debug.Log("WorldBoss cast skill");
@@ -994,8 +993,9 @@ public class MonsterController : MonoBehaviour
                         // come at a pace set by the energy values.
                         core.AddWorldBossEnergy(-prepareCastSkill.energy);
                         monster.GetComponent<WorldBossData>().ShowCurrentStep(false);
+                        MonsterSkillsJson castSkill = prepareCastSkill;
                         animController.PlayAnimation("spell_direct_cast1", delegate {
-                                core.HeroResistingAttack(prepareCastSkill);
+                                core.HeroResistingAttack(castSkill);
 
                                 PlayHeroEffect("fightback");
 

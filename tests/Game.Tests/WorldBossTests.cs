@@ -112,6 +112,24 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheBossSkillHurtsTheHeroAsTheSkillItCast()
+        {
+            using (var game = AtTheBossWindow())
+            {
+                // Seeded so that the boss casts Flame first (18 damage to Blaze), rolling Dark Wave
+                // (24) for its next cast as it does.
+                UnityEngine.Random.InitState(3);
+                game.Do("tap button");
+                game.Do("tap button 3");
+                game.Do("UI_WorldBoss.OnFightButton");
+                game.Do("UIWindow.ClickClose");
+                Assert.True(game.RunUntil(() => game.Screen().Contains("ValueText [Text \"57/57\"]"), 5));
+                Assert.True(game.RunUntil(() => !game.Screen().Contains("ValueText [Text \"57/57\"]"), 40));
+                Assert.Contains("ValueText [Text \"39/57\"]", game.Screen());
+            }
+        }
+
         // Signed in with a catch chance of the boss's unit wb1 that lasts the given time, ms.
         static GameRun WithACatchChance(long left)
         {
