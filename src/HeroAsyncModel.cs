@@ -14,7 +14,8 @@ public class HeroAsyncModel : MonoBehaviour
     float defaultAngle;
 
     string spawnBundleName = string.Empty;
-    string finishedSpawnBundleName = string.Empty;
+    // Null until a load finishes, so a model never spawned does not count as loaded.
+    string finishedSpawnBundleName = null;
 
     /// <summary>
     /// The id is padded to four digits, so 12 becomes prefab_hero_0012. A custom bosspath must hold
@@ -221,10 +222,10 @@ public class HeroAsyncModel : MonoBehaviour
         if(go != null)
         {
             // A result whose name differs from the current request comes from an older SpawnModel
-            // call and is destroyed.
-            finishedSpawnBundleName = go.GetComponent<AssetLoaderResource>()._bundleName;
-            if (spawnBundleName == finishedSpawnBundleName)
+            // call and is destroyed, leaving the finished name as it was.
+            if (spawnBundleName == go.GetComponent<AssetLoaderResource>()._bundleName)
             {
+                finishedSpawnBundleName = spawnBundleName;
                 if (heroModel != null)
                 {
                     Destroy(heroModel);
@@ -242,8 +243,11 @@ public class HeroAsyncModel : MonoBehaviour
         }
         else
         {
-            // A failed load falls back to hero 3. If that hero fails too, this keeps retrying it.
+            // A failed load falls back to hero 3, keeping the queued setters. If hero 3 fails
+            // too, it is not asked for again, as SpawnModel skips the same path.
+            System.Action queued = onLoadedFinishedCallback;
             SpawnModel(3);
+            onLoadedFinishedCallback = queued;
         }
     }
 
@@ -290,7 +294,7 @@ public class HeroAsyncModel : MonoBehaviour
         }
 
         spawnBundleName = string.Empty;
-        finishedSpawnBundleName = string.Empty;
+        finishedSpawnBundleName = null;
         onLoadedFinishedCallback = null;
     }
 }

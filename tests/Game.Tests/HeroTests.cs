@@ -45,6 +45,8 @@ namespace Game.Tests
             {
                 game.Do("HeroScrollView.OpenHeroDetail 0");
                 Assert.True(Shown(WindowTypes.HeroDetail));
+                // A tap on a hero model not spawned yet plays nothing.
+                game.Do("HeroInteract.OnPointerUp null");
 
                 game.Do("UI_Hero_Detail.OnClicked_EditNick");
                 game.Do("type InputField Foxy");
