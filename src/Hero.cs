@@ -150,7 +150,7 @@ public class Hero : MonoBehaviour
                 break;
             case ActionType.CHARGE_ATTACK_STARTUP:
                 {
-                    if(action_timer < (charge_attack_cooldown + charge_attack_startup))
+                    if(action_timer < (charge_attack_cooldown))
                     {
                         current_action = ActionType.CHARGE_ATTACK;
                     }
@@ -158,9 +158,7 @@ public class Hero : MonoBehaviour
                 break;
             case ActionType.LIMIT_SKILL_STARTUP:
                 {
-                    // The limit skill is compared against the charge attack cooldown here, not the
-                    // limit skill's own.
-                    if(action_timer < (charge_attack_cooldown))
+                    if(action_timer < (limit_skill_cooldown))
                     {
                         current_action = ActionType.LIMIT_SKILL;
                     }
