@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Zallevex.JsonContractor;
 using Obsanex.JsonContracts;
@@ -33,6 +34,7 @@ public class FollowerAsyncModel : MonoBehaviour
     System.Action           onModelDestroyCallback = null;
     
     bool                    mIsPlayerGhost = false;
+    int                     mBodyLoadCount = 0;
 
     public void Init(FollowerInfo follower, bool playerghost)
     {
@@ -221,19 +223,19 @@ public class FollowerAsyncModel : MonoBehaviour
                 onModelDestroyCallback();
             }
         }
-        // The stored slot value, which may be 0, is captured here. A later change makes
-        // OnBodyLoaded discard this load.
-        int avatar_itemid = mCurrentAvatarInfo.body;
+        // Each body load is numbered. A later load, even of the same slot value, makes
+        // OnBodyLoaded discard this one.
+        int load = ++mBodyLoadCount;
         int bodyId = mCurrentAvatarInfo.body > 0 ? mCurrentAvatarInfo.body : mFollowerJson.body;
         var bodyDetail = FollowerRepo.GetFollowerItemDetail(bodyId);
 		string path = string.Format("Models_follows_prefabs/{0}.prefab", bodyDetail.model);
-        AssetLoader.Instance.LoadAsync<GameObject>(path, (prefab)=> { OnBodyLoaded(prefab, avatar_itemid); });
+        AssetLoader.Instance.LoadAsync<GameObject>(path, (prefab)=> { OnBodyLoaded(prefab, load); });
     }
 
-    void OnBodyLoaded(GameObject prefab, int itemid)
+    void OnBodyLoaded(GameObject prefab, int load)
     {
-        // A newer body change happened while this prefab was loading, so this result is stale.
-        if (mCurrentAvatarInfo.body != itemid)
+        // A newer body load started while this prefab was loading, so this result is stale.
+        if (load != mBodyLoadCount)
             return;
         mModel = GameObject.Instantiate(prefab);
         mModel.transform.SetParent(AvatarContent, false);
@@ -570,7 +572,7 @@ public class FollowerAsyncModel : MonoBehaviour
                 // The rotation is stored as "x;y;z" Euler degrees, for example "30;-45;0". A
                 // colour string that fails to parse leaves the light's colour unchanged.
                 var angles = lightjson.rotation.Split(';');
-                Light1.transform.localRotation = Quaternion.Euler(float.Parse(angles[0]), float.Parse(angles[1]), float.Parse(angles[2]));
+                Light1.transform.localRotation = Quaternion.Euler(float.Parse(angles[0], CultureInfo.InvariantCulture), float.Parse(angles[1], CultureInfo.InvariantCulture), float.Parse(angles[2], CultureInfo.InvariantCulture));
                 Color targetColor = new Color();
                 if (ColorUtility.TryParseHtmlString(lightjson.color, out targetColor)) {
                     Light1.color = targetColor;
@@ -581,7 +583,7 @@ public class FollowerAsyncModel : MonoBehaviour
             if (Light2 != null)
             {
                 var angles = lightjson.rotation2.Split(';');
-                Light2.transform.localRotation = Quaternion.Euler(float.Parse(angles[0]), float.Parse(angles[1]), float.Parse(angles[2]));
+                Light2.transform.localRotation = Quaternion.Euler(float.Parse(angles[0], CultureInfo.InvariantCulture), float.Parse(angles[1], CultureInfo.InvariantCulture), float.Parse(angles[2], CultureInfo.InvariantCulture));
                 Color targetColor = new Color();
                 if (ColorUtility.TryParseHtmlString(lightjson.color2, out targetColor)) {
                     Light2.color = targetColor;

@@ -77,6 +77,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABodyChangedAndBackWhileTheFirstLoadsShowsOneModel()
+        {
+            using (var game = new GameRun().SignIn())
+            {
+                // The screen's first body is still loading when the body is changed and back.
+                UIManager.OpenWindow(WindowTypes.Follower);
+                Detail.FollowerAsyncModel.ChangeItem(20114);
+                Detail.FollowerAsyncModel.ChangeItem(20104);
+                game.RunUntil(() => false, 1);
+                Transform body = Assert.Single(Detail.FollowerAsyncModel.AvatarContent.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("F_Body_"));
+                Assert.Equal("F_Body_1(Clone)", body.name);
+            }
+        }
+
+        [Fact]
         public void FeedingToTheLevelsExpRaisesItAndAnExploreBringsRewards()
         {
             using (var game = OnTheFollowerScreen())
