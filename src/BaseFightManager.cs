@@ -46,6 +46,7 @@ public class BaseFightManager : MonoBehaviour {
         time_elapsed_total = 0;
 
 		total_damage = 0;
+		total_hurt = 0;
 		UICanvas.enabled = true;
 	}
 
