@@ -119,7 +119,7 @@ public class CrystalFightDebugger : MonoBehaviour
         Hero hero;
         system.GetCurrentHeroStats(player_or_enemy, out hero);
 
-        if (hero.special_skill_ids.Count < 1)
+        if (hero == null || hero.special_skill_ids.Count < 1)
             return;
 
         hero.special_skill_group_index = (hero.special_skill_group_index + 1) % hero.special_skill_ids.Count;
@@ -137,7 +137,7 @@ public class CrystalFightDebugger : MonoBehaviour
         Hero hero;
         system.GetCurrentHeroStats(player_or_enemy, out hero);
 
-        if (hero.special_skill_ids.Count < 1)
+        if (hero == null || hero.special_skill_ids.Count < 1)
             return;
 
         int index = hero.special_skill_group_index - 1;
@@ -157,7 +157,7 @@ public class CrystalFightDebugger : MonoBehaviour
         Hero hero;
         system.GetCurrentHeroStats(player_or_enemy, out hero);
 
-        if (hero.basic_skill_ids.Count < 1)
+        if (hero == null || hero.basic_skill_ids.Count < 1)
             return;
 
         hero.basic_skill_group_index = (hero.basic_skill_group_index + 1) % hero.basic_skill_ids.Count;
@@ -175,7 +175,7 @@ public class CrystalFightDebugger : MonoBehaviour
         Hero hero;
         system.GetCurrentHeroStats(player_or_enemy, out hero);
 
-        if (hero.basic_skill_ids.Count < 1)
+        if (hero == null || hero.basic_skill_ids.Count < 1)
             return;
 
         int index = hero.basic_skill_group_index - 1;

@@ -65,7 +65,7 @@ public class WorldBossFightWindow : BaseWindowBehaviour
     private int cooldownTimes = 10;
     public int bossHpBarCount = 3;
     public List<Color> bossHpBarColor = new List<Color> {
-        new Color(0, 255, 33),
+        new Color(0, 1f, 33 / 255f),
         new Color(255, 255, 255),
         new Color(255, 0f, 0f)
     };
@@ -202,6 +202,9 @@ public class WorldBossFightWindow : BaseWindowBehaviour
     private void OnFightInterval ()
     {
         fightDurationSeconds--;
+        // The countdown stops at the window's end.
+        if (fightDurationSeconds <= 0)
+            CancelInvoke("OnFightInterval");
         Fullbar_FightTime.target_fill = (float)fightDurationSeconds / fightSeconds;
     }
 
