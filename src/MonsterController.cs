@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Obsanex.JsonContracts;
 using Zallevex.Repository;
 using Zallevex.Common;
@@ -277,7 +278,7 @@ public class MonsterController : MonoBehaviour
                 // The placement text must hold exactly five ';'-separated floats: size index,
                 // distance, height, scale and camera height. A wrong count falls back to M. A
                 // non-numeric entry throws out of float.Parse.
-                specialData = heroJson.catchplacement.Split(';').Select(i => float.Parse(i)).ToList();
+                specialData = heroJson.catchplacement.Split(';').Select(i => float.Parse(i, CultureInfo.InvariantCulture)).ToList();
                 if (specialData.Count != 5) 
                 {
                     Debug.LogWarning("Special placement error, hero id: " + heroID);
@@ -288,7 +289,7 @@ public class MonsterController : MonoBehaviour
             // the JSON placement.
             if(!string.IsNullOrEmpty(specailPlacement))
             {
-                specialData = specailPlacement.Split(';').Select(i => float.Parse(i)).ToList();
+                specialData = specailPlacement.Split(';').Select(i => float.Parse(i, CultureInfo.InvariantCulture)).ToList();
                 if (specialData.Count == 5)
                 {
                     defaultSize = MonsterSize.SP;
