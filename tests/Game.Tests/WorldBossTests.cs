@@ -86,6 +86,37 @@ namespace Game.Tests
             }
         }
 
+        // Blaze picked and the fight started; true once the boss has hit Blaze.
+        static bool FightUntilAHit(GameRun game)
+        {
+            game.Do("tap button");
+            game.Do("tap button 3");
+            game.Do("UI_WorldBoss.OnFightButton");
+            game.Do("UIWindow.ClickClose");
+            return game.RunUntil(() => game.Screen().Contains("ValueText [Text \"57/57\"]"), 5)
+                && game.RunUntil(() => !game.Screen().Contains("ValueText [Text \"57/57\"]"), 40);
+        }
+
+        [Fact]
+        public void TheBossHurtsTheHeroAsTheSkillItCastOrItsNormalAttack()
+        {
+            using (var game = AtTheBossWindow())
+            {
+                // Seeded so that the boss casts Flame first (18 damage to Blaze), rolling Dark Wave
+                // (24) for its next cast as it does.
+                UnityEngine.Random.InitState(3);
+                Assert.True(FightUntilAHit(game));
+                Assert.Contains("ValueText [Text \"39/57\"]", game.Screen());
+            }
+            using (var game = AtTheBossWindow())
+            {
+                // A boss with no special skill listed still comes and hits with its normal attack.
+                Zallevex.Repository.WorldBossRepo.GetWorldBossStatsByHeroID(17).specattgrpids = "";
+                Assert.True(FightUntilAHit(game));
+                Assert.Contains("ValueText [Text \"33/57\"]", game.Screen());
+            }
+        }
+
         [Fact]
         public void TheFallenHeroIsRevivedFromTheBagThenLeavesWithoutOne()
         {
@@ -109,24 +140,6 @@ namespace Game.Tests
                 game.RunUntil(() => false, 1);
                 Assert.DoesNotContain("HeroCatch", game.Screen());
                 Assert.Equal(150, Wb1(game).hp);
-            }
-        }
-
-        [Fact]
-        public void TheBossSkillHurtsTheHeroAsTheSkillItCast()
-        {
-            using (var game = AtTheBossWindow())
-            {
-                // Seeded so that the boss casts Flame first (18 damage to Blaze), rolling Dark Wave
-                // (24) for its next cast as it does.
-                UnityEngine.Random.InitState(3);
-                game.Do("tap button");
-                game.Do("tap button 3");
-                game.Do("UI_WorldBoss.OnFightButton");
-                game.Do("UIWindow.ClickClose");
-                Assert.True(game.RunUntil(() => game.Screen().Contains("ValueText [Text \"57/57\"]"), 5));
-                Assert.True(game.RunUntil(() => !game.Screen().Contains("ValueText [Text \"57/57\"]"), 40));
-                Assert.Contains("ValueText [Text \"39/57\"]", game.Screen());
             }
         }
 
