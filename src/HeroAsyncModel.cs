@@ -1,6 +1,7 @@
 using UnityEngine;
 using Zallevex.Common;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// This file intentionally has no namespaces. We do not want the prefab to be bond with name of specific project or zallevex code.
@@ -82,9 +83,9 @@ public class HeroAsyncModel : MonoBehaviour
         else
         {
             var position = camerapos.Split(';');
-            float x = float.Parse(position[0]);
-            float y = float.Parse(position[1]);
-            float z = float.Parse(position[2]);
+            float x = float.Parse(position[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(position[1], CultureInfo.InvariantCulture);
+            float z = float.Parse(position[2], CultureInfo.InvariantCulture);
             SetLocalPosition(new Vector3(x, y, z));
         }
     }

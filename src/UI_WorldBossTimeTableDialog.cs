@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Obsanex.JsonContracts;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,8 +64,8 @@ public class UI_WorldBossTimeTableDialog : MonoBehaviour
                 {
                     continue;
                 }
-                float lat = float.Parse(val[0]);
-                float lng = float.Parse(val[1]);
+                float lat = float.Parse(val[0], CultureInfo.InvariantCulture);
+                float lng = float.Parse(val[1], CultureInfo.InvariantCulture);
 
                 GameObject gameobj = Instantiate(PositionData);
                 gameobj.transform.SetParent(PositionContent, false);

@@ -157,6 +157,8 @@ namespace Game.Tests
                     game.Do("UI_WorldBoss.InitBossInfo");
                     game.Do("UI_WorldBoss.OnTimetableButton");
                     Assert.Contains("PositionData(Clone) [Text \"Taipei101\"]", game.Screen());
+                    game.Do("tap PositionData(Clone)");
+                    Assert.Contains("Position [Text \"25,033900, 121,564500\"]", game.Screen());
                 }
             }
             finally

@@ -2,6 +2,7 @@ namespace Zallevex.Common.Entities
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Runtime.CompilerServices;
     using Newtonsoft.Json.Linq;
     using UnityEngine;
@@ -685,8 +686,8 @@ namespace Zallevex.Common.Entities
             if (this.mGymStatus == GymInteractStatus.Lockon)
             {
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add("lat", this.Latitude.ToString());
-                parameters.Add("lng", this.Longitude.ToString());
+                parameters.Add("lat", this.Latitude.ToString(CultureInfo.InvariantCulture));
+                parameters.Add("lng", this.Longitude.ToString(CultureInfo.InvariantCulture));
                 parameters.Add("id", this.mInteractGymId.ToString());
                 UIManager.StartHourglass(10f, false, new Action(this.GymInteractTimeoutLeaveGym), true);
                 MonoSingleton<Coroutiner>.Instance.StartCoroutine(NetworkHandler.SendGymRequest("gym/interactive-gym", this.mInteractGymId, parameters, new NetworkHandler.NetworkRequestDelegate(this.GetGymInfoCB)));
