@@ -840,6 +840,8 @@ public class UI_Stop : MonoBehaviour
         else
         {
             Debug.Log("error" + " : " + (int)jobj["result"]);
+            UIManager.StopHourglass();
+            UIManager.ShowSystemMessage(GUILocalizationRepo.GetLocalizedSysMsgByName("sys_RequestFail"), true);
         }
     }
 
