@@ -11,17 +11,17 @@ public class CommandManager
     {
         // The lookup uses the runtime type, ignores case and accepts public instance or static
         // methods. Overloads sharing a name make GetMethod throw AmbiguousMatchException.
-        var scheduler = GetType().GetMethod(methodname, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.IgnoreCase);
-        if (null != scheduler)
+        var method = GetType().GetMethod(methodname, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.IgnoreCase);
+        if (null != method)
         {
-            ConsoleCmdAttribute[] attrArray = (ConsoleCmdAttribute[])scheduler.GetCustomAttributes(typeof(ConsoleCmdAttribute), true);
+            ConsoleCmdAttribute[] attrArray = (ConsoleCmdAttribute[])method.GetCustomAttributes(typeof(ConsoleCmdAttribute), true);
             // A public method without ConsoleCmdAttribute is treated as unknown.
             if (0 == attrArray.Length)
             {
                 return false;
             }
             // The target must take exactly one string[] parameter, or Invoke throws.
-            scheduler.Invoke(this, new object[] { param });
+            method.Invoke(this, new object[] { param });
             return true;
         }
         return false;
