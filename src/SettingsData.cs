@@ -98,8 +98,8 @@ public class SettingsData
         {
             using (StreamWriter sw = new StreamWriter(path))
             {
-                JsonSerializer nos = new JsonSerializer();
-                nos.Serialize(sw, obj);
+                JsonSerializer serializer = new JsonSerializer();
+                serializer.Serialize(sw, obj);
                 sw.Close();
             }
         }
@@ -117,9 +117,8 @@ public class SettingsData
         {
             using (StreamReader sr = new StreamReader(path))
             {
-                JsonSerializer nos = new JsonSerializer();
-                T deserializedObj = (T)nos.Deserialize(sr, typeof(T));
-                return deserializedObj;
+                JsonSerializer serializer = new JsonSerializer();
+                return (T)serializer.Deserialize(sr, typeof(T));
             }
         }
         #endregion HELPER_FUNCS
