@@ -293,19 +293,18 @@ public class GameLoader : MonoSingleton<GameLoader>
     {
         // Each callback expects res to be a JObject and casts it directly; any other type throws
         // an invalid cast.
-        var response = ((JToken)(JObject)res).ToObject<TradingInfo_MyHero>();
-        GameInfo.gTradingHeroInfo = (TradingInfo_MyHero)response;
+        GameInfo.gTradingHeroInfo = ((JObject)res).ToObject<TradingInfo_MyHero>();
     }
 
     void OnGetAchievementCB(object res)
     {
-        var response = ((JToken)(JObject)res).ToObject<AchievementList>();
+        var response = ((JObject)res).ToObject<AchievementList>();
         AchievementController.InitInventory(response.list);
     }
 
     void OnGetCollectionCB(object res)
     {
-        CollectionInfo response = ((JToken)(JObject)res).ToObject<CollectionInfo>();
+        CollectionInfo response = ((JObject)res).ToObject<CollectionInfo>();
         // A null collection leaves the collection inventory unchanged.
         if (response.collection != null)
             CollectionController.InitInventory(response.collection);
@@ -319,7 +318,7 @@ public class GameLoader : MonoSingleton<GameLoader>
 
     void OnGetInvokeHeroesCB(object res)
     {
-        var response = ((JToken)(JObject)res).ToObject<GetInvokeInfo>();
+        var response = ((JObject)res).ToObject<GetInvokeInfo>();
         // The player's data is only replaced when the server reports result 1.
         if (response.result == 1)
         {
@@ -350,7 +349,7 @@ public class GameLoader : MonoSingleton<GameLoader>
 
     void OnGetFollowerBagCB(object res)
     {
-        var response = ((JToken)(JObject)res).ToObject<FollowerGetBagResult>();
+        var response = ((JObject)res).ToObject<FollowerGetBagResult>();
         if (response.result == 1)
         {
             PlayerInfo info = GameInfo.gPlayerInfo;
