@@ -150,8 +150,8 @@ public class GameLoader : MonoSingleton<GameLoader>
     }
 
     /// <summary>
-    /// Each phase that counts (all but Patch) adds 100 / totalPhrase percent. For example, with
-    /// Patch, GameDB, Asset and RetrieveDataFromServer, totalPhrase is 3 and each phase adds about
+    /// Each phase that counts (all but Patch) adds 100 / totalPhases percent. For example, with
+    /// Patch, GameDB, Asset and RetrieveDataFromServer, totalPhases is 3 and each phase adds about
     /// 33.3 %.
     /// </summary>
     IEnumerator StartLoading(List<TypeOfLoading> list_typeofLoading, System.Action callbackAfterLoading)
@@ -165,8 +165,8 @@ public class GameLoader : MonoSingleton<GameLoader>
         //Go to Loading Scence First
         MonoSingleton<SceneLoader>.Instance.GoToSceneType(SceneLoader.SceneType.Loading);
 
-        //Total Phrase
-        int totalPhrase = list_typeofLoading.Count(type => type != TypeOfLoading.Patch);
+        //Total Phases
+        int totalPhases = list_typeofLoading.Count(type => type != TypeOfLoading.Patch);
 
         //Sort by enum order
         list_typeofLoading.Sort();
@@ -216,7 +216,7 @@ public class GameLoader : MonoSingleton<GameLoader>
                     LoadingScene.SetProgressStatusText(LoadingScene.loadingText);
                     yield return StartCoroutine(GameDataLoader.LoadGameData());
                     currPhase += 1;
-                    progress = (currPhase * 100f / totalPhrase);
+                    progress = (currPhase * 100f / totalPhases);
                     break;
 
                 case TypeOfLoading.Asset:
@@ -224,10 +224,10 @@ public class GameLoader : MonoSingleton<GameLoader>
                     {
                         // progressValue is the fraction of this phase done; adding currPhase
                         // places it inside the overall bar.
-                        progress = (progressValue + currPhase) * 100f / totalPhrase;
+                        progress = (progressValue + currPhase) * 100f / totalPhases;
                     }));
                     currPhase += 1;
-                    progress = (currPhase * 100f / totalPhrase);
+                    progress = (currPhase * 100f / totalPhases);
                     break;
 
                 case TypeOfLoading.RetrieveDataFromServer:
@@ -236,40 +236,40 @@ public class GameLoader : MonoSingleton<GameLoader>
                     // The requests run one after another; each callback writes into the shared
                     // player or game state when its response arrives.
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/collect", OnGetHeroDexCB));
-                    progress = (currPhase + (1/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (1/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getinvokeinfo", OnGetInvokeHeroesCB));
-                    progress = (currPhase + (2/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (2/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/userhero", OnGetHeroesCB));
-                    progress = (currPhase + (3/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (3/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getachievement", OnGetAchievementCB));
-                    progress = (currPhase + (4/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (4/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getcollection", OnGetCollectionCB));
-                    progress = (currPhase + (5/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (5/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/ahgetmysela", OnGetMyTradingCB));
-                    progress = (currPhase + (6/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (6/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("users/getluckypicks", OnGetLuckyPicksCB));
-                    progress = (currPhase + (7/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (7/(float)total)) * 100 / totalPhases;
                     yield return StartCoroutine(NetworkHandler.SendWebRequest("follower/getbg", OnGetFollowerBagCB));
-                    progress = (currPhase + (8/(float)total)) * 100 / totalPhrase;
+                    progress = (currPhase + (8/(float)total)) * 100 / totalPhases;
 
                     currPhase += 1;
-                    progress = (currPhase * 100f / totalPhrase);
+                    progress = (currPhase * 100f / totalPhases);
                     break;
 
                 case TypeOfLoading.Scene:
                     yield return StartCoroutine(MonoSingleton<SceneLoader>.Instance.StartLoadingGame((float progressValue) =>
                     {
-                        progress = (progressValue + currPhase) * 100f / totalPhrase;
+                        progress = (progressValue + currPhase) * 100f / totalPhases;
                     }));
                     currPhase += 1;
-                    progress = (currPhase * 100f / totalPhrase);
+                    progress = (currPhase * 100f / totalPhases);
                     break;
 
                 case TypeOfLoading.SceneInit:
                     // This phase bumps progress first, then hands the player nickname to the
                     // receipt owner and checks store receipts for it.
                     currPhase += 1;
-                    progress = (currPhase * 100f / totalPhrase);
+                    progress = (currPhase * 100f / totalPhases);
 
                     string nickname = GameInfo.gPlayerInfo.nickname;
                     SIS.DBManager.mReceiptOwner = nickname;
