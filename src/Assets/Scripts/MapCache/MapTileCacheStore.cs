@@ -93,8 +93,7 @@ namespace Assets.Scripts.MapCache
         {
             // The underscore keeps keys distinct, e.g. (1,23) gives "1_23" and (12,3) gives
             // "12_3".
-            string key = string.Format("{0}_{1}", x, y);
-            return key;
+            return string.Format("{0}_{1}", x, y);
         }
 
         public MapTileCache GetTileCache(int x, int y)
@@ -133,9 +132,7 @@ namespace Assets.Scripts.MapCache
             string filename;
 
             mapTilesDir.GetTilePathnames(out folder, out filename, x, y);
-            string fp = string.Format("file:///{0}/{1}", folder, filename);
-
-            return fp;                     
+            return string.Format("file:///{0}/{1}", folder, filename);
         }
 
         /// <summary>
@@ -296,15 +293,13 @@ namespace Assets.Scripts.MapCache
         {
             int dictCnt = 0;
             // Tile count in Table, summed over all columns, for comparing with the LastUsed count.
-            foreach (var index in mapTilesDir.Table)
+            foreach (var column in mapTilesDir.Table)
             {
-                var inner_map = index.Value;
+                var inner_map = column.Value;
                 dictCnt += inner_map.Count;
             }
-            string timerInfo = string.Format("Ver: {0} Total Tiles (list, dictionary): {1}, {2}, Avg Access UseTile time: {3}msec, Total calls to UseTile: {4}, Lifetime bytes downloaded: {5}",
+            return string.Format("Ver: {0} Total Tiles (list, dictionary): {1}, {2}, Avg Access UseTile time: {3}msec, Total calls to UseTile: {4}, Lifetime bytes downloaded: {5}",
                 Version, mapTilesDir.LastUsed.Count(), dictCnt, mapTilesDir.GetAvgTimeToUseMapTile()*1000, mapTilesDir.GetTotalCallsToUseMapTile(), mapTilesDir.TotalBytesDownloaded);
-            return timerInfo;
-            
         }
     }
 
@@ -399,21 +394,20 @@ namespace Assets.Scripts.MapCache
 
         public void AddMapTile(int tileX, int tileY)
         {
-            Dictionary<int, bool> outermap;
-            var flag = Table.ContainsKey(tileX);
-            if (!flag)
+            Dictionary<int, bool> innermap;
+            if (!Table.ContainsKey(tileX))
             {
-                outermap = new Dictionary<int, bool>();
-                Table.Add(tileX, outermap);
+                innermap = new Dictionary<int, bool>();
+                Table.Add(tileX, innermap);
             }
             else
             {
-                outermap = Table[tileX];
+                innermap = Table[tileX];
             }
             // Adding an existing tile again only refreshes its LRU position.
-            if (!outermap.ContainsKey(tileY))
+            if (!innermap.ContainsKey(tileY))
             {
-                outermap.Add(tileY, true);
+                innermap.Add(tileY, true);
             }
 
             // re-insert mTileDirectory.LastUsed to the latest access order
@@ -456,7 +450,6 @@ namespace Assets.Scripts.MapCache
 
         public void GetTilePathnames(out string folder, out string filename, int x, int y)
         {
-            string dataPath = Application.persistentDataPath;
             // One folder per x with files named by y, e.g. tile (5,7) is maps/5/7.png.
             folder = string.Format(Application.persistentDataPath + "/maps/{0}", x);
             filename = string.Format("{0}.png", y);
