@@ -349,7 +349,7 @@ public class RadialShortcut : MonoBehaviour
         public override string GetItemCountString()
         {
             // Item 27 shows as unlimited during a boss fight.
-            if (itemID == 27 && CatchCore.instance.fightboss)
+            if (itemID == Bullet.MISSILE_ITEM_ID && CatchCore.instance.fightboss)
             {
                 return "∞";
             }
