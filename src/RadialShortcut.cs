@@ -184,9 +184,9 @@ public class RadialShortcut : MonoBehaviour
 
         // Rotation limits are half the spread either side; e.g. 6 items at 36 degrees gives 90, so
         // 360 is clamped to 270..450.
-        var rad = ((childCount - 1) / 2f) * itemAngle;
-        minAngle = layout.StartAngle - rad;
-        maxAngle = layout.StartAngle + rad;
+        var halfSpread = ((childCount - 1) / 2f) * itemAngle;
+        minAngle = layout.StartAngle - halfSpread;
+        maxAngle = layout.StartAngle + halfSpread;
     }
 
     float minAngle;
@@ -204,9 +204,9 @@ public class RadialShortcut : MonoBehaviour
         }
 
         // 計算總旋轉弧度
-        float angle = layout.fDistance * 2 * Mathf.PI;
+        float circumference = layout.fDistance * 2 * Mathf.PI;
         // 根據旋轉距離，計算旋轉角度
-        float rotate = (360 * -distance) / angle;
+        float rotate = (360 * -distance) / circumference;
         var angleNow = layout.StartAngle + rotate;
         angleNow = Mathf.Clamp(angleNow, minAngle, maxAngle);
         layout.StartAngle = angleNow;
