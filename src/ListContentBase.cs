@@ -25,7 +25,7 @@ public abstract class ListContentBase<T> : MonoBehaviour {
     private int numOfItemPerPage = 100;
 
     private int currentPageNo = 1;
-    private int maxPageSize = 1;
+    private int pageCount = 1;
 
     private List<T> dataList;
     private List<GameObject> listItems;
@@ -48,7 +48,7 @@ public abstract class ListContentBase<T> : MonoBehaviour {
 
     private void OnNextPage()
     {
-        if (currentPageNo < maxPageSize)
+        if (currentPageNo < pageCount)
         {
             currentPageNo++;
             RefreshPage();
@@ -73,10 +73,10 @@ public abstract class ListContentBase<T> : MonoBehaviour {
         dataList = new List<T>(list);
         // Page count rounds up, with at least one page. At 100 per page, 250 items give 3 pages,
         // 200 give 2 and 0 give 1.
-        maxPageSize = dataList.Count / numOfItemPerPage;
+        pageCount = dataList.Count / numOfItemPerPage;
         if (dataList.Count > 0 && dataList.Count % numOfItemPerPage > 0 || dataList.Count == 0)
         {
-            maxPageSize++;
+            pageCount++;
         }
         RefreshPage();
         RefreshList();
@@ -86,7 +86,7 @@ public abstract class ListContentBase<T> : MonoBehaviour {
     {
         // With one page neither button shows; otherwise only buttons that can still move are
         // shown.
-        if (maxPageSize == 1)
+        if (pageCount == 1)
         {
             prevBtn.gameObject.SetActive(false);
             nextBtn.gameObject.SetActive(false);
@@ -96,7 +96,7 @@ public abstract class ListContentBase<T> : MonoBehaviour {
             prevBtn.gameObject.SetActive(false);
             nextBtn.gameObject.SetActive(true);
         }
-        else if (currentPageNo == maxPageSize)
+        else if (currentPageNo == pageCount)
         {
             prevBtn.gameObject.SetActive(true);
             nextBtn.gameObject.SetActive(false);
@@ -109,7 +109,7 @@ public abstract class ListContentBase<T> : MonoBehaviour {
 
         if (pageText != null)
         {
-            pageText.text = string.Format("{0}/{1}", currentPageNo, maxPageSize);
+            pageText.text = string.Format("{0}/{1}", currentPageNo, pageCount);
         }
     }
 
