@@ -237,14 +237,14 @@ public class Login : MonoBehaviour
         return false;
     }
 
-    public void SendLoginRequest(string router, Dictionary<string, string> parameters)
+    public void SendLoginRequest(string route, Dictionary<string, string> parameters)
     {
         // A new login resets the userinfo retry state so earlier attempts do not use up the three
         // retries.
         refetchUserInfo = false;
         refetchCount = 0;
 
-        StartCoroutine(NetworkHandler.SendLoginRequest(router, parameters, OnLoginCB));
+        StartCoroutine(NetworkHandler.SendLoginRequest(route, parameters, OnLoginCB));
     }
 
 
