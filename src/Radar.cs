@@ -29,11 +29,11 @@ public class Radar : MonoBehaviour
             return;
 
         //World turn ScreenPoint
-        Vector3 m_ScreenPoint = CatchCore.instance.webCamera.WorldToScreenPoint(monster.position);
+        Vector3 screenPoint = CatchCore.instance.webCamera.WorldToScreenPoint(monster.position);
 
         // A negative z means the point is behind the camera, where screen x and y are mirrored, so
         // it must not count as visible.
-        if (m_ScreenPoint.x >= 0 && m_ScreenPoint.y >= 0 && m_ScreenPoint.x <= Screen.width && m_ScreenPoint.y <= Screen.height && m_ScreenPoint.z >= 0)
+        if (screenPoint.x >= 0 && screenPoint.y >= 0 && screenPoint.x <= Screen.width && screenPoint.y <= Screen.height && screenPoint.z >= 0)
         {
             //看到gameobject
             leftArrow.SetActive(false);
@@ -53,11 +53,11 @@ public class Radar : MonoBehaviour
             }
 
             //沒看到gameobject
-            if (m_ScreenPoint.x < 0)//物體在螢幕左側
+            if (screenPoint.x < 0)//物體在螢幕左側
             {
                 // Behind the camera the projected x is mirrored, so a negative z flips which arrow
                 // is correct.
-                if (m_ScreenPoint.z >= 0)//物體在後面
+                if (screenPoint.z >= 0)//物體在後面
                 {
                     leftArrow.SetActive(true);
                     rightArrow.SetActive(false);
@@ -68,7 +68,7 @@ public class Radar : MonoBehaviour
                     rightArrow.SetActive(true);
                 }
             }
-            else if (m_ScreenPoint.z >= 0)//物體在後面
+            else if (screenPoint.z >= 0)//物體在後面
             {
                 leftArrow.SetActive(false);
                 rightArrow.SetActive(true);
