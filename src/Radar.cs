@@ -57,23 +57,23 @@ public class Radar : MonoBehaviour
             {
                 // Behind the camera the projected x is mirrored, so a negative z flips which arrow
                 // is correct.
-                if (screenPoint.z >= 0)//物體在後面
+                if (screenPoint.z >= 0)//物體在前面
                 {
                     leftArrow.SetActive(true);
                     rightArrow.SetActive(false);
                 }
-                else//物體在前面
+                else//物體在後面
                 {
                     leftArrow.SetActive(false);
                     rightArrow.SetActive(true);
                 }
             }
-            else if (screenPoint.z >= 0)//物體在後面
+            else if (screenPoint.z >= 0)//物體在前面
             {
                 leftArrow.SetActive(false);
                 rightArrow.SetActive(true);
             }
-            else//物體在前面
+            else//物體在後面
             {
                 leftArrow.SetActive(true);
                 rightArrow.SetActive(false);
