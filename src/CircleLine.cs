@@ -44,17 +44,17 @@ public class CircleLine : MonoBehaviour
     private void Awake()
     {
         // 生成一個子物體用作折線組件
-        var gameObject = new GameObject();
+        var lineObject = new GameObject();
         // The child is hidden from the hierarchy and destroyed in OnDestroy, so this component
         // owns it alone.
-        gameObject.hideFlags = HideFlags.HideInHierarchy;
-        gameObject.transform.SetParent(this.gameObject.transform, false);
+        lineObject.hideFlags = HideFlags.HideInHierarchy;
+        lineObject.transform.SetParent(this.gameObject.transform, false);
         // The child takes this object's layer so that cameras culling by layer show or hide the
         // line together with its owner.
-        gameObject.layer = this.gameObject.layer;
+        lineObject.layer = this.gameObject.layer;
 
 
-        this.lineRenderer = gameObject.AddComponent<LineRenderer>();
+        this.lineRenderer = lineObject.AddComponent<LineRenderer>();
 
         this.SetMaterial(this.material);
 
