@@ -101,9 +101,7 @@ public class PlayerInput : MonoBehaviour
                     return;
                 PlayerGhost localHero = GameInfo.gLocalPlayer;
                 Vector3 delta = (hit.point - localHero.mDestinationPos);
-                float worldRatio = 100.0f;
-                // Only 210 is used; the earlier 100 is overwritten before any read.
-                worldRatio = 210.0f;
+                float worldRatio = 210.0f;
                 if (DesiredMaxSpeed > 0.0f)
                 {
                     float distance = delta.magnitude;
