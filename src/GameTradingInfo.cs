@@ -55,8 +55,7 @@ public class TradingInfo_MyHero
         gymid = mgymid;
 
         // Milliseconds since the Unix epoch in UTC, e.g. 1.5 seconds after the epoch gives 1500.
-        long current = (long)System.DateTime.UtcNow.Subtract(new System.DateTime(1970,1,1)).TotalMilliseconds;
-        timestamp = current;
+        timestamp = (long)System.DateTime.UtcNow.Subtract(new System.DateTime(1970,1,1)).TotalMilliseconds;
     }
 
     /// <summary>
