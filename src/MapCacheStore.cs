@@ -22,7 +22,7 @@ public static class MapCacheStore
     private static MapsCacheDirectory CacheDirectory;
 
     /// <summary>
-    /// Counted only by GetInCircle and never read in the shown code.
+    /// Counted only by GetInCircle and never read.
     /// </summary>
     private static long DiskCacheHit;
     private static long DiskCacheMiss;
@@ -172,7 +172,7 @@ public static class MapCacheStore
         // Walks from the end so the most recently used map within radius wins; RemoveAt(i) is safe
         // because the method returns right after.
         List<MapData> maps = CacheDirectory.MapDatas;
-        List<MapData> mMapsToRemove = new List<MapData>();
+        List<MapData> mapsToRemove = new List<MapData>();
         // start from most recent map store
         for (int i = maps.Count - 1; i >= 0; i--)
         {
@@ -210,7 +210,7 @@ public static class MapCacheStore
                 {
                     // An entry whose image file is gone is queued for removal; the loop keeps
                     // looking at older entries.
-                    mMapsToRemove.Add(map);
+                    mapsToRemove.Add(map);
                     continue;
                 }
 
@@ -224,7 +224,7 @@ public static class MapCacheStore
                 }
                 else
                 {
-                    mMapsToRemove.Add(map);
+                    mapsToRemove.Add(map);
                     continue;
                 }
 
@@ -234,13 +234,13 @@ public static class MapCacheStore
 
                 // Queued entries always sit at higher indices than i, so removing them after the
                 // move does not shift the hit.
-                for (int j = 0; j < mMapsToRemove.Count; j++)
+                for (int j = 0; j < mapsToRemove.Count; j++)
                 {
-                    var mapToRemove = mMapsToRemove[j];
+                    var mapToRemove = mapsToRemove[j];
                     mapToRemove.DeleteImageFiles();
                     maps.Remove(mapToRemove); // deleteed
                 }
-                mMapsToRemove.Clear();
+                mapsToRemove.Clear();
 
                 SaveMapsCache();
                 DiskCacheHit++;
@@ -249,15 +249,15 @@ public static class MapCacheStore
         }
 
         // Reached on a miss; broken entries found during the scan are still purged and saved.
-        if (mMapsToRemove.Count > 0)
+        if (mapsToRemove.Count > 0)
         {
-            for (int j = 0; j < mMapsToRemove.Count; j++)
+            for (int j = 0; j < mapsToRemove.Count; j++)
             {
-                var mapToRemove = mMapsToRemove[j];
+                var mapToRemove = mapsToRemove[j];
                 mapToRemove.DeleteImageFiles();
                 maps.Remove(mapToRemove); // deleteed
             }
-            mMapsToRemove.Clear();
+            mapsToRemove.Clear();
             SaveMapsCache();
         }
 
