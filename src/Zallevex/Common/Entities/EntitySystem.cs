@@ -35,7 +35,7 @@ namespace Zallevex.Common.Entities
         /// squared is 1600, scaled by the game-world ratio twice because both axes are scaled.
         /// </summary>
         private float msqrMyFlagNear = (float)(1600 * GeoDistance.RealtoGameWorldDistRatio * GeoDistance.RealtoGameWorldDistRatio);       // 40m 
-        int mColorvalue;
+        int mPickedColorCount;
         public EntitySystem(Timers timers)
         {
             // ID 0 is reserved to be invalid
@@ -79,8 +79,6 @@ namespace Zallevex.Common.Entities
                 uint tick = mTimers.GetTick();
 
                 Entity entity = mEntities[id];
-                // The type is read before removal but is not used further in this method.
-                uint type = (byte)entity.EntityType;
 
                 // The entity leaves the map before OnRemove runs, so anything OnRemove does
                 // through the system no longer finds it by ID.
@@ -264,9 +262,9 @@ namespace Zallevex.Common.Entities
 			else
 			{
 				//Pick a color first come first serve
-				entGhost.mColor = (mColorvalue % 2 == 0 ? "red" : "yellow");
+				entGhost.mColor = (mPickedColorCount % 2 == 0 ? "red" : "yellow");
 				mFlagColors[flag.gid] = entGhost.mColor;
-				mColorvalue++;
+				mPickedColorCount++;
 			}
 
             mFlags[key] = entGhost;
@@ -591,16 +589,16 @@ namespace Zallevex.Common.Entities
         /// </summary>
         public void RemoveGuildMainFlags()
         {
-            var tempX = mLocalPlayer.Latitude;
-            var tempZ = mLocalPlayer.Longitude;
+            var playerLat = mLocalPlayer.Latitude;
+            var playerLng = mLocalPlayer.Longitude;
 
             List<int> removeList = new List<int>();
             foreach (var kvp in mGuildMainFlags)
             {
-                var flagX = kvp.Value.lat;
-                var flagZ = kvp.Value.lng;
-                if (Mathf.Abs(tempX - flagX) >= 0.02 ||
-                    Mathf.Abs(tempZ - flagZ) >= 0.02)
+                var flagLat = kvp.Value.lat;
+                var flagLng = kvp.Value.lng;
+                if (Mathf.Abs(playerLat - flagLat) >= 0.02 ||
+                    Mathf.Abs(playerLng - flagLng) >= 0.02)
                     removeList.Add(kvp.Key);
             }
 
