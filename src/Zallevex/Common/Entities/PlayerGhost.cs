@@ -64,14 +64,14 @@ namespace Zallevex.Common.Entities
             ClientUtils.SetLayerRecursively(this.AnimObj, LayerMask.NameToLayer("LocalPlayer"));
             this.LoadAvatar();
             GameObject original = ClientUtils.LoadPCEffectPrefab("detection_effect");
-            GameObject obj3 = UnityEngine.Object.Instantiate<GameObject>(original);
-            obj3.transform.SetParent(this.AnimObj.transform, false);
-            obj3.GetComponent<ParticleSystem>().Play();
+            GameObject detectionEfx = UnityEngine.Object.Instantiate<GameObject>(original);
+            detectionEfx.transform.SetParent(this.AnimObj.transform, false);
+            detectionEfx.GetComponent<ParticleSystem>().Play();
             base.Init();
             base.SetShadowRadius(0.125f);
             this.ResetForward();
-            MapCamera component2 = Camera.main.GetComponent<MapCamera>();
-            component2.Init(this.AnimObj);
+            MapCamera mapCamera = Camera.main.GetComponent<MapCamera>();
+            mapCamera.Init(this.AnimObj);
             this.mDestinationPos = Vector3.zero;
             // The player starts at the map origin; the map is built around the player, so later
             // position changes come through ResetOnMapChanged.
@@ -175,10 +175,10 @@ namespace Zallevex.Common.Entities
             PlayerInfo gPlayerInfo = GameInfo.gPlayerInfo;
             if (gPlayerInfo != null)
             {
-                long item = gPlayerInfo.selfstop;
-                if (item > 0L)
+                long selfstop = gPlayerInfo.selfstop;
+                if (selfstop > 0L)
                 {
-                    this.SpawnSelfStop(item);
+                    this.SpawnSelfStop(selfstop);
                 }
                 long incense = gPlayerInfo.incense;
                 if (incense > 0L)
@@ -739,8 +739,8 @@ namespace Zallevex.Common.Entities
 
         private void OnLeaveGymCB(object res)
         {
-            JObject obj2 = (JObject) res;
-            if (((int) obj2["result"]) == 1)
+            JObject json = (JObject) res;
+            if (((int) json["result"]) == 1)
             {
                 Debug.Log("Fail gym/interactive-gym, leave gym success");
                 GameInfo.gIsInGymServer = false;
@@ -1162,11 +1162,11 @@ namespace Zallevex.Common.Entities
 
         private void OnCheckMailCB(object res)
         {
-            JObject obj2 = (JObject) res;
+            JObject json = (JObject) res;
             PlayerInfo gPlayerInfo = GameInfo.gPlayerInfo;
             if (gPlayerInfo != null)
             {
-                gPlayerInfo.hasMail = ((int) obj2["result"]) == 1;
+                gPlayerInfo.hasMail = ((int) json["result"]) == 1;
                 UIHud mUIHud = UIManager.UIHud;
                 mUIHud.Mail.SetActive(gPlayerInfo.hasMail);
                 // The timer is restarted only when there is no mail, so a found mail ends the
