@@ -209,9 +209,9 @@ namespace Zallevex.Common.Entities
                 UIHud mUIHud = UIManager.UIHud;
                 if (mUIHud != null)
                 {
-                    // The HUD takes seconds, so milliseconds are divided by 0x3e8 (1000), with
+                    // The HUD takes seconds, so milliseconds are divided by 1000, with
                     // 1800 passed as its second value; e.g. 90500 ms shows 90.
-                    mUIHud.IncenseHUD.Show((int) (num / 0x3e8L), 1800);
+                    mUIHud.IncenseHUD.Show((int) (num / 1000L), 1800);
                 }
                 if (this.mEfxObjectIncense == null)
                 {
@@ -252,7 +252,7 @@ namespace Zallevex.Common.Entities
                 UIHud mUIHud = UIManager.UIHud;
                 if (mUIHud != null)
                 {
-                    mUIHud.LuckyEggHUD.Show((int) (num / 0x3e8L), 1800);
+                    mUIHud.LuckyEggHUD.Show((int) (num / 1000L), 1800);
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace Zallevex.Common.Entities
                 long stopTimestamp = GameInfo.gPlayerInfo.GetStopTimestamp("-1");
                 // Current time in milliseconds since 1970-01-01, the same scale GetStopTimestamp
                 // is compared against.
-                long num2 = (long) DateTime.UtcNow.Subtract(new DateTime(0x7b2, 1, 1)).TotalMilliseconds;
+                long num2 = (long) DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds;
                 // The personal stop has a fixed 300000 ms (5 minute) cooldown counted from the
                 // last spin stored under id "-1"; e.g. spun 120000 ms ago leaves 180000 ms. A
                 // result of zero or less means it is ready and no cooldown timer is set.
@@ -355,7 +355,7 @@ namespace Zallevex.Common.Entities
                 UIHud mUIHud = UIManager.UIHud;
                 if (mUIHud != null)
                 {
-                    mUIHud.SelfStopHUD.Show((int) (num / 0x3e8L), 1800);
+                    mUIHud.SelfStopHUD.Show((int) (num / 1000L), 1800);
                 }
                 return true;
             }
@@ -430,9 +430,9 @@ namespace Zallevex.Common.Entities
             {
                 mUIHud.dailyQuestHUD.UpdateDailyQuest();
             }
-            // After the first reset the timer repeats every 0x5265c00 ms (86400000 ms, 24 hours)
+            // After the first reset the timer repeats every 86400000 ms (24 hours)
             // with no further server time.
-            this._dailyQuestResetTimer = GameInfo.gCombat.mTimers.SetTimer(0x5265c00L, new TimerDelegate(this.OnDailyQuestTimeUp), null);
+            this._dailyQuestResetTimer = GameInfo.gCombat.mTimers.SetTimer(86400000L, new TimerDelegate(this.OnDailyQuestTimeUp), null);
         }
 
         private void UpdateBodiesColor()
@@ -835,7 +835,7 @@ namespace Zallevex.Common.Entities
             {
                 GameInfo.gCombat.mTimers.StopTimer(this.mHeroUpdateTimer);
             }
-            this.mHeroUpdateTimer = GameInfo.gCombat.mTimers.SetTimer(0xea60L, new TimerDelegate(this.OnHeroUpdate), null);
+            this.mHeroUpdateTimer = GameInfo.gCombat.mTimers.SetTimer(60000L, new TimerDelegate(this.OnHeroUpdate), null);
         }
 
         private void OnHeroUpdate(object arg)
@@ -897,8 +897,8 @@ namespace Zallevex.Common.Entities
                     gPlayerInfo.invokecount = update.invokecount;
                 }
             }
-            // The next poll is scheduled after every reply, failed results included, every 0xea60
-            // ms (60000 ms).
+            // The next poll is scheduled after every reply, failed results included, every
+            // 60000 ms.
             this.StartHeroUpdate();
         }
 
@@ -932,7 +932,7 @@ namespace Zallevex.Common.Entities
             {
                 // onUpdateCB is passed as the timer argument so the caller's callback still runs
                 // after a later retry.
-                this.mTradingUpdateTimer = GameInfo.gCombat.mTimers.SetTimer(0xea60L, new TimerDelegate(this.OnTradingUpdate), onUpdateCB);
+                this.mTradingUpdateTimer = GameInfo.gCombat.mTimers.SetTimer(60000L, new TimerDelegate(this.OnTradingUpdate), onUpdateCB);
             }
         }
 
@@ -1105,8 +1105,8 @@ namespace Zallevex.Common.Entities
         public void StartCheckMailTimer()
         {
             this.ClearCheckMailTimer();
-            // Mail is polled every 0x1b7740 ms (1800000 ms, 30 minutes).
-            this._mailTimer = GameInfo.gCombat.mTimers.SetTimer(0x1b7740L, new TimerDelegate(this.OnCheckMailTimeUp), null);
+            // Mail is polled every 1800000 ms (30 minutes).
+            this._mailTimer = GameInfo.gCombat.mTimers.SetTimer(1800000L, new TimerDelegate(this.OnCheckMailTimeUp), null);
         }
 
         public void ForceCheckMail()
@@ -1213,9 +1213,9 @@ namespace Zallevex.Common.Entities
         {
             this.mRankingUpdatePending = false;
             this.ClearRankingUpdateTimer();
-            // The next upload is scheduled before sending, every 0x927c0 ms (600000 ms, 10
+            // The next upload is scheduled before sending, every 600000 ms (10
             // minutes), so a failed send does not stop the cycle.
-            this._rankingUpdateTimer = GameInfo.gCombat.mTimers.SetTimer(0x927c0L, new TimerDelegate(this.OnRankingUpdateTimer), null);
+            this._rankingUpdateTimer = GameInfo.gCombat.mTimers.SetTimer(600000L, new TimerDelegate(this.OnRankingUpdateTimer), null);
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("topone", "0");
             parameters.Add("toptwenty", "0");
