@@ -135,7 +135,7 @@ namespace StubServer
                     player.heros.Add(hero);
                     player.AddToDex(wild.id);
                     player.AddItem(1, CatchXp + req.Int("score") * 10);
-                    player.AddItem(2, CatchStardust);
+                    player.AddItem(DustCode, CatchStardust);
                     player.AddItem((int)Row("Monster", wild.id)["5"], CatchCandy);
                     answer = Result(1);
                     answer["getxp"] = CatchXp.ToString();

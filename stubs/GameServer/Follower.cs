@@ -102,13 +102,13 @@ namespace StubServer
         /// </summary>
         static bool Pay(Player player, int price)
         {
-            if (player.Item(0) + player.Item(3) < price)
+            if (player.Item(0) + player.Item(Diamond) < price)
             {
                 return false;
             }
             int fromCoin = Math.Min(player.Item(0), price);
             player.AddItem(0, -fromCoin);
-            player.AddItem(3, fromCoin - price);
+            player.AddItem(Diamond, fromCoin - price);
             return true;
         }
 
@@ -248,7 +248,7 @@ namespace StubServer
             if (pay)
             {
                 answer["coin"] = player.Item(0);
-                answer["diamond"] = player.Item(3);
+                answer["diamond"] = player.Item(Diamond);
             }
             return answer;
         }
@@ -332,7 +332,7 @@ namespace StubServer
             }
             answer["gacha"] = Draw(player);
             answer["aftermoney"] = player.Item(0);
-            answer["aftercoin"] = player.Item(3);
+            answer["aftercoin"] = player.Item(Diamond);
             return answer;
         }
 
@@ -346,7 +346,7 @@ namespace StubServer
             JObject answer = Result(1);
             answer["gacha"] = new JArray(Enumerable.Range(0, 10).Select(i => Draw(player)));
             answer["aftermoney"] = player.Item(0);
-            answer["aftercoin"] = player.Item(3);
+            answer["aftercoin"] = player.Item(Diamond);
             return answer;
         }
 

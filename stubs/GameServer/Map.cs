@@ -182,7 +182,7 @@ namespace StubServer
                 answer["reward"]["hero"] = AddHero(player, prize - HeroItemBase);
             }
             answer["coin"] = player.Item(0);
-            answer["diamond"] = player.Item(3);
+            answer["diamond"] = player.Item(Diamond);
             answer["getxp"] = 0;
             return answer;
         }

@@ -76,8 +76,6 @@ namespace StubServer
 
         /// <summary>
         /// The player as PlayerInfo: result 1 once it has a hero, 2 while it is new.
-        /// </summary>
-        /// <summary>
         /// A player who has made its avatar (1) is signed in for the day first (Rewards.cs), so
         /// the bag sent holds the day's reward.
         /// </summary>
