@@ -56,7 +56,7 @@ namespace Example
             switch (words[0])
             {
                 case "wait":
-                    Engine.RunSeconds(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+                    Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
                     return "";
                 case "screen":
                     return Engine.Screen();
@@ -73,18 +73,18 @@ namespace Example
                     else UIManager.OpenWindow(window);
                     return "";
                 case "tap":
-                    int count = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;
-                    string target = string.Join(" ", words.Skip(1).Take(words.Length - 1 - count));
+                    int coordCount = words.Length >= 5 && words.Skip(words.Length - 3).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) ? 3 : 0;
+                    string target = string.Join(" ", words.Skip(1).Take(words.Length - 1 - coordCount));
                     GameObject go = Named(target);
                     // A button or toggle of a window: the event system selects it and clicks it.
                     IPointerClickHandler ui = go.GetComponents<IPointerClickHandler>().FirstOrDefault();
-                    if (ui != null && count == 0)
+                    if (ui != null && coordCount == 0)
                     {
                         ui.OnPointerClick(new PointerEventData(EventSystem.current) { selectedObject = go });
                         return "";
                     }
-                    float[] xyz = words.Skip(words.Length - count).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
-                    Engine.Tap(go, count == 3 ? new Vector3(xyz[0], xyz[1], xyz[2]) : (Vector3?)null);
+                    float[] xyz = words.Skip(words.Length - coordCount).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    Engine.Tap(go, coordCount == 3 ? new Vector3(xyz[0], xyz[1], xyz[2]) : (Vector3?)null);
                     return "";
             }
             return Call(words[0], words.Skip(1).ToArray());
@@ -133,7 +133,7 @@ namespace Example
             if (type.IsEnum) return Enum.Parse(type, text);
             if (text == "null" && !type.IsValueType) return null;
             if (text.StartsWith("{")) return Newtonsoft.Json.JsonConvert.DeserializeObject(text, type);
-            return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
     }
 }
