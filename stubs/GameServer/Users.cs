@@ -85,7 +85,7 @@ namespace StubServer
             {
                 return PlayerInfo(req.Player, 2);
             }
-            JObject login = SignIn(req.Player);
+            JObject login = DailySignIn(req.Player);
             JObject info = PlayerInfo(req.Player, 1);
             info["loginreward"] = login;
             return info;
