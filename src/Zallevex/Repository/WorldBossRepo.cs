@@ -108,7 +108,7 @@ namespace Zallevex.Repository
 				}
 			}
 
-			List<WorldBossJson> list2;
+			List<WorldBossJson> dayList;
 			foreach (KeyValuePair<int, WorldBossJson> pair in gameData.WorldBoss)
 			{
 				int day = pair.Value.day;
@@ -149,14 +149,14 @@ namespace Zallevex.Repository
 
 					if (mDayWorldBoss.ContainsKey(day))
 					{
-						list2 = mDayWorldBoss[day];
+						dayList = mDayWorldBoss[day];
 					}
 					else
 					{
-						list2 = new List<WorldBossJson>();
-						mDayWorldBoss[day] = list2;
+						dayList = new List<WorldBossJson>();
+						mDayWorldBoss[day] = dayList;
 					}
-					list2.Add(pair.Value);
+					dayList.Add(pair.Value);
 				}
 			}
 
@@ -298,7 +298,7 @@ namespace Zallevex.Repository
 			int enterid = -1;
 			int pos_id = -1;
 			float lat = 0;
-			float log = 0;
+			float lng = 0;
 
 			if (lastboss != null)
 			{
@@ -307,32 +307,32 @@ namespace Zallevex.Repository
 				for (int i = 0; i < pos.Length; i++)
 				{
 					int id = int.Parse(pos[i]);
-					var posiis = GetWorldPosListByEnterId(id);
+					var posRows = GetWorldPosListByEnterId(id);
 					// An enterid with no position rows has no list and offers no spawn point.
-					if (posiis == null)
+					if (posRows == null)
 						continue;
-					foreach (var posii in posiis)
+					foreach (var posRow in posRows)
 					{
 						// Here the first value is passed to NearestWorldBossData as lat, the
 						// reverse of Init's "lng,lat" reading. playerpos must use the same order
 						// as the stored text.
-						var posiiiii = posii.latlong.Split(',');
-						float ss = float.Parse(posiiiii[0], CultureInfo.InvariantCulture);
-						float dd = float.Parse(posiiiii[1], CultureInfo.InvariantCulture);
-						Vector2 dest = new Vector2(ss, dd);
-						float m = Mathf.Abs(Vector2.Distance(playerpos, dest));
-						if (m < nearest)
+						var latlong = posRow.latlong.Split(',');
+						float posLat = float.Parse(latlong[0], CultureInfo.InvariantCulture);
+						float posLng = float.Parse(latlong[1], CultureInfo.InvariantCulture);
+						Vector2 dest = new Vector2(posLat, posLng);
+						float distance = Mathf.Abs(Vector2.Distance(playerpos, dest));
+						if (distance < nearest)
 						{
-							nearest = m;
-							lat = ss;
-							log = dd;
-							enterid = posii.enterid;
-							pos_id = posii.id;
+							nearest = distance;
+							lat = posLat;
+							lng = posLng;
+							enterid = posRow.enterid;
+							pos_id = posRow.id;
 						}
 					}
 				}
 
-				return new NearestWorldBossData(lat, log, enterid, pos_id, lastboss);
+				return new NearestWorldBossData(lat, lng, enterid, pos_id, lastboss);
 			}
 			return null;
 		}
@@ -377,7 +377,7 @@ namespace Zallevex.Repository
 			int enterid = -1;
 			int pos_id = -1;
 			float lat = 0;
-			float log = 0;
+			float lng = 0;
 
 			if (lastboss != null)
 			{
@@ -389,28 +389,28 @@ namespace Zallevex.Repository
 				{
 					int id = int.Parse(pos[i]);
 					// This returns null for an enterid with no positions, which is skipped.
-					var posiis = GetWorldPosListByEnterId(id);
-					if (posiis == null)
+					var posRows = GetWorldPosListByEnterId(id);
+					if (posRows == null)
 						continue;
-					foreach (var posii in posiis)
+					foreach (var posRow in posRows)
 					{
-						var posiiiii = posii.latlong.Split(',');
-						float ss = float.Parse(posiiiii[0], CultureInfo.InvariantCulture);
-						float dd = float.Parse(posiiiii[1], CultureInfo.InvariantCulture);
-						Vector2 dest = new Vector2(ss, dd);
-						float m = Mathf.Abs(Vector2.Distance(playerpos, dest));
-						if (m < nearest)
+						var latlong = posRow.latlong.Split(',');
+						float posLat = float.Parse(latlong[0], CultureInfo.InvariantCulture);
+						float posLng = float.Parse(latlong[1], CultureInfo.InvariantCulture);
+						Vector2 dest = new Vector2(posLat, posLng);
+						float distance = Mathf.Abs(Vector2.Distance(playerpos, dest));
+						if (distance < nearest)
 						{
-							nearest = m;
-							lat = ss;
-							log = dd;
-							enterid = posii.enterid;
-							pos_id = posii.id;
+							nearest = distance;
+							lat = posLat;
+							lng = posLng;
+							enterid = posRow.enterid;
+							pos_id = posRow.id;
 						}
 					}
 				}
 
-				return new NearestWorldBossData(lat, log, enterid, pos_id, lastboss);
+				return new NearestWorldBossData(lat, lng, enterid, pos_id, lastboss);
 			}
 			return null;
 		}
