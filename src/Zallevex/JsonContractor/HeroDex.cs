@@ -172,12 +172,12 @@ namespace Zallevex.JsonContractor
             List<KeyValuePair<int, int>> displayindex = HeroRepo.mHeroDisplayIndex.ToList();
             foreach (var pair in displayindex)
             {
-                int displayid = pair.Value;
-                int heroinfoid = pair.Key;
+                int otherHeroId = pair.Value;
+                int otherDisplayId = pair.Key;
 
-                if (HeroRepo.GetDisplayID(heroid) < heroinfoid && dic_entry[displayid].seen != 0)
+                if (HeroRepo.GetDisplayID(heroid) < otherDisplayId && dic_entry[otherHeroId].seen != 0)
                 {
-                    return displayid;
+                    return otherHeroId;
                 }
             }
             return 0;
@@ -192,12 +192,12 @@ namespace Zallevex.JsonContractor
             displayindex.Reverse();
             foreach (var pair in displayindex)
             {
-                int displayid = pair.Value;
-                int heroinfoid = pair.Key;
+                int otherHeroId = pair.Value;
+                int otherDisplayId = pair.Key;
 
-                if (HeroRepo.GetDisplayID(heroid) > heroinfoid && dic_entry[displayid].seen != 0)
+                if (HeroRepo.GetDisplayID(heroid) > otherDisplayId && dic_entry[otherHeroId].seen != 0)
                 {
-                    return displayid;
+                    return otherHeroId;
                 }
             }
             return 0;
