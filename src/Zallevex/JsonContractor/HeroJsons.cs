@@ -203,11 +203,11 @@ namespace Zallevex.JsonContractor
         public int index;
         public HeroStats herostats;
         public bool disabledBtn { get; private set; }
-        public IndexHeroStats(int index, HeroStats herostats,bool mDisable = false)
+        public IndexHeroStats(int index, HeroStats herostats,bool disabled = false)
         {
             this.index = index;
             this.herostats = herostats;
-            this.disabledBtn = mDisable;
+            this.disabledBtn = disabled;
         }
     }
 

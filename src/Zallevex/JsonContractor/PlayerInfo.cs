@@ -690,21 +690,21 @@ namespace Zallevex.JsonContractor
 
         public List<HeroStats> GetTopHeroByCP(int top)
         {
-            int num = invokeheros.Count;
-            int num2 = heros.Count;
+            int invokeCount = invokeheros.Count;
+            int heroCount = heros.Count;
             // Without invoked heroes only the owned list is ranked; otherwise both are merged.
             // Take caps the result, so a top larger than the count returns all.
-            if (num == 0)
+            if (invokeCount == 0)
             {
                 top = Math.Min(top, heros.Count);
                 return (from x in heros
                         orderby x.cp descending
                         select x).Take(top).ToList();
             }
-            List<HeroStats> list = new List<HeroStats>(num + num2);
+            List<HeroStats> list = new List<HeroStats>(invokeCount + heroCount);
             list.AddRange(heros);
             list.AddRange(invokeheros);
-            top = Math.Min(top, num + num2);
+            top = Math.Min(top, invokeCount + heroCount);
             return (from x in list
                 orderby x.cp descending
                 select x).Take(top).ToList();
@@ -1002,8 +1002,8 @@ namespace Zallevex.JsonContractor
             for (int i = 0; i < heros.Count; ++i)
             {
                 // A hero is marked unavailable for fighting when locked or below full HP.
-                bool temp = heros[i].IsLocked() || heros[i].hp < heros[i].hpMax;   //疲劳不可采集战斗
-                IndexHeroStats indexHero = new IndexHeroStats(i, heros[i], temp);
+                bool disabled = heros[i].IsLocked() || heros[i].hp < heros[i].hpMax;   //疲劳不可采集战斗
+                IndexHeroStats indexHero = new IndexHeroStats(i, heros[i], disabled);
                 availableheros.Add(indexHero);
             }
             return availableheros;
@@ -1015,8 +1015,8 @@ namespace Zallevex.JsonContractor
             for (int i = 0; i < heros.Count; ++i)
             {
                 // Here only locked or zero-HP heroes are marked, so injured ones remain usable.
-                bool temp = heros[i].IsLocked() || heros[i].hp == 0;   //疲劳可采集战斗
-                IndexHeroStats indexHero = new IndexHeroStats(i, heros[i], temp);
+                bool disabled = heros[i].IsLocked() || heros[i].hp == 0;   //疲劳可采集战斗
+                IndexHeroStats indexHero = new IndexHeroStats(i, heros[i], disabled);
                 availableheros.Add(indexHero);
             }
             return availableheros;
