@@ -27,15 +27,13 @@ namespace Zallevex.JsonContractor
         /// </summary>
         public HeroCombatStats Clone()
         {
-            var dup = new HeroCombatStats
+            return new HeroCombatStats
             {
                 sta = this.sta,
                 atk = this.atk,
                 def = this.def,
                 iv = this.iv
             };
-
-            return dup;
         }
     }
 
@@ -46,13 +44,11 @@ namespace Zallevex.JsonContractor
 
         public Skill Clone()
         {
-            var dup = new Skill
+            return new Skill
             {
                 bsid = this.bsid,
                 spid = this.spid
             };
-
-            return dup;
         }
     }
 
@@ -173,7 +169,7 @@ namespace Zallevex.JsonContractor
         /// </summary>
         public HeroStats Clone()
         {
-            var dup = new HeroStats
+            return new HeroStats
             {
                 id = this.id,
                 lv = this.lv,
@@ -191,8 +187,6 @@ namespace Zallevex.JsonContractor
                 cpTemp = this.cpTemp,
                 cpRandom = this.cpRandom,
             };
-
-            return dup;
         }
 
 
