@@ -101,7 +101,7 @@ namespace Zallevex.Repository
 				{
 					var data = GetInfoByLevel(checkingLevel);
 					if (data != null)
-						set.Add((float)data.radius);
+						set.Add(data.radius);
 				}
 				mFamilyLevelRadius[currntLevel] = set;
 			}
@@ -178,27 +178,24 @@ namespace Zallevex.Repository
 		{
 			// Takes a sequence, not a country id, and throws if it is unknown.
 			int countryKey = mFamilyCountryBySequenceId[sequenceid];
-			List<string> areaList = new List<string>();
-
-			mFamilyArea.TryGetValue(countryKey, out areaList);
 
 			return mFamilyArea[countryKey];
 		}
 
 		public static List<Dictionary<int, string>> GetTownshipByArea(string area)
 		{
-			List<Dictionary<int, string>> areaList = new List<Dictionary<int, string>>();
+			List<Dictionary<int, string>> townshipList = new List<Dictionary<int, string>>();
 
 			// Returns null for an unknown area.
-			mFamilyTownship.TryGetValue(area, out areaList);
+			mFamilyTownship.TryGetValue(area, out townshipList);
 
-			return areaList;
+			return townshipList;
 		}
 
-		public static string GetCountryNameById(int countryid)
+		public static string GetCountryNameById(int sequenceid)
 		{
             // The argument is looked up as a sequence, and an unknown one throws.
-            int key = mFamilyCountryBySequenceId[countryid];
+            int key = mFamilyCountryBySequenceId[sequenceid];
 
 			CountryJson data;
 			if (mFamilyCountry.TryGetValue(key, out data))
