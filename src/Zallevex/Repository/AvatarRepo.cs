@@ -29,7 +29,7 @@ namespace Zallevex.Repository
 				AvatarJson avatarJson = data.Value;
 
 				// Any gender value other than MALE is filed under female.
-				if (AvatarGender.MALE == (AvatarGender)avatarJson.gendertype)
+				if (AvatarGender.MALE == avatarJson.gendertype)
 				{
 					if (mMaleAvatarColorByPart.ContainsKey(avatarJson.parttype))
 					{
