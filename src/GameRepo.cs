@@ -75,8 +75,7 @@ public static class GameRepo
   {
     try
     {
-      GameDBRepo repo = JsonConvert.DeserializeObject<GameDBRepo>(strGameDB);
-      return repo;
+      return JsonConvert.DeserializeObject<GameDBRepo>(strGameDB);
     }
     catch (System.Exception ex)
     {
@@ -85,9 +84,9 @@ public static class GameRepo
       // throws here instead.
       JObject gameDBObject = JObject.Parse(strGameDB);
       // deserialize GameDBHash
-      uint GameDBHash = (uint)gameDBObject["GameDBHash"];
+      uint gameDBHash = (uint)gameDBObject["GameDBHash"];
       // trash the gamedata if hash cant match
-      if (GameDBHash != GameDBRepo.GetSchemaHash())
+      if (gameDBHash != GameDBRepo.GetSchemaHash())
       {
         // The original exception is kept as the inner one, so the underlying parse error stays
         // visible.

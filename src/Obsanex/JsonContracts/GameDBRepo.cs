@@ -198,9 +198,9 @@ namespace Obsanex.JsonContracts {
 		/// Covers public properties of the value type only; its public fields do not affect the
 		/// hash.
 		/// </summary>
-		static uint GetHash(Type T) {
+		static uint GetHash(Type valueType) {
 			uint hash = 0u;
-			foreach (PropertyInfo member in T.GetProperties()) {
+			foreach (PropertyInfo member in valueType.GetProperties()) {
 				hash ^= GetHashCode(member.PropertyType.Name) ^ GetHashCode(member.Name);
 			}
 			return hash;
@@ -213,8 +213,7 @@ namespace Obsanex.JsonContracts {
 		static uint GetHashCode(string name) {
 			uint hash = 0u;
 			foreach (char character in name) {
-				uint charValue = (uint)character;
-				hash = ((hash << 5) - hash) + charValue;
+				hash = ((hash << 5) - hash) + character;
 				hash |= 0u;
 			}
 			return hash;
