@@ -186,12 +186,12 @@ namespace Zallevex.Repository
         string[] ses = sideeffects.Split(';');
         for (int i = 0; i < ses.Length; i++)
         {
-          string[] value = ses[i].Split('|');
-          if (value.Length == 2)
+          string[] pair = ses[i].Split('|');
+          if (pair.Length == 2)
           {
-            int typeid = int.Parse(value[0]);
-            float diff = float.Parse(value[1], CultureInfo.InvariantCulture);
-            map[typeid] = diff;
+            int typeid = int.Parse(pair[0]);
+            float value = float.Parse(pair[1], CultureInfo.InvariantCulture);
+            map[typeid] = value;
           }
         }
       }
