@@ -160,10 +160,10 @@ public class MonsterController : MonoBehaviour
     public void Start()
     {
         heroEffects = new Dictionary<string, GameObject>();
-        heroEffects["dangge"] = (GameObject)GameObject.Instantiate((GameObject)AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/eff_dangge.prefab"));
-        heroEffects["fightback"] = (GameObject)GameObject.Instantiate((GameObject)AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/eff_fightback.prefab"));
-        heroEffects["spawn"] = (GameObject)GameObject.Instantiate((GameObject)AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/spawn_effect.prefab"));
-        heroEffects["heal"] = (GameObject)GameObject.Instantiate((GameObject)AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/wb_healing.prefab"));
+        heroEffects["dangge"] = (GameObject)GameObject.Instantiate(AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/eff_dangge.prefab"));
+        heroEffects["fightback"] = (GameObject)GameObject.Instantiate(AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/eff_fightback.prefab"));
+        heroEffects["spawn"] = (GameObject)GameObject.Instantiate(AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/spawn_effect.prefab"));
+        heroEffects["heal"] = (GameObject)GameObject.Instantiate(AssetLoader.Instance.Load<GameObject>("Effects_hero_prefab/wb_healing.prefab"));
 
         foreach (KeyValuePair<string, GameObject> effect in heroEffects)
         {
@@ -644,11 +644,11 @@ public class MonsterController : MonoBehaviour
         EffectsPlayer.PlayEffectAt(heroEffects[name], play_pos, hero.transform.rotation, scale, hero.layer);    
     }
 
-    IEnumerator ProcessHeroAI(GameObject hero, AnimationController anim_obj)
+    IEnumerator ProcessHeroAI(GameObject hero, AnimationController hero_animController)
     {
         HeroStats heroStats = core.buddyherostats;
         string action = "idle";
-        anim_obj.PlayAnimation("standby");
+        hero_animController.PlayAnimation("standby");
         while (core.fightboss)
         {
             yield return new WaitForFixedUpdate();
@@ -659,7 +659,7 @@ public class MonsterController : MonoBehaviour
             if(core.herodead && action != "dead")
             {
                 action = "dead";
-                anim_obj.PlayAnimation("dying", delegate {
+                hero_animController.PlayAnimation("dying", delegate {
                     core.OnHeroDead();
                 });
                 // The coroutine waits here until the hero revives or the fight ends. The spawn
@@ -670,17 +670,17 @@ public class MonsterController : MonoBehaviour
                 {
                     PlayHeroEffect("spawn");
                     action = "idle";
-                    anim_obj.PlayAnimation("standby");
+                    hero_animController.PlayAnimation("standby");
                 }
             }
             else if (core.herosupport && action == "idle")
             {
                 action = "castskill";
-                anim_obj.PlayAnimation("spell_direct_cast1",
+                hero_animController.PlayAnimation("spell_direct_cast1",
                     delegate {
                         core.OnHeroSupport();
                         action = "idle";
-                        anim_obj.PlayAnimation("standby");
+                        hero_animController.PlayAnimation("standby");
                         // The boss flinches only when idle, so it does not interrupt an attack,
                         // skill, weak or violent animation.
                         if(this.action == ActionState.Idle)
@@ -694,7 +694,7 @@ public class MonsterController : MonoBehaviour
             // clears.
             if(core.worldbossdead || core.fighttimeout)
             {
-                anim_obj.PlayAnimation("standby");
+                hero_animController.PlayAnimation("standby");
                 Debug.Log("Wait untail leave fight");
                 yield return new WaitUntil(() => { return !core.fightboss; });
                 Debug.Log("worldboss dead and leave fight");
@@ -813,7 +813,7 @@ public class MonsterController : MonoBehaviour
         Debug.Log("Idle");
     }
 
-    IEnumerator _BakeCollider()
+    IEnumerator BakeAndEnableCollider()
     {
         yield return new WaitForEndOfFrame();
         Debug.Log("BakeCollider");
@@ -834,12 +834,12 @@ public class MonsterController : MonoBehaviour
         currentAction = ActionState.Weak;
         core.worldbossFightWindow.ShowBossWeakly();
         monster.GetComponent<WorldBossData>().ShowCurrentStep(false);
-        StartCoroutine(_BakeCollider());
+        StartCoroutine(BakeAndEnableCollider());
         animController.PlayAnimation("giddy", () =>
         {
             currentAction = ActionState.Idle;
             animController.PlayAnimation("standby");
-            StartCoroutine(_BakeCollider());
+            StartCoroutine(BakeAndEnableCollider());
             monster.GetComponent<WorldBossData>().ShowCurrentStep(true);
         }, 60f);
 
@@ -861,7 +861,7 @@ public class MonsterController : MonoBehaviour
             core.worldbossFightWindow.ShowWorldBossUI(true);
             currentAction = ActionState.Idle;
             animController.PlayAnimation("standby");
-            StartCoroutine(_BakeCollider());
+            StartCoroutine(BakeAndEnableCollider());
             monster.GetComponent<WorldBossData>().ShowNextStep();
             flak.SetWeakness();
         });
