@@ -116,7 +116,7 @@ public class WorldBossFightWindow : BaseWindowBehaviour
         SetBossCurrentHp(this.currentHp);
         this.SetHeroHp(this.heroStats.hp, this.heroStats.hpMax);
 
-        this.SetHeroChi(0, 5);
+        this.SetHeroChi(0, CatchCore.HERO_CHI_MAX);
 
         SetFightDuration();
     }
@@ -301,8 +301,7 @@ public class WorldBossFightWindow : BaseWindowBehaviour
         // hits only.
         if (!form_server) {
             this.totalDamage += damage;
-            var totalDamageTxt = this.totalDamage.ToString();
-            this.Text_TotalDamage.text = totalDamageTxt;
+            this.Text_TotalDamage.text = this.totalDamage.ToString();
         }
 
         this.TotalDamage.Play("TotalDamgeGetHit");
@@ -474,11 +473,7 @@ public class WorldBossFightWindow : BaseWindowBehaviour
         // the fight.
         InvokeRepeating("OnCooldown", 1f, 1f);
 
-        int[] resurrectionItems = new int[]
-        {
-            19,
-            20,
-        };
+        int[] resurrectionItems = CatchCore.ResurrectionIds;
 
         int thisItemCount = 0;
         // The first item id the player holds is offered for the revive; if the last id checked has
