@@ -267,19 +267,19 @@ public class BaseBossFightManager : BaseFightManager {
                     // The agent id in the payload is the defeated one; its anchor and HUD are
                     // handed to the first inactive living agent of the same side, in dictionary
                     // order.
-                    Agent remaining_agent = agents[int.Parse(arr[0])];
-                    GameObject target_anchor = remaining_agent.GetAnchor();
+                    Agent defeated_agent = agents[int.Parse(arr[0])];
+                    GameObject target_anchor = defeated_agent.GetAnchor();
 
-                    Debug.Log("Replace agent: " + remaining_agent.id);
+                    Debug.Log("Replace agent: " + defeated_agent.id);
 
                     // try to get the next agent in the list to replace the defeated one
                     bool bReplacable = false;
                     foreach (KeyValuePair<int, Agent> item in agents)
                     {
-                        if (remaining_agent.isPlayer == item.Value.isPlayer && item.Value.hero.stats.hp > 0 && !item.Value.isActive)
+                        if (defeated_agent.isPlayer == item.Value.isPlayer && item.Value.hero.stats.hp > 0 && !item.Value.isActive)
                         {
-                            item.Value.SetAnchor(remaining_agent.GetAnchor());
-                            item.Value.SetHUD(remaining_agent.GetHUD());
+                            item.Value.SetAnchor(defeated_agent.GetAnchor());
+                            item.Value.SetHUD(defeated_agent.GetHUD());
                             item.Value.Enable();
 
                             // Only the newly enabled agent is reported, by its id alone, without
@@ -293,7 +293,7 @@ public class BaseBossFightManager : BaseFightManager {
                     // if no hero to be replaced, then hide the HUD
                     if(disableHUDonReplacementFail && !bReplacable)
                     {
-                        remaining_agent.GetHUD().SetActive(false);
+                        defeated_agent.GetHUD().SetActive(false);
                     }
 
                     break;
@@ -464,7 +464,7 @@ public class BaseBossFightManager : BaseFightManager {
 	/// Creates the agent under a shared "Client" root so CleanUp can destroy all agents at once.
 	/// Agent ids must be unique, because a duplicate makes Dictionary.Add throw.
 	/// </summary>
-	public Agent AddAgent(Hero herostats, bool isPlayer, bool isBoss) {
+	public Agent AddAgent(Hero hero, bool isPlayer, bool isBoss) {
 
 		if (root == null) {
 			root = new GameObject ();
@@ -479,7 +479,7 @@ public class BaseBossFightManager : BaseFightManager {
 		GameObject go = new GameObject ();
 		go.transform.SetParent (root.transform, false);
 		Agent agent = go.AddComponent<Agent> ();
-		agent.Init (server, herostats, isPlayer, isBoss);
+		agent.Init (server, hero, isPlayer, isBoss);
 		agent.LoadAssets ();
 		agents.Add (agent.id, agent);
 
