@@ -143,13 +143,13 @@ public class BaseFIGHTStarter : MonoBehaviour {
         return AddAgent(stats, true, false);
     }
 
-    protected virtual void SetExtraStats(Hero stats, bool isPlayer, bool isBoss) {
+    protected virtual void SetExtraStats(Hero hero, bool isPlayer, bool isBoss) {
         if (isPlayer == false && boss_battle == false) {
             // In normal fights, enemies get double max hp and full hp, plus 2 s cooldowns in place
             // of those PrepareHero derived from the skill display time.
-            stats.stats.hp = stats.stats.hpMax = stats.stats.hpMax * 2;
-            stats.quick_attack_cooldown = 2f;
-            stats.charge_attack_cooldown = 2f;
+            hero.stats.hp = hero.stats.hpMax = hero.stats.hpMax * 2;
+            hero.quick_attack_cooldown = 2f;
+            hero.charge_attack_cooldown = 2f;
         }
     }
 
@@ -188,18 +188,18 @@ public class BaseFIGHTStarter : MonoBehaviour {
                     // at the default of a new Skill.
                     if (!string.IsNullOrEmpty(monster_json.basicattgrpid))
                     {
-                        string[] basicltrs = monster_json.basicattgrpid.Split(';');
+                        string[] basic_ids = monster_json.basicattgrpid.Split(';');
                         hero.basic_skill_ids = new List<int>();
 
-                        foreach (string ltrs in basicltrs)
+                        foreach (string id_text in basic_ids)
                         {
                             int temp = 0;
-                            if (!Int32.TryParse(ltrs, out temp))
+                            if (!Int32.TryParse(id_text, out temp))
                             {
                                 Debug.Log("Bad string format");
                             }
 
-                            hero.basic_skill_ids.Add(Int32.Parse(ltrs));
+                            hero.basic_skill_ids.Add(Int32.Parse(id_text));
                         }
                     }
                 }
@@ -208,12 +208,12 @@ public class BaseFIGHTStarter : MonoBehaviour {
                 {
                     if (!string.IsNullOrEmpty(monster_json.specattgrpid))
                     {
-                        string[] punches = monster_json.specattgrpid.Split(';');
+                        string[] special_ids = monster_json.specattgrpid.Split(';');
                         hero.special_skill_ids = new List<int>();
 
-                        foreach (string punch in punches)
+                        foreach (string id_text in special_ids)
                         {
-                            hero.special_skill_ids.Add(Int32.Parse(punch));
+                            hero.special_skill_ids.Add(Int32.Parse(id_text));
                         }
                     }
                 }
@@ -322,11 +322,7 @@ public class BaseFIGHTStarter : MonoBehaviour {
     {
         try
         {
-            GameDBRepo gameDBRepo;
-
-            gameDBRepo = JsonConvert.DeserializeObject<GameDBRepo>(strGameDB);
-
-            return gameDBRepo;
+            return JsonConvert.DeserializeObject<GameDBRepo>(strGameDB);
         }
         catch (Exception ex)
         {
