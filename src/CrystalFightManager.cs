@@ -232,13 +232,13 @@ public class CrystalFightManager : BaseBossFightManager
                     int counterType = int.Parse(data);
 
                     int countersuccess = 0;
-                    int attacktounter = 1;
+                    int counterattack = 1;
 
                     if (counterType == countersuccess)
                     {
                         CounterEffect.GetComponent<Animator>().Play("GuardSuccessShow");
                     }
-                    else if (counterType == attacktounter)
+                    else if (counterType == counterattack)
                     {
                         CounterEffect.GetComponent<Animator>().Play("GuardCounterAttackShow");
                     }
@@ -288,10 +288,10 @@ public class CrystalFightManager : BaseBossFightManager
         SkillButton.GetComponent<Button>().interactable = false;
 
         UIManager.StartHourglass(10, true);
-        Dictionary<string, string> recv2 = new Dictionary<string, string>();
-        recv2.Add("gid", mEnemygid.ToString());
+        Dictionary<string, string> param = new Dictionary<string, string>();
+        param.Add("gid", mEnemygid.ToString());
 
-        recv2.Add("flagid", mFlaggid.ToString());
+        param.Add("flagid", mFlaggid.ToString());
 
         List<HeroStats> heroes = GameInfo.gPlayerInfo.heros;
         Dictionary<int, Agent>.Enumerator enumerator = server.agents.GetEnumerator();
@@ -303,18 +303,18 @@ public class CrystalFightManager : BaseBossFightManager
             {
                 int curIndex = sts.bagIndex;
                 HeroStats status = heroes[curIndex];
-                recv2.Add("index", curIndex.ToString());
-                recv2.Add("hid", status.id.ToString());
-                recv2.Add("hts", status.ts.ToString());
-                recv2.Add("hhp", sts.hp.ToString());
-                recv2.Add("type", (this.mEndBattleType == EndBattleType.EnemyDie) ? "1" : "0");
+                param.Add("index", curIndex.ToString());
+                param.Add("hid", status.id.ToString());
+                param.Add("hts", status.ts.ToString());
+                param.Add("hhp", sts.hp.ToString());
+                param.Add("type", (this.mEndBattleType == EndBattleType.EnemyDie) ? "1" : "0");
 
                 break;
             }
         }
 
         UIManager.StartHourglass(10, false);
-        StartCoroutine(NetworkHandler.SendGuildWebRequest("guild/attackflagend", recv2, OnAttackFlagEndCB));
+        StartCoroutine(NetworkHandler.SendGuildWebRequest("guild/attackflagend", param, OnAttackFlagEndCB));
     }
 
     private void OnAttackFlagEndCB(object res)
@@ -362,8 +362,8 @@ public class CrystalFightManager : BaseBossFightManager
                         //player
                         int curIndex = sts.bagIndex;
                         HeroStats status = heroes[curIndex];
-                        results.damage_taken = status.hp - int.Parse(sts.hp.ToString());
-                        status.hp = int.Parse(sts.hp.ToString());
+                        results.damage_taken = status.hp - sts.hp;
+                        status.hp = sts.hp;
                     }
                     else
                     {
@@ -371,7 +371,7 @@ public class CrystalFightManager : BaseBossFightManager
                     }
                 }
 
-                results.damage_dealt = (float)results.damage_dealt / this.time_elapsed; //damage per second.
+                results.damage_dealt = results.damage_dealt / this.time_elapsed; //damage per second.
 
                 results.win = this.mEndBattleType == EndBattleType.EnemyDie;
 
