@@ -325,8 +325,8 @@ public class FollowerAsyncModel : MonoBehaviour
     void LoadHair()
     {
         int original_itemid = mCurrentAvatarInfo.hair;
-        int hairColorId = mCurrentAvatarInfo.hair > 0 ? mCurrentAvatarInfo.hair : mFollowerJson.hair;
-        var hairModelDetail = FollowerRepo.GetFollowerItemDetail(hairColorId);
+        int hairId = mCurrentAvatarInfo.hair > 0 ? mCurrentAvatarInfo.hair : mFollowerJson.hair;
+        var hairModelDetail = FollowerRepo.GetFollowerItemDetail(hairId);
 		string path = string.Format("Models_follows_prefabs/{0}.prefab", hairModelDetail.model);
         AssetLoader.Instance.LoadAsync<GameObject>(path, (prefab) => { OnHairLoaded(prefab, original_itemid); });
     }
@@ -367,8 +367,8 @@ public class FollowerAsyncModel : MonoBehaviour
     void LoadFace()
     {
         int original_itemid = mCurrentAvatarInfo.face;
-        int faceColorId = mCurrentAvatarInfo.face > 0 ? mCurrentAvatarInfo.face : mFollowerJson.face;
-        var itemDetailJson = FollowerRepo.GetFollowerItemDetail(faceColorId);
+        int faceId = mCurrentAvatarInfo.face > 0 ? mCurrentAvatarInfo.face : mFollowerJson.face;
+        var itemDetailJson = FollowerRepo.GetFollowerItemDetail(faceId);
         if (itemDetailJson == null)
             return;
         // A plain face also removes any attached accessory, in OnFaceLoaded.
