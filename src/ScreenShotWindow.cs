@@ -23,7 +23,7 @@ public class ScreenShotWindow : BaseWindowBehaviour
         LockFream.SetActive(false);
         // Pixels must be read after rendering finishes, so capture waits for end of frame; the
         // frame is hidden first so it is absent from the photo.
-        StartCoroutine(WaitForEndOfFrame());
+        StartCoroutine(CaptureScreen());
     }
 
     public void Save()
@@ -42,11 +42,11 @@ public class ScreenShotWindow : BaseWindowBehaviour
         }
     }
 
-    IEnumerator WaitForEndOfFrame()
+    IEnumerator CaptureScreen()
     {
         yield return new WaitForEndOfFrame();
 
-        Camera _WC = CatchCore.instance.webCamera;
+        Camera webCamera = CatchCore.instance.webCamera;
         // Each capture creates a new texture and sprite, so the previous ones are released first.
         if (texture != null)
         {
@@ -55,7 +55,7 @@ public class ScreenShotWindow : BaseWindowBehaviour
         }
         texture = new Texture2D(CatchCore.instance.webCamera.pixelWidth, CatchCore.instance.webCamera.pixelHeight);
         // Reads from the screen's lower-left corner at the camera's pixel size.
-        texture.ReadPixels(new Rect(0, 0, _WC.pixelWidth, _WC.pixelHeight), 0, 0, false);
+        texture.ReadPixels(new Rect(0, 0, webCamera.pixelWidth, webCamera.pixelHeight), 0, 0, false);
 
         texture.Apply();
 

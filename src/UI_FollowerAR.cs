@@ -54,7 +54,7 @@ public class UI_FollowerAR : MonoBehaviour
         // Gyro and animation are stopped first so that the frame being captured holds still.
         arViewer.enableGyro = false;
         arViewer.PauseAvatarAnimation();
-        StartCoroutine(waitForEndOfFrame());
+        StartCoroutine(CaptureSnapshot());
     }
 
     public void CancelScreenShot()
@@ -100,7 +100,7 @@ public class UI_FollowerAR : MonoBehaviour
         arViewer.SwitchCamera();
     }
 
-    private System.Collections.IEnumerator waitForEndOfFrame()
+    private System.Collections.IEnumerator CaptureSnapshot()
     {
         // The top content and gizmo are hidden before the frame renders, so they are left out of
         // the capture.
@@ -109,9 +109,9 @@ public class UI_FollowerAR : MonoBehaviour
         // ReadPixels must run after rendering finishes, or it would read an incomplete frame.
         yield return new WaitForEndOfFrame();
         arViewer.Pause(true);
-        var cameraTransform = arViewer.arCamera;
-        Texture2D temp = new Texture2D(cameraTransform.pixelWidth, cameraTransform.pixelHeight);
-        temp.ReadPixels(new Rect(0, 0, cameraTransform.pixelWidth, cameraTransform.pixelHeight), 0, 0, false);
+        var camera = arViewer.arCamera;
+        Texture2D temp = new Texture2D(camera.pixelWidth, camera.pixelHeight);
+        temp.ReadPixels(new Rect(0, 0, camera.pixelWidth, camera.pixelHeight), 0, 0, false);
         temp.Apply();
         texture = temp;
         Image_ClickBlocker.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
