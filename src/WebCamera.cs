@@ -129,13 +129,13 @@ public class WebCamera : MonoBehaviour
 
         WebCamDevice[] devices = WebCamTexture.devices;
 
-        string oFrontDeviceName = String.Empty;
+        string backDeviceName = String.Empty;
 
         // Picks the first camera that is not front-facing; with none, camTexture stays null and
         // every method below that checks camTexture leaves the feed alone.
         for (int i = 0; i < devices.Length; i++) {
             if (!devices[i].isFrontFacing) {
-                oFrontDeviceName = devices[i].name;
+                backDeviceName = devices[i].name;
                 break;
             }
         }
@@ -146,8 +146,8 @@ public class WebCamera : MonoBehaviour
               EnableAR(enabled);
           });
 
-        if (oFrontDeviceName.Length > 0) {
-            camTexture = new WebCamTexture(oFrontDeviceName, Screen.width, Screen.height, defaultRequestFPS);
+        if (backDeviceName.Length > 0) {
+            camTexture = new WebCamTexture(backDeviceName, Screen.width, Screen.height, defaultRequestFPS);
 
             arPlane.GetComponent<MeshRenderer>().material.mainTexture = camTexture;
             // On iPhone the plane is rotated so the camera image appears upright.
