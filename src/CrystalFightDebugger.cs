@@ -29,21 +29,21 @@ public class CrystalFightDebugger : MonoBehaviour
         var server = FightManager.GetComponent<AuthoritativeController>();
         server.SetDebug(true);
 
-        UnityEngine.UI.InputField.SubmitEvent pplayerIDinput = new UnityEngine.UI.InputField.SubmitEvent();
-        pplayerIDinput.AddListener(SetPlayerHeroIDString);
-        playerID.onEndEdit = pplayerIDinput;
+        UnityEngine.UI.InputField.SubmitEvent playerHeroEvent = new UnityEngine.UI.InputField.SubmitEvent();
+        playerHeroEvent.AddListener(SetPlayerHeroIDString);
+        playerID.onEndEdit = playerHeroEvent;
 
-        UnityEngine.UI.InputField.SubmitEvent penemyIDinput = new UnityEngine.UI.InputField.SubmitEvent();
-        penemyIDinput.AddListener(SetEnemyHeroIDString);
-        enemyID.onEndEdit = penemyIDinput;
+        UnityEngine.UI.InputField.SubmitEvent enemyHeroEvent = new UnityEngine.UI.InputField.SubmitEvent();
+        enemyHeroEvent.AddListener(SetEnemyHeroIDString);
+        enemyID.onEndEdit = enemyHeroEvent;
 
-        UnityEngine.UI.InputField.SubmitEvent pplayerlevelinput = new UnityEngine.UI.InputField.SubmitEvent();
-        pplayerlevelinput.AddListener(SetPlayerHeroLevelString);
-        playerlevel.onEndEdit = pplayerlevelinput;
+        UnityEngine.UI.InputField.SubmitEvent playerHeroLevelEvent = new UnityEngine.UI.InputField.SubmitEvent();
+        playerHeroLevelEvent.AddListener(SetPlayerHeroLevelString);
+        playerlevel.onEndEdit = playerHeroLevelEvent;
 
-        UnityEngine.UI.InputField.SubmitEvent penemylevelinput = new UnityEngine.UI.InputField.SubmitEvent();
-        penemylevelinput.AddListener(SetEnemyHeroLevelString);
-        enemylevel.onEndEdit = penemylevelinput;
+        UnityEngine.UI.InputField.SubmitEvent enemyHeroLevelEvent = new UnityEngine.UI.InputField.SubmitEvent();
+        enemyHeroLevelEvent.AddListener(SetEnemyHeroLevelString);
+        enemylevel.onEndEdit = enemyHeroLevelEvent;
 
         Hero h;
         system.GetCurrentHeroStats(true, out h);
@@ -214,11 +214,9 @@ public class CrystalFightDebugger : MonoBehaviour
         {
 
             {
-                int def = data;
-
                 Hero hero;
                 system.GetCurrentHeroStats(player_or_enemy, out hero);
-                hero.stats.id = def;
+                hero.stats.id = data;
                 system.SetCurrentHeroStats(player_or_enemy, ref hero);
                 server.SetCurrentHeroStats(player_or_enemy, hero);
 
