@@ -52,16 +52,16 @@ public class CrystalFightManager : BaseBossFightManager
 
     public float GuardCooldown = 5;
 
-    public void GetCurrentHeroStats(bool player_or_enemy,out Hero stats)
+    public void GetCurrentHeroStats(bool player_or_enemy,out Hero hero)
     {
-        stats = null;
+        hero = null;
 
         foreach (var pair in this.agents)
         {
             if (pair.Value.isPlayer == player_or_enemy
                && pair.Value.isActive && !pair.Value.isDead())
             {
-                stats = pair.Value.hero;
+                hero = pair.Value.hero;
                 return;
             }
         }
