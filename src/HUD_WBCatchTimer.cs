@@ -26,7 +26,7 @@ public class HUD_WBCatchTimer : MonoBehaviour
         StartTimer();
     }
 
-    private void GetRemainSec()
+    private void UpdateRemainSec()
     {
         TimeSpan ts = TimeSpan.FromMilliseconds(ClientUtils.GetTimeLeft(GameInfo.gPlayerInfo.wbcatchtimestamp));
         remainSec = (long)ts.TotalSeconds;
@@ -34,7 +34,7 @@ public class HUD_WBCatchTimer : MonoBehaviour
 
     public void StartTimer()
     {
-        GetRemainSec();
+        UpdateRemainSec();
 		// The starting value is the denominator for the bar ratio; with 0 left the HUD hides at
 		// once, so RefreshTimer never divides by zero from here.
 		startRemainSec = remainSec;
@@ -73,7 +73,7 @@ public class HUD_WBCatchTimer : MonoBehaviour
         if (!pause)
         {
             // Resyncs after resuming, because the per-second ticks did not run while paused.
-            GetRemainSec();
+            UpdateRemainSec();
             RefreshTimer();
         }
     }
