@@ -352,25 +352,25 @@ public class FIGHTStarter : MonoBehaviour
             hero.GetComponent<Hero>().Init(enemyHeroStats);
         }
 
-        Hero health = hero.GetComponent<Hero>();
-        FIGHTStarter.PrepareHero(ref health, randomise, randomise);
+        Hero fighter = hero.GetComponent<Hero>();
+        FIGHTStarter.PrepareHero(ref fighter, randomise, randomise);
 
         if(isPlayer == false)
         {
             // The enemy gets double HP and fixed 2-second cooldowns, replacing the values
             // PrepareHero set.
-            health.stats.hp = health.stats.hpMax = health.stats.hpMax*2;
+            fighter.stats.hp = fighter.stats.hpMax = fighter.stats.hpMax*2;
 
-            health.quick_attack_cooldown = 2;
-            health.charge_attack_cooldown = 2;
+            fighter.quick_attack_cooldown = 2;
+            fighter.charge_attack_cooldown = 2;
         }
         else
         {
             // The player's quick attack has no startup, so its whole display time counts as
             // cooldown.
-            health.quick_attack_startup = 0;
-            var skill = SafeHeroRepo.GetSkillById(health.stats.sk.bsid);
-            health.quick_attack_cooldown = skill.displaytime;
+            fighter.quick_attack_startup = 0;
+            var skill = SafeHeroRepo.GetSkillById(fighter.stats.sk.bsid);
+            fighter.quick_attack_cooldown = skill.displaytime;
         }
 
         FIGHTManager fightManager = GetComponent<FIGHTManager>();
