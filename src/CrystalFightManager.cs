@@ -302,10 +302,10 @@ public class CrystalFightManager : BaseBossFightManager
             if (enumerator.Current.Value.isPlayer)
             {
                 int curIndex = sts.bagIndex;
-                HeroStats status = heroes[curIndex];
+                HeroStats owned = heroes[curIndex];
                 param.Add("index", curIndex.ToString());
-                param.Add("hid", status.id.ToString());
-                param.Add("hts", status.ts.ToString());
+                param.Add("hid", owned.id.ToString());
+                param.Add("hts", owned.ts.ToString());
                 param.Add("hhp", sts.hp.ToString());
                 param.Add("type", (this.mEndBattleType == EndBattleType.EnemyDie) ? "1" : "0");
 
@@ -361,9 +361,9 @@ public class CrystalFightManager : BaseBossFightManager
                     {
                         //player
                         int curIndex = sts.bagIndex;
-                        HeroStats status = heroes[curIndex];
-                        results.damage_taken = status.hp - sts.hp;
-                        status.hp = sts.hp;
+                        HeroStats owned = heroes[curIndex];
+                        results.damage_taken = owned.hp - sts.hp;
+                        owned.hp = sts.hp;
                     }
                     else
                     {
