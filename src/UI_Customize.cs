@@ -109,7 +109,7 @@ public class UI_Customize : BaseWindowBehaviour
     public void OnSceneLoaded()
     {
         // New profiles start on gender 1 before Init reads it to choose the prefab.
-        m_Gender = 1;
+        m_Gender = (int)AvatarGender.Female;
         Init(true);
     }
 

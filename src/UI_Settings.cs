@@ -67,7 +67,7 @@ public class UI_Settings : BaseWindowBehaviour
         }
 
         //if Guest, cannot bind account
-        if (LoginData.Instance.Logintype == 3)
+        if (LoginData.Instance.Logintype == (int)LoginType.Guest)
         {
             buttonBindAccount.gameObject.SetActive(false);
         }
