@@ -167,7 +167,7 @@ public class TypeCollectionData : MonoBehaviour
         UIManager.StopHourglass();
 
         var jsonObj = (JObject)res;
-        CollectionRewardInfo reward = ((JToken)jsonObj).ToObject<CollectionRewardInfo>();
+        CollectionRewardInfo reward = jsonObj.ToObject<CollectionRewardInfo>();
 
         PlayerInfo playerInfo = GameInfo.gPlayerInfo;
 

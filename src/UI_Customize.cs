@@ -167,7 +167,7 @@ public class UI_Customize : BaseWindowBehaviour
             GameObject.Destroy(m_Avatar);
 
         string characterPrefabPath = m_Gender == (int)AvatarGender.Male ? GameInfo.gMalePrefabPath : GameInfo.gFemalePrefabPath;
-        m_Avatar = GameObject.Instantiate(MonoSingleton<AssetLoader>.Instance.Load<GameObject>(characterPrefabPath)) as GameObject;
+        m_Avatar = GameObject.Instantiate(MonoSingleton<AssetLoader>.Instance.Load<GameObject>(characterPrefabPath));
         // The avatar takes the spawner's layer so the screen's camera setup renders it.
         ClientUtils.SetLayerRecursively(m_Avatar, AvartarSpawner.gameObject.layer);
 

@@ -56,7 +56,7 @@ public class UI_DailyLogin : BaseWindowBehaviour
             DateTime itemDate = dtStart;
             if (i > 0)
             {
-                itemDate = itemDate.AddDays((double)i);
+                itemDate = itemDate.AddDays(i);
             }
 
             bool signed = signData[i] == 1 ? true : false;

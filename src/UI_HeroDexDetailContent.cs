@@ -119,7 +119,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
     /// </summary>
     bool SetupEvo(int currentHeroID, string herostring)
     {
-        GameObject stage = (GameObject)Instantiate(StagePrefab);
+        GameObject stage = Instantiate(StagePrefab);
         stage.transform.SetParent(ContentParent);
         stage.transform.localScale = new Vector3(1, 1, 1);
         string[] ids = herostring.Split(';');
@@ -142,7 +142,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
 
                 stageIds.Add(id);
 
-                GameObject icon = (GameObject)Instantiate(dexIconPrefab.gameObject);
+                GameObject icon = Instantiate(dexIconPrefab.gameObject);
                 icon.transform.SetParent(stage.transform, false);
                 icon.transform.localScale = new Vector3(1, 1, 1);
                 icon.GetComponent<HeroDexEvoIcon>().Setup(id);
@@ -154,7 +154,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
 
     void AddArrow()
     {
-        GameObject arrow = (GameObject)Instantiate(ArrowPrefab);
+        GameObject arrow = Instantiate(ArrowPrefab);
         arrow.transform.SetParent(ContentParent);
         arrow.transform.localScale = new Vector3(1, 1, 1);
     }

@@ -41,7 +41,7 @@ public class UI_UseLuckyPickDialog : BaseWindowBehaviour
         itemName.text = item.LocalizedName;
         StringBuilder text = new StringBuilder(GUILocalizationRepo.GetLocalizedString("item_UseLuckyPickItem"));
         itemUseText.text = text.ToString();
-        itemIcon.sprite = ClientUtils.LoadItemIcon((int)item.ItemID);
+        itemIcon.sprite = ClientUtils.LoadItemIcon(item.ItemID);
 
         okButton.onClick.RemoveAllListeners();
         okButton.onClick.AddListener(OnClickOK);
@@ -213,7 +213,7 @@ public class UI_UseLuckyPickDialog : BaseWindowBehaviour
 
     int GetLuckyPickIndex()
     {
-        return (int)_itemToUse.ItemID - 10001;
+        return _itemToUse.ItemID - 10001;
     }
 
     void AddLuckyPickCount(Dictionary<int, int> data, int itemid, int amount)
