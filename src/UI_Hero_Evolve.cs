@@ -26,19 +26,19 @@ public class UI_Hero_Evolve : MonoBehaviour {
 
 		// Model addresses use the hero id padded to four digits, e.g. 7 becomes "0007".
 		string address1 = string.Format("Models_hero_prefabs/prefab_hero_{0}.prefab", heroid.ToString("0000"));
-		MonoSingleton<AssetLoader>.Instance.LoadAsync<GameObject>(address1, (gameObject) =>
+		MonoSingleton<AssetLoader>.Instance.LoadAsync<GameObject>(address1, (prefab) =>
 		{
 			// Models are spawned at an offset position and moved onto the UI_Viewport layer so
 			// only the viewport camera renders them.
-			m1Instance = Instantiate(gameObject, new Vector3(100f, 0f, 100f), Quaternion.identity) as GameObject;
+			m1Instance = Instantiate(prefab, new Vector3(100f, 0f, 100f), Quaternion.identity);
 			m1Instance.SetLayerRecursively(LayerMask.NameToLayer("UI_Viewport"));
 			CheckLoadCompleted();
 		});
 
 		string address2 = string.Format("Models_hero_prefabs/prefab_hero_{0}.prefab", evolveheroid.ToString("0000"));
-		MonoSingleton<AssetLoader>.Instance.LoadAsync<GameObject>(address2, (gameObject) =>
+		MonoSingleton<AssetLoader>.Instance.LoadAsync<GameObject>(address2, (prefab) =>
 		{
-			m2Instance = Instantiate(gameObject, new Vector3(100f, 0f, 100f), Quaternion.identity) as GameObject;
+			m2Instance = Instantiate(prefab, new Vector3(100f, 0f, 100f), Quaternion.identity);
 			m2Instance.SetLayerRecursively(LayerMask.NameToLayer("UI_Viewport"));
 			CheckLoadCompleted();
 		});
