@@ -83,7 +83,6 @@ public class HeroScrollView : MonoBehaviour {
         while (scrollNdx < numRowsAvailable)
         {
             int curstart = dataOffset * cellsPerRow;// Get the half idx based on the content rows
-            int curend = (dataOffset + numRowsAvailable) * cellsPerRow; // +1 because of 0 based idx
             GameObject item = contentRowList[scrollNdx];
             for (int c = 0; c < cellsPerRow; ++c)
             {
@@ -122,7 +121,6 @@ public class HeroScrollView : MonoBehaviour {
         while (scrollNdx < numRowsAvailable)
         {
             int curstart = dataOffset * cellsPerRow;// Get the half idx based on the content rows
-            int curend = (dataOffset + numRowsAvailable) * cellsPerRow; // +1 because of 0 based idx
             GameObject item = contentRowList[scrollNdx];
             for (int c = 0; c < cellsPerRow; ++c)
             {

@@ -141,8 +141,7 @@ public class UI_DailyLogin : BaseWindowBehaviour
         int date = 0;
         int.TryParse(datetimeStr.Substring(8, 2), out date);
 
-        DateTime dt = new DateTime(year, month, date);
-        return dt;
+        return new DateTime(year, month, date);
     }
 
     int GetSignedCount(List<int> signData)

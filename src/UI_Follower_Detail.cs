@@ -67,8 +67,6 @@ public class UI_Follower_Detail : MonoBehaviour
         goShadow.transform.SetParent(FollowerAsyncModel.AvatarContent.transform, false);
         ClientUtils.SetLayerRecursively(goShadow, FollowerAsyncModel.AvatarContent.gameObject.layer);
 
-        var childtransform = FollowerAsyncModel.AvatarContent.transform.localPosition;
-
         // These callbacks keep ScreenInteract pointing at the current model and enable the AR
         // button only while a model exists.
         FollowerAsyncModel.SetModelLoadCB(OnFollowerAnimObjLoaded);

@@ -39,8 +39,7 @@ public class UI_UseLuckyPickDialog : BaseWindowBehaviour
         useAmtSpinner.Value = 1;
 
         itemName.text = item.LocalizedName;
-        StringBuilder text = new StringBuilder(GUILocalizationRepo.GetLocalizedString("item_UseLuckyPickItem"));
-        itemUseText.text = text.ToString();
+        itemUseText.text = GUILocalizationRepo.GetLocalizedString("item_UseLuckyPickItem");
         itemIcon.sprite = ClientUtils.LoadItemIcon(item.ItemID);
 
         okButton.onClick.RemoveAllListeners();
