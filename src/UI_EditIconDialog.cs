@@ -106,8 +106,8 @@ public class UI_EditIconDialog : MonoBehaviour
 
     void InitIconColor()
     {
-        var IconList = FamilyRepo.GetFamilyIconColor();
-        foreach (var iter in IconList)
+        var colorList = FamilyRepo.GetFamilyIconColor();
+        foreach (var iter in colorList)
         {
             GameObject go = Instantiate(ColorButton);
             go.GetComponent<UI_FamilyColor>().Init(iter.Value);
@@ -126,8 +126,8 @@ public class UI_EditIconDialog : MonoBehaviour
 
     void InitFrameColor()
     {
-        var IconList = FamilyRepo.GetFamilyBorderColor();
-        foreach (var iter in IconList)
+        var colorList = FamilyRepo.GetFamilyBorderColor();
+        foreach (var iter in colorList)
         {
             GameObject go = Instantiate(ColorButton);
             go.GetComponent<UI_FamilyColor>().Init(iter.Value);

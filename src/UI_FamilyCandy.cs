@@ -465,9 +465,9 @@ public class UI_FamilyCandy : BaseWindowBehaviour {
     {
         var res = (JObject)result;
 
-        int hasChanged = (int)res.SelectToken("result");
+        int resultCode = (int)res.SelectToken("result");
 
-        switch (hasChanged)
+        switch (resultCode)
         {
             case 1:
                 // The bag is closed by invoking the close button's handlers, so the same close

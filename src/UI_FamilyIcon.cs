@@ -20,7 +20,7 @@ public class UI_FamilyIcon : MonoBehaviour
 
     public void Init(string iconname)
     {
-        GetIcon(iconname);
+        SetIcon(iconname);
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ public class UI_FamilyIcon : MonoBehaviour
         string iconcolor = Zallevex.Repository.FamilyRepo.GetFamilyIconColorById(iconcolorid);
         string bordercolor = Zallevex.Repository.FamilyRepo.GetFamilyBorderColorById(bordercolorid);
 
-        GetIcon(icon);
+        SetIcon(icon);
         SetIconColor(iconcolor);
         SetBorderColor(bordercolor);
         Level.text = level.ToString();
@@ -45,7 +45,7 @@ public class UI_FamilyIcon : MonoBehaviour
         string iconcolor = Zallevex.Repository.FamilyRepo.GetFamilyIconColorById(iconcolorid);
         string bordercolor = Zallevex.Repository.FamilyRepo.GetFamilyBorderColorById(bordercolorid);
 
-        GetIcon(icon);
+        SetIcon(icon);
         SetIconColor(iconcolor);
         SetBorderColor(bordercolor);
     }
@@ -57,10 +57,10 @@ public class UI_FamilyIcon : MonoBehaviour
     /// </summary>
     public void InitWithRawData(string raw, int level)
     {
-        string notips = raw.Replace('[', ' ');
-        notips = notips.Replace(']', ' ');
+        string unbracketed = raw.Replace('[', ' ');
+        unbracketed = unbracketed.Replace(']', ' ');
 
-        string[] res = notips.Split(',');
+        string[] res = unbracketed.Split(',');
         if (res.Length == 3)
         {
             // A non-numeric part throws FormatException here; only a wrong part count reaches the
@@ -78,7 +78,7 @@ public class UI_FamilyIcon : MonoBehaviour
         Level.text = level.ToString();
     }
 
-    private void GetIcon(string iconname)
+    private void SetIcon(string iconname)
     {
         Icon.sprite = ClientUtils.LoadFamilyIcon(iconname);
     }

@@ -75,7 +75,7 @@ public class UI_FamilyLeaderDialog : MonoBehaviour
             for (int i = 0; i < query.Count; i++)
             {
                 var memberinfo = query[i];
-                var kick = Instantiate(MemberData);
+                var row = Instantiate(MemberData);
 
                 // Copied into locals so each row's lambdas capture that row's values rather than
                 // the loop variable.
@@ -83,20 +83,20 @@ public class UI_FamilyLeaderDialog : MonoBehaviour
                 var membername = memberinfo.nickname;
 
                 // The leader is recognised by nickname matching mastername, not by uid.
-                kick.GetComponent<UI_FamilyManageMemberData>().Init(mParent, memberinfo, memberinfo.nickname == mGuildInfo.mastername,
+                row.GetComponent<UI_FamilyManageMemberData>().Init(mParent, memberinfo, memberinfo.nickname == mGuildInfo.mastername,
                                                                      () => { OnKickButton(memberid, membername); }, () => { OnAssignButton(memberid, membername); });
-                kick.transform.SetParent(MemberContent, false);
+                row.transform.SetParent(MemberContent, false);
 
                 if (memberinfo.nickname == mGuildInfo.mastername)
                 {
                     // Sibling index 0 pins the leader row first even though it was added in sort
                     // order.
-                    kick.transform.SetSiblingIndex(0);
+                    row.transform.SetSiblingIndex(0);
                 }
 
                 // Keyed by uid so the kick callback can find and destroy the row; a duplicate uid
                 // would throw here.
-                mMemberList.Add(memberid, kick);
+                mMemberList.Add(memberid, row);
             }
         }
     }
