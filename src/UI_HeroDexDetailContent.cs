@@ -35,7 +35,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
     [SerializeField]
     private Text storyText;
 
-    private bool mUpdateScrollBar = false;
+    private bool mScrollPositionApplied = false;
     private float horizontalNormalizedPosition = 0.0f;
 
     /// <summary>
@@ -46,7 +46,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
     {
         // True means OnGUI has no pending scroll position to apply; only the far-scroll branch
         // below clears it.
-        mUpdateScrollBar = true;
+        mScrollPositionApplied = true;
         foreach (Transform child in ContentParent)
         {
             // Destroy is deferred to the end of the frame, so old children still sit under
@@ -107,7 +107,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
                     horizontalNormalizedPosition = 1f;
                 // The position is applied later in OnGUI rather than here, after the new children
                 // are in the layout.
-                mUpdateScrollBar = false;
+                mScrollPositionApplied = false;
             }
         }
     }
@@ -161,9 +161,9 @@ public class UI_HeroDexDetailContent : MonoBehaviour
 
     void OnGUI()
     {
-        if (!mUpdateScrollBar)
+        if (!mScrollPositionApplied)
         {
-            mUpdateScrollBar = true;
+            mScrollPositionApplied = true;
             ScrollRect.horizontalNormalizedPosition = horizontalNormalizedPosition;
         }
     }

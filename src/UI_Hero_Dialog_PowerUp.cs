@@ -73,7 +73,7 @@ public class UI_Hero_Dialog_PowerUp : MonoBehaviour
 		int availableSpecialCandy = info.GetCandyCount(specialCandyID);
 		// Pool of special candy left to spend; it starts equal to the player's special candy and
 		// shrinks as levels borrow from it.
-		int availableCandy = availableSpecialCandy;
+		int specialCandyLeft = availableSpecialCandy;
 
 		DustTotal.text = availableDust.ToString();
 		CandyTotal.text = availableCurNormalCandy.ToString();
@@ -99,7 +99,7 @@ public class UI_Hero_Dialog_PowerUp : MonoBehaviour
 
 			// Normal and special candy together must cover the step, e.g. a 5-candy step with 2
 			// normal and 3 special is allowed.
-			if (nextInfo.candyreq > availableCurNormalCandy + availableCandy)
+			if (nextInfo.candyreq > availableCurNormalCandy + specialCandyLeft)
 				break;
 
 			if (availableCurNormalCandy > 0)
@@ -113,19 +113,19 @@ public class UI_Hero_Dialog_PowerUp : MonoBehaviour
 
 				availableDust -= nextInfo.dustreq;
 				availableCurNormalCandy = 0;
-				availableCandy -= cost;
+				specialCandyLeft -= cost;
 				mLevelToCost.Add(toLevel, new Cost(totalDust, totalCandy, totalSpecCandy));
 				++toLevel;
 				continue;
 			}
 
-			if (nextInfo.candyreq <= availableCandy)
+			if (nextInfo.candyreq <= specialCandyLeft)
 			{
 				totalDust += nextInfo.dustreq;
 				totalSpecCandy += nextInfo.candyreq;
 
 				availableDust -= nextInfo.dustreq;
-				availableCandy -= nextInfo.candyreq;
+				specialCandyLeft -= nextInfo.candyreq;
 				mLevelToCost.Add(toLevel, new Cost(totalDust, totalCandy, totalSpecCandy));
 				++toLevel;
 				continue;
@@ -207,8 +207,8 @@ public class UI_Hero_Dialog_PowerUp : MonoBehaviour
 			() => {
 				GetComponent<UIDialog>().closeButton.onClick.Invoke();
 				// Special candy is sent only when the toggle is on; otherwise 0 is passed.
-				int candyBound = SpecialCandyToggle.isOn ? usedSpecCandy : 0;
-				UIManager.GetWindowGameObject(WindowTypes.HeroDetail).GetComponent<UI_Hero_Detail>().OnConfirmPowerUp(Spinner.Value, candyBound);
+				int specialCandy = SpecialCandyToggle.isOn ? usedSpecCandy : 0;
+				UIManager.GetWindowGameObject(WindowTypes.HeroDetail).GetComponent<UI_Hero_Detail>().OnConfirmPowerUp(Spinner.Value, specialCandy);
 				mPowerUpSend = true;
 			});
 	}
