@@ -67,11 +67,11 @@ public class UI_Follower_Feed : MonoBehaviour
             int maxlvexp = FollowerRepo.GetMaxExp() - followerInfo.exp;
             if (maxlvexp > 0)
             {
-                ItemJson exoitemdata = GameRepo.ItemFactory.GetItemById(int.Parse(CommonRepo.GetConstant("follower_expitemid")));
+                ItemJson expItemData = GameRepo.ItemFactory.GetItemById(int.Parse(CommonRepo.GetConstant("follower_expitemid")));
                 // mExpPerItem is set only on this path; on the other paths the spinner is pinned
                 // to 0, so the preview never uses it.
-                mExpPerItem = exoitemdata.status1;
-                int maxexpitemcount = Mathf.CeilToInt(maxlvexp * 1.0f / exoitemdata.status1);
+                mExpPerItem = expItemData.status1;
+                int maxexpitemcount = Mathf.CeilToInt(maxlvexp * 1.0f / expItemData.status1);
                 maxexpitemcount = Mathf.Min(itemcount, maxexpitemcount);
 
                 if (maxexpitemcount == 0)
