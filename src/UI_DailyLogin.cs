@@ -56,7 +56,7 @@ public class UI_DailyLogin : BaseWindowBehaviour
             DateTime itemDate = dtStart;
             if (i > 0)
             {
-                itemDate = itemDate.AddDays((double)i);
+                itemDate = itemDate.AddDays(i);
             }
 
             bool signed = signData[i] == 1 ? true : false;
@@ -141,8 +141,7 @@ public class UI_DailyLogin : BaseWindowBehaviour
         int date = 0;
         int.TryParse(datetimeStr.Substring(8, 2), out date);
 
-        DateTime dt = new DateTime(year, month, date);
-        return dt;
+        return new DateTime(year, month, date);
     }
 
     int GetSignedCount(List<int> signData)

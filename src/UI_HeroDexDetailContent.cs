@@ -35,7 +35,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
     [SerializeField]
     private Text storyText;
 
-    private bool mUpdateScrollBar = false;
+    private bool mScrollPositionApplied = false;
     private float horizontalNormalizedPosition = 0.0f;
 
     /// <summary>
@@ -46,7 +46,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
     {
         // True means OnGUI has no pending scroll position to apply; only the far-scroll branch
         // below clears it.
-        mUpdateScrollBar = true;
+        mScrollPositionApplied = true;
         foreach (Transform child in ContentParent)
         {
             // Destroy is deferred to the end of the frame, so old children still sit under
@@ -107,7 +107,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
                     horizontalNormalizedPosition = 1f;
                 // The position is applied later in OnGUI rather than here, after the new children
                 // are in the layout.
-                mUpdateScrollBar = false;
+                mScrollPositionApplied = false;
             }
         }
     }
@@ -119,7 +119,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
     /// </summary>
     bool SetupEvo(int currentHeroID, string herostring)
     {
-        GameObject stage = (GameObject)Instantiate(StagePrefab);
+        GameObject stage = Instantiate(StagePrefab);
         stage.transform.SetParent(ContentParent);
         stage.transform.localScale = new Vector3(1, 1, 1);
         string[] ids = herostring.Split(';');
@@ -142,7 +142,7 @@ public class UI_HeroDexDetailContent : MonoBehaviour
 
                 stageIds.Add(id);
 
-                GameObject icon = (GameObject)Instantiate(dexIconPrefab.gameObject);
+                GameObject icon = Instantiate(dexIconPrefab.gameObject);
                 icon.transform.SetParent(stage.transform, false);
                 icon.transform.localScale = new Vector3(1, 1, 1);
                 icon.GetComponent<HeroDexEvoIcon>().Setup(id);
@@ -154,16 +154,16 @@ public class UI_HeroDexDetailContent : MonoBehaviour
 
     void AddArrow()
     {
-        GameObject arrow = (GameObject)Instantiate(ArrowPrefab);
+        GameObject arrow = Instantiate(ArrowPrefab);
         arrow.transform.SetParent(ContentParent);
         arrow.transform.localScale = new Vector3(1, 1, 1);
     }
 
     void OnGUI()
     {
-        if (!mUpdateScrollBar)
+        if (!mScrollPositionApplied)
         {
-            mUpdateScrollBar = true;
+            mScrollPositionApplied = true;
             ScrollRect.horizontalNormalizedPosition = horizontalNormalizedPosition;
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using UIWidgets;
 using UnityEngine;
@@ -39,9 +38,8 @@ public class UI_UseLuckyPickDialog : BaseWindowBehaviour
         useAmtSpinner.Value = 1;
 
         itemName.text = item.LocalizedName;
-        StringBuilder text = new StringBuilder(GUILocalizationRepo.GetLocalizedString("item_UseLuckyPickItem"));
-        itemUseText.text = text.ToString();
-        itemIcon.sprite = ClientUtils.LoadItemIcon((int)item.ItemID);
+        itemUseText.text = GUILocalizationRepo.GetLocalizedString("item_UseLuckyPickItem");
+        itemIcon.sprite = ClientUtils.LoadItemIcon(item.ItemID);
 
         okButton.onClick.RemoveAllListeners();
         okButton.onClick.AddListener(OnClickOK);
@@ -213,7 +211,7 @@ public class UI_UseLuckyPickDialog : BaseWindowBehaviour
 
     int GetLuckyPickIndex()
     {
-        return (int)_itemToUse.ItemID - 10001;
+        return _itemToUse.ItemID - 10001;
     }
 
     void AddLuckyPickCount(Dictionary<int, int> data, int itemid, int amount)
