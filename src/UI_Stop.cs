@@ -157,9 +157,9 @@ public class UI_Stop : MonoBehaviour
         parameters.Add("near", cdFinished && nearToPlayer && !mBagFull ? "1" : "0");
 
         // The stamp and the stop go with the request, to be told from the window's later ones.
-        float fetchShopInfoTime = mFetchShopInfoTime = Time.time;
+        float fetchStopInfoTime = mFetchStopInfoTime = Time.time;
 
-        MonoSingleton<Coroutiner>.Instance.StartCoroutine(NetworkHandler.SendWebRequest("stop/getstopinfo", parameters, (object res) => OnGetStopInfoCB(res, fetchShopInfoTime, stopid)));
+        MonoSingleton<Coroutiner>.Instance.StartCoroutine(NetworkHandler.SendWebRequest("stop/getstopinfo", parameters, (object res) => OnGetStopInfoCB(res, fetchStopInfoTime, stopid)));
 
         if (CheckSystemMessage())
         {
@@ -177,7 +177,7 @@ public class UI_Stop : MonoBehaviour
         }
     }
 
-    private float mFetchShopInfoTime;
+    private float mFetchStopInfoTime;
 
     void Reset()
     {
@@ -249,14 +249,14 @@ public class UI_Stop : MonoBehaviour
         }
     }
 
-    void OnGetStopInfoCB(object res, float fetchShopInfoTime, string stopid)
+    void OnGetStopInfoCB(object res, float fetchStopInfoTime, string stopid)
     {
         // Unity's overloaded == makes a destroyed component compare equal to null, so this detects
         // a screen torn down while the request was in flight.
         bool isSelfDestroyed = this == null;
         // Init stamps each request with Time.time; an older response from a previous stop carries
         // a different stamp and is dropped below.
-        bool isCurrentUICall = !isSelfDestroyed && fetchShopInfoTime == mFetchShopInfoTime;
+        bool isCurrentUICall = !isSelfDestroyed && fetchStopInfoTime == mFetchStopInfoTime;
         bool isValidUICall = isCurrentUICall && this.gameObject.activeInHierarchy;
 
         var jobj = (JObject)(res);
