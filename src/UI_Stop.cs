@@ -319,13 +319,12 @@ public class UI_Stop : MonoBehaviour
                         // icon, which must not be overwritten by the last hero found here.
                         if (!isSpecialButtonActive)
                         {
-                            var iconSprite = ClientUtils.LoadHeroIcon(heroid);
-                            HeroIcon.sprite = iconSprite;
+                            HeroIcon.sprite = ClientUtils.LoadHeroIcon(heroid);
                         }
 
                         
                         HeroLoot.SetActive(true);
-                        ItemIcons[i].sprite = AssetLoader.Instance.Load<Sprite>("UI_Icons_Item/item_GenericHero.png");;
+                        ItemIcons[i].sprite = AssetLoader.Instance.Load<Sprite>("UI_Icons_Item/item_GenericHero.png");
                         // With several heroes in the list only the last one found is kept for
                         // OnClicked_Hero.
                         mHeroPrizeId = heroid;
@@ -455,7 +454,7 @@ public class UI_Stop : MonoBehaviour
         if(stopDetails == null) { return; }
         UIManager.OpenWindow(WindowTypes.HeroDexDetail, (GameObject window) =>
         {
-            window.GetComponent<UI_HeroDexDetail>().Setup((int)mHeroPrizeId,true);
+            window.GetComponent<UI_HeroDexDetail>().Setup(mHeroPrizeId,true);
         });
     }
 
@@ -1019,8 +1018,7 @@ public class UI_Stop : MonoBehaviour
 
         else if(heroIDs.Count == 1)
         {
-            var iconSprite = ClientUtils.LoadHeroIcon(heroIDs[0]);
-            HeroIcon.sprite = iconSprite;
+            HeroIcon.sprite = ClientUtils.LoadHeroIcon(heroIDs[0]);
             HeroLoot.GetComponent<Button>().onClick.AddListener(() => { OnClicked_HeroByID(heroIDs[0]); });
             HeroLoot.SetActive(true);
         }
