@@ -207,30 +207,30 @@ public class UI_Summon : BaseWindowBehaviour
         ClearAllBosses();
         if (bosslist != null)
         {
-            foreach (var list in bosslist)
+            foreach (var rank in bosslist)
             {
                 GameObject dataObj = GameObject.Instantiate(BossData);
                 // Server keys are rank ids as strings; a non-numeric key throws here.
-                int rankid = Convert.ToInt32(list.Key);
+                int rankid = Convert.ToInt32(rank.Key);
                 // Uses guild funds as the energy shown against each boss's summon cost, so
                 // mGuildInfo must be set by Init first.
-                dataObj.GetComponent<UI_SummonData>().Init(this, rankid, list.Value, mGuildInfo.funds, currentrank, cdtimestamp);
+                dataObj.GetComponent<UI_SummonData>().Init(this, rankid, rank.Value, mGuildInfo.funds, currentrank, cdtimestamp);
                 dataObj.transform.SetParent(BossContent, false);
                 // Add throws on a duplicate boss id, so each rank must map to a distinct boss;
                 // ClearAllBosses empties mBossList first, and OnEnable the other maps.
-                mBossList.Add(list.Value.bossid, dataObj);
-                mSummonList.Add(list.Value.bossid, list.Value);
+                mBossList.Add(rank.Value.bossid, dataObj);
+                mSummonList.Add(rank.Value.bossid, rank.Value);
                 // Lets the summon callback turn the rank id string back into a boss id for kill
                 // count, remaining time and flag requirement.
-                mSummonListRankToBoss[list.Key] = list.Value.bossid;
+                mSummonListRankToBoss[rank.Key] = rank.Value.bossid;
                 
                 // Reward ids are cached per boss so the card built after a summon can show them
                 // without another request.
                 RewardInfo rewardinfo = new RewardInfo();
-                rewardinfo.luckypick = list.Value.luckypick;
-                rewardinfo.turnup = list.Value.turnup;
-                rewardinfo.consolation = list.Value.consolation;
-                mRewardList.Add(list.Value.bossid, rewardinfo);
+                rewardinfo.luckypick = rank.Value.luckypick;
+                rewardinfo.turnup = rank.Value.turnup;
+                rewardinfo.consolation = rank.Value.consolation;
+                mRewardList.Add(rank.Value.bossid, rewardinfo);
             }
         }
     }

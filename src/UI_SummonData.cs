@@ -60,7 +60,7 @@ public class UI_SummonData : MonoBehaviour
     UI_Summon mParent;
     string mRankId;
     int mClearId;
-    int mHitd;
+    int mHitId;
     string mRankName;
 
     public void Init(UI_Summon parent, BossInfo bossinfo, RewardInfo rewardinfo, long cdtimestamp, long summoncd, int challengetime, int killedcount)
@@ -71,7 +71,7 @@ public class UI_SummonData : MonoBehaviour
         mRankId = bossinfo.type.ToString();
         mRankName = bossinfo.rankname;
         mClearId = rewardinfo.luckypick;
-        mHitd = rewardinfo.turnup;
+        mHitId = rewardinfo.turnup;
 
         BeforeSummon.SetActive(false);
         AfterSummon.SetActive(true);
@@ -109,7 +109,7 @@ public class UI_SummonData : MonoBehaviour
             }
             else
             {
-                RemainTime.text = GUILocalizationRepo.GetLocalizedTimeString((long)tsChallengetime.TotalSeconds); ;
+                RemainTime.text = GUILocalizationRepo.GetLocalizedTimeString((long)tsChallengetime.TotalSeconds);
             }
         }
        
@@ -124,7 +124,7 @@ public class UI_SummonData : MonoBehaviour
         mParent = parent;
         mRankId = rankid.ToString();
         mClearId = info.luckypick;
-        mHitd = info.turnup;
+        mHitId = info.turnup;
         mRankName = info.rankname;
 
         BeforeSummon.SetActive(true);
@@ -188,7 +188,7 @@ public class UI_SummonData : MonoBehaviour
 
     public void OnRewardButton()
     {
-        mParent.OnRewardButton(mClearId, mHitd, mRankName);
+        mParent.OnRewardButton(mClearId, mHitId, mRankName);
     }
 
     string GetColorByRank(string rank)

@@ -22,15 +22,15 @@ public class UI_SummonHeroData : MonoBehaviour
     [SerializeField] GameObject ReturnButton;
 
     UI_SummonTeamDialog mParent;
-    int mInvId;
+    int mSlot;
 
     /// <summary>
-    /// id is the slot index passed back to the dialog; the slot starts empty.
+    /// slot is the index passed back to the dialog; the slot starts empty.
     /// </summary>
-    public void Init(UI_SummonTeamDialog parent, int id)
+    public void Init(UI_SummonTeamDialog parent, int slot)
     {
         mParent = parent;
-        mInvId = id;
+        mSlot = slot;
         // An empty slot shows hero icon 0, power "0", no name and no remove button.
         UpdateHero(null);
     }
@@ -98,11 +98,11 @@ public class UI_SummonHeroData : MonoBehaviour
 
     public void OnClick()
     {
-        mParent.OpenHeroInv(mInvId);
+        mParent.OpenHeroInv(mSlot);
     }
 
     public void OnRemove()
     {
-        mParent.RemoveHero(mInvId);
+        mParent.RemoveHero(mSlot);
     }
 }
