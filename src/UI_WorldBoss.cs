@@ -106,8 +106,7 @@ public class UI_WorldBoss : MonoBehaviour
                 BossWeakness.text = mWorldBossStats.weakness;
                 BossCatchCount.text = mWorldBossStats.catchbosscount.ToString();
 
-                // No code shown assigns mBossAvatar, so the spawned model is not reached through
-                // this call.
+                // Nothing gives mBossAvatar a model, so this call does not reach the spawned one.
                 DestroyBossAvatar();
 
                 if (!BossContent.GetComponent<HeroAsyncModel>())
@@ -173,11 +172,11 @@ public class UI_WorldBoss : MonoBehaviour
 	IEnumerator SpawnBossAvatar()
 	{
 		yield return new WaitForSeconds(1.0f);
-		HeroAsyncModel HeroAsyncModel = BossContent.GetComponent<HeroAsyncModel>();
-		HeroAsyncModel.SpawnModel(mWorldBossStats.heroid, "Models_boss_prefabs/prefab_worldboss_{0}.prefab");
-		HeroAsyncModel.SetLocalScale(mWorldBossStats.uiscale);
-		HeroAsyncModel.SetLayer(LayerMask.LayerToName(BossContent.gameObject.layer));
-		HeroAsyncModel.SetParent(BossContent);
+		HeroAsyncModel avatar = BossContent.GetComponent<HeroAsyncModel>();
+		avatar.SpawnModel(mWorldBossStats.heroid, "Models_boss_prefabs/prefab_worldboss_{0}.prefab");
+		avatar.SetLocalScale(mWorldBossStats.uiscale);
+		avatar.SetLayer(LayerMask.LayerToName(BossContent.gameObject.layer));
+		avatar.SetParent(BossContent);
 	}
 
     /// <summary>
@@ -226,18 +225,18 @@ public class UI_WorldBoss : MonoBehaviour
 
                 if (!BossContent.GetComponent<HeroAsyncModel>())
                     BossContent.gameObject.AddComponent<HeroAsyncModel>();
-               	HeroAsyncModel HeroAsyncModel = BossContent.GetComponent<HeroAsyncModel>();
-				HeroAsyncModel.SpawnModel(mWorldBossStats.heroid, "Models_boss_prefabs/prefab_worldboss_{0}.prefab");
-                HeroAsyncModel.SetLocalScale(mWorldBossStats.uiscale);
-                HeroAsyncModel.SetLayer(LayerMask.LayerToName(BossContent.gameObject.layer));
-                HeroAsyncModel.SetParent(BossContent);
+               	HeroAsyncModel avatar = BossContent.GetComponent<HeroAsyncModel>();
+				avatar.SpawnModel(mWorldBossStats.heroid, "Models_boss_prefabs/prefab_worldboss_{0}.prefab");
+                avatar.SetLocalScale(mWorldBossStats.uiscale);
+                avatar.SetLayer(LayerMask.LayerToName(BossContent.gameObject.layer));
+                avatar.SetParent(BossContent);
             }
 
             DestroyHeroSelection();
 
             // The selection slot starts empty; tapping it opens the hero picker through
             // OnSelectHero.
-            mHeroSelection = Instantiate(HeroIconData) as GameObject;
+            mHeroSelection = Instantiate(HeroIconData);
 			mHeroSelection.GetComponent<HeroData>().InitHeroData(null, -1, OnSelectHero, false);
             mHeroSelection.transform.SetParent(HeroIconContent, false);
         }
