@@ -71,9 +71,8 @@ public class UI_LeftData : MonoBehaviour {
         // One hero shows the normal gym layout; two or more show the master gym team.
         if (herocount == 1)
         {
-            // Coin is the reward entry with id 0. If there is none, FirstOrDefault gives the
-            // element's default value, and .amount then depends on whether ItemInfo is a class or
-            // a struct.
+            // Coin is the reward entry with id 0. If there is none, FirstOrDefault gives null and
+            // reading .amount throws.
             int coin = rewardinfo.reward.FirstOrDefault(r => r.id == 0).amount;
 
             Coin.text = coin.ToString();

@@ -59,7 +59,7 @@ public class UI_MyGym : BaseWindowBehaviour {
     [ContextMenu("Test")]
     void OnEnable()
     {
-        CollectTimeText.text = GUILocalizationRepo.GetLocalizedTimeString((long)0);
+        CollectTimeText.text = GUILocalizationRepo.GetLocalizedTimeString(0);
 		GameInfo.gPlayerInfo.CoinChange_AddListener(UpdateCoin);
 		UpdateCoin(GameInfo.gPlayerInfo.GetCoin());
 
@@ -438,7 +438,7 @@ public class UI_MyGym : BaseWindowBehaviour {
                 HeroStats hero = item.hero;
                 if (hero == null)
                 {
-                    GameInfo.gPlayerInfo.AddItemCount((item as ItemInfo).id, (item as ItemInfo).amount);
+                    GameInfo.gPlayerInfo.AddItemCount(item.id, item.amount);
                 }
                 else
                 {
