@@ -97,7 +97,7 @@ public class UI_Leaderboard_Data : MonoBehaviour
 			if (row.kind == "guild")
 			{
 				FamilyIconParent.SetActive(true);
-				GameObject icon = Instantiate(FamilyIconPrefab) as GameObject;
+				GameObject icon = Instantiate(FamilyIconPrefab);
 				icon.transform.SetParent(FamilyIconParent.transform, false);
 				UI_FamilyIcon ui = icon.GetComponent<UI_FamilyIcon>();
 				ui.InitWithRawData(data.icon, data.level);

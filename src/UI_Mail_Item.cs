@@ -20,8 +20,7 @@ public class UI_Mail_Item : MonoBehaviour
         var tooltip = Icon.gameObject.GetComponent<TooltipItem>();
         if (tooltip != null)
         {
-            var itemCode = iteminfo.id;
-            ItemJson json = GameRepo.ItemFactory.GetItemById(itemCode);
+            ItemJson json = GameRepo.ItemFactory.GetItemById(iteminfo.id);
             // The name is shown in lime on the first line, with the description below it.
             tooltip.Desciption = string.Format("<color=lime>{0}</color>\n{1}", json.localizedname, json.localizeddescription);
         }
