@@ -46,13 +46,13 @@ public class UI_HonorShopItemData : MonoBehaviour
         // already has.
         switch (iteminfo.coinid)
         {
-            case 0:
+            case (int)HonorShopItemCostId.Coin:
                 CostIcon.sprite = CoinSprite;
                 break;
-            case 3:
+            case (int)HonorShopItemCostId.Diamond:
                 CostIcon.sprite = DiamondSprite;
                 break;
-            case 4:
+            case (int)HonorShopItemCostId.Honor:
                 CostIcon.sprite = HonorSprite;
                 break;
         }
