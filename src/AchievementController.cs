@@ -26,7 +26,7 @@ public static class AchievementController
     /// and counts 1 for the achievements it matches: the monster (or any monster when monsterid
     /// is 0), or with byelement a monster of the element type.
     /// </summary>
-    public static void Toggle(AchievementType type, int value = 1)
+    public static void AddProgress(AchievementType type, int value = 1)
     {
         List<int> ids = AchievementRepo.GetAchievementListByType(type);
         if (ids == null)

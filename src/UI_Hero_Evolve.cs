@@ -45,7 +45,7 @@ public class UI_Hero_Evolve : MonoBehaviour {
 
 		// Achievement and hero dex updates are made when evolution starts, not after the models
 		// load.
-		AchievementController.Toggle(AchievementType.Evolve, 1);
+		AchievementController.AddProgress(AchievementType.Evolve, 1);
         //hero dex			
         bool sight = GameInfo.gHeroDex.AddSeen(evolveheroid);
         bool caught = GameInfo.gHeroDex.AddCaught(evolveheroid);

@@ -375,7 +375,7 @@ public class UI_Stop : MonoBehaviour
         else
         {
             GameInfo.gCombat.mEntitySystem.UpdateStopCD(stopid);
-            AchievementController.Toggle(AchievementType.Stop);
+            AchievementController.AddProgress(AchievementType.Stop);
         }
 
         for (int i = 0; i < stopDetails.items.Count; i++)

@@ -248,7 +248,7 @@ namespace Zallevex.JsonContractor
             {
                 totalHeroCaught++;
                 isNew = true;
-                AchievementController.Toggle(AchievementType.Collect, 1);
+                AchievementController.AddProgress(AchievementType.Collect, 1);
             }
             dic_entry[id].caught++;
             return isNew;

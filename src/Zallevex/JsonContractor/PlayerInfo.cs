@@ -654,8 +654,8 @@ namespace Zallevex.JsonContractor
 
             if (isCatch)
             {
-                AchievementController.Toggle(AchievementType.Catch, heroStats.id);
-                AchievementController.Toggle(AchievementType.TotalCatch, 1);
+                AchievementController.AddProgress(AchievementType.Catch, heroStats.id);
+                AchievementController.AddProgress(AchievementType.TotalCatch, 1);
             }
         }
 
